@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorrelixStudio;
 using UnityEngine.SocialPlatforms;
 using CALVINEX;
 
@@ -34,7 +33,7 @@ public class BoardItemInfo
 				m_info = info;
 				BoardName = MRHelper.FindInChildren (BoardObj, "Label_Friend", false).GetComponent<UILabel> ();
 
-				if (CALVINEX.Global.language == LanguageENUM.CHINESE) {
+				if (Global.language == LanguageENUM.CHINESE) {
 						BoardName.bitmapFont = null;
 						BoardName.trueTypeFont = Singleton<MRLanguage>.Instance.chineseTTF;
 				}

@@ -176,6 +176,7 @@ public class ConfigManager : Singleton<ConfigManager>
         fileNames.Add("normalsale", NormalSaleMgr.GetInstance());
         fileNames.Add("randomname", RandomNameInfoMgr.GetInstance());
         fileNames.Add("gamesetting", GameSettingInfoMgr.Instance);
+        fileNames.Add("friendreward", FriendRewardInfoMgr.GetInstance());
     }
 
     /// <summary>

@@ -183,9 +183,9 @@ public class MRAnalytics : Singleton<MRAnalytics>
 		Debug.LogFormat("log reward "+reason);	
 	}
 	
-	public void LogPurchase(string item, int itemNumber, double priceInVirtualCurrency)
+	public void LogPurchase(string item, int quantity, double priceInCents = 0)
 	{
-		MRTalkingData.GetInstance().OnPurchase(item,itemNumber,priceInVirtualCurrency);
+		MRTalkingData.GetInstance().OnPurchase(item,quantity,priceInCents);
 		if(item != null)
 			{ LogEvent (EventName.purchase +"::"+ item);	
 		}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using CALVINEX;
 
 public class MRAndroidUtility : Singleton<MRAndroidUtility>

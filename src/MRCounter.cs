@@ -3,8 +3,6 @@ using System.Collections;
 using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using Stores;
-
 public class MRCounter : MonoBehaviour
 {
     #region private
@@ -1484,7 +1482,7 @@ public class MRCounter : MonoBehaviour
 
     private void CheckEnergyEventHandler(object sender, MRRunnerStateChangedEventArgs evt)
     {
-		if (_level.RaceType == RaceType.Infinity && _scene.State == MRRaceState.InRace)
+		if (_level.RaceType == MRGamePlayType.Infinity && _scene.State == MRRaceState.InRace)
 		{
 			if (_curxpProgress < 0.1f)
 			{

@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using CALVINEX;
-using Analytics;
-
-
 public class CrystalShopItem
 {
     public UILabel _crystalLabel;
@@ -141,13 +138,13 @@ public class MRCrystalShop : MRUIPopBase
         NetReqPurchaseData data = new NetReqPurchaseData ();
         data.orderid = _orderId;
         data.cost = MRUITransaction.gProductInfo.SpendMoney;
-        data.platform = CALVINEX.Global.platform;
-        data.mrid = CALVINEX.Singleton<CALVINEX.MRData>.Instance.UserProfile.MrID;
+        data.platform = Global.platform;
+        data.mrid = Singleton<MRData>.Instance.UserProfile.MrID;
         data.productid = MRUITransaction.gProductInfo.ProductID;
         data.date = CALVINEX.MRGameUtility.GetUTCTime();
-        CALVINEX.Singleton<CALVINEX.MRData>.Instance.UserProfile.AwardCurrency(MRCurrencyType.Crystal,MRUITransaction.gProductInfo.GetCrystals,string.Empty);
-        CALVINEX.Singleton<CALVINEX.NetRequestManager>.Instance.UpdateOrderData (data);
-        CALVINEX.Singleton<CALVINEX.NetRequestManager>.Instance.UpdateAllUserData ();
+        Singleton<MRData>.Instance.UserProfile.AwardCurrency(MRCurrencyType.Crystal,MRUITransaction.gProductInfo.GetCrystals,string.Empty);
+        Singleton<CALVINEX.NetRequestManager>.Instance.UpdateOrderData (data);
+        Singleton<CALVINEX.NetRequestManager>.Instance.UpdateAllUserData ();
         RefreshUI();
         Dictionary<string,string> paraChangeCoins = new Dictionary<string,string>();
         paraChangeCoins.Add("spent_money",MRUITransaction.gProductInfo.SpendMoney.ToString());

@@ -14,7 +14,8 @@ public enum MRCurrencyType
 
 	Crystal,
 
-	Friendship
+	Friendship,
+	Cash, Relive, Currency = Coin, Coins = Coin // Currency and Coins are older names of Coin.
 
 }
 

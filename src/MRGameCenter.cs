@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using Range = UnityEngine.SocialPlatforms.Range;
 
 /// <summary>
 /// Wraps the Unity Social API for leaderboards, achievements and friends, and reports
@@ -32,6 +33,7 @@ public class MRGameCenter : Singleton<MRGameCenter> {
 
 
     public void Authenticate( Action<bool> callback ) {
+        Social.localUser.Authenticate( callback );
     }
     
     #endregion
@@ -199,7 +201,7 @@ public class MRGameCenter : Singleton<MRGameCenter> {
 
     public delegate void OnLeaderboardScoreReported( bool wasSuccessful );
     
-    public void ReportScore(string level, MRMode gameMode, long score, OnLeaderboardScoreReported callback ) {
+    public void ReportScore(string level, MRMode gameMode, long score, OnLeaderboardScoreReported callback = null ) {
         Authenticate(( success ) => {
             success = true;
             if( success ) {

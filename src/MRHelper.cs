@@ -166,7 +166,7 @@ public static class MRHelper
     /// <summary>
     /// Deactivates obj through NGUI only if it is currently active. A null obj is ignored.
     /// </summary>
-    public static void MRHideController(GameObject obj)
+    public static void MRHideController(this GameObject obj)
     {
         if (obj != null && NGUITools.GetActive(obj))
         {
@@ -177,7 +177,7 @@ public static class MRHelper
     /// <summary>
     /// Activates obj through NGUI only if it is currently inactive. A null obj is ignored.
     /// </summary>
-    public static void MRShowController(GameObject obj)
+    public static void MRShowController(this GameObject obj)
     {
         if (obj != null && !NGUITools.GetActive(obj))
         {

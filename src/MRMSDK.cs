@@ -1,10 +1,6 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System;
-using MRBotEditor;
 using CALVINEX;
-using UnityEngine.EventSystems;
-
 public class MRMSDK : Singleton<MRMSDK>
 {
     public bool isLogin = false;

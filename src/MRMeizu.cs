@@ -1,7 +1,6 @@
 using UnityEngine;
 using MiniJSON;
 using System;
-using UnityEngine.UI;
 using CALVINEX;
 using StringBuilder = System.Text.StringBuilder;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Stores;
 using CALVINEX;
 /// <summary>
 /// Showcase of every monster model on a strip that slides along X; each slot in MonsterTrans holds

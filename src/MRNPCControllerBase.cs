@@ -377,8 +377,8 @@ public class MRNPCControllerBase : MRTriggerReactor, ISkillUser
                 _fireDamageParticle = MRHelper.FindInChildren(gameObject, "PFX_NPC_Fire").GetComponentsInChildren<ParticleSystem>();
             _recoverMonsterSkillTime =NpcInfoMgr.GetInstance().GetInfoByType(type,_npcLevel).RecoverMonsterSkillTime;
             // Removes before adding so repeated MRStart calls never register the handler twice.
-            _scene.RaceEventHandler -= new CALVINEX.MREventHandler(SceneStateChangedEventHandler);
-            _scene.RaceEventHandler += new CALVINEX.MREventHandler(SceneStateChangedEventHandler);
+            _scene.RaceEventHandler -= new MREventHandler(SceneStateChangedEventHandler);
+            _scene.RaceEventHandler += new MREventHandler(SceneStateChangedEventHandler);
             _mainRunner.GetController().StateChanged -= RunnerStateChangedEventHandler;
             _mainRunner.GetController().StateChanged += RunnerStateChangedEventHandler;
             Reset();
@@ -1042,7 +1042,7 @@ public class MRNPCControllerBase : MRTriggerReactor, ISkillUser
 				if(!v.activeSelf)
 				{
 					v.SetActive(true);
-					CALVINEX.MRAudioManager.Instance.playSound(SoundType.Sound_Level_HitNotice, _scene.MainCamera.gameObject);
+					MRAudioManager.Instance.playSound(SoundType.Sound_Level_HitNotice, _scene.MainCamera.gameObject);
 				}
 			}
 		}
@@ -1308,7 +1308,7 @@ public class MRNPCControllerBase : MRTriggerReactor, ISkillUser
 		}
 	}
 	
-	void SceneStateChangedEventHandler(object sender, CALVINEX.MREventArgs evt)
+	void SceneStateChangedEventHandler(object sender, MREventArgs evt)
 	{
 		MRRaceStateEventArgs tempEvt = evt as MRRaceStateEventArgs;
 		// Only the switch into sky mode is forwarded; the cast assumes every race event carries
@@ -1328,7 +1328,7 @@ public class MRNPCControllerBase : MRTriggerReactor, ISkillUser
     {
 		if (_scene != null)
 		{
-            _scene.RaceEventHandler -= new CALVINEX.MREventHandler(SceneStateChangedEventHandler);
+            _scene.RaceEventHandler -= new MREventHandler(SceneStateChangedEventHandler);
 		}
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Data;
 using CALVINEX;
 using UnityEngine;
 
@@ -49,6 +48,7 @@ public class MRObstacleController : MRTriggerReactor
 
 	private BoxCollider _box;
 	private MRRunner _runner;
+	public MRRunner Runner { get { return _runner; } }
 	private float _normalSpeed;
 	private MRRunnerController _runnerController;
 

@@ -1,7 +1,4 @@
 using UnityEngine;
-using ProtoBuf;
-using ProtoCommunication;
-
 /// <summary>
 /// One power-up shop entry; holds references to its widgets plus the ability state and skill id it
 /// shows.

@@ -1,9 +1,4 @@
 using System;
-
-
-
-using MRDataDef;
-
 using UnityEngine;
 
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Solaris;
 using System.Collections.Generic;
 
 public class MRRouter : MonoBehaviour

@@ -1,6 +1,4 @@
 using UnityEngine;
-using MarsRace.RaceEvent;
-
 public partial class MRRunnerController : MonoBehaviour, System.IComparable , ISkillUser{
 
     private void RunnersCollidedHanlder(object sender, MRRunnersCollidedEventArgs args) {

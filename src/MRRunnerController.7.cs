@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Stores;
-
 public partial class MRRunnerController : MonoBehaviour, System.IComparable, ISkillUser {
     #region Attack
 	/// <summary>
@@ -753,7 +751,6 @@ public partial class MRRunnerController : MonoBehaviour, System.IComparable, ISk
         // lazy hits.
         _recoverTime = RECOVERTIME;
 	}
-    bool runnervacuumed = false;
 
     public void RunnerVacuumed()
     {

@@ -1,12 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Talent;
-using Thinksquirrel.CoreGame;
 using UnityEngine;
-using UnityEngine.UI;
-using DradaZa.DradaZaEvent;
-
 public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 {
 	private void RecoverFromHurt()
@@ -560,17 +555,17 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 		{
 			this._holdAttackTime = 0f;
 		}
-		if (this.HoldAttackTime >= 0f && this.HoldAttackTime < MRRunnerController.ChargeTime_Step_1)
+		if (this.HoldAttackTime >= 0f && this.HoldAttackTime < this.ChargeTime_Step_1)
 		{
 			this._attackAddition = 1f;
 		}
 		// The bonus grows with hold time between the two steps and is fixed at 2 past the third.
 		// Example: 1 s of holding gives 1.66.
-		if (this.HoldAttackTime >= MRRunnerController.ChargeTime_Step_1 && this.HoldAttackTime < MRRunnerController.ChargeTime_Step_3)
+		if (this.HoldAttackTime >= this.ChargeTime_Step_1 && this.HoldAttackTime < this.ChargeTime_Step_3)
 		{
 			this._attackAddition = 1f + this.HoldAttackTime * 0.66f;
 		}
-		else if (this.HoldAttackTime >= MRRunnerController.ChargeTime_Step_3)
+		else if (this.HoldAttackTime >= this.ChargeTime_Step_3)
 		{
 			this._attackAddition = 2f;
 		}
@@ -924,7 +919,6 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	public static float RATE1_SPEED = 0.8f;
 
-	public static float RATE2_SPEED = 0.9f;
 
 	public static float RATE1_ENERGY = 15f;
 
@@ -938,21 +932,16 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	private string _recoverAnim = string.Empty;
 
-	protected float _recoverTime;
 
-	protected bool _isRecover = true;
 
-	protected bool _ishurtedRecover;
 
 	protected int _effectIndex = -1;
 
-	protected MRMoveController _moveController;
 
 	protected MRInputManager _manager;
 
 	protected bool _recoverFromHurt;
 
-	protected bool _isSpeedUpDropDown;
 
 	protected float _dropDownTime = 0.033333335f;
 
@@ -962,24 +951,17 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	protected float _dropDownSpeed = 1.3f;
 
-	private bool _effectChange = true;
 
-	[SerializeField]
-	private Color _defaultColor = Color.white;
 
-	protected float _holdAttackTime;
 
-	protected float _attackAddition = 1f;
 
 	protected float _gCollosionY = 1f;
 
-	protected bool _isRender = true;
 
 	public bool _ChaseMusic;
 
 	public string _IdleChaseMusic;
 
-	private TutorialSprites _overlay;
 
 	public static float _attackRestraint = 1f;
 
@@ -995,13 +977,9 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	private Vector3 _curPosition = Vector3.one;
 
-	protected float _hurtedEffectFactor = 1f;
 
-	private static float HURTEFFECTRANGEMIN = 0.5f;
 
-	private float _relayBatonTime = 1f;
 
-	protected bool _isRelayBaton;
 
 	public bool IsRender = true;
 
@@ -1011,7 +989,6 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	public int _comboFlag;
 
-	protected bool _attackBF;
 
 	protected bool _hadBoost;
 
@@ -1019,7 +996,6 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	private bool _isPreventSkillLimit;
 
-	protected float _dashTime;
 
 	protected bool _animationSpeddUp;
 
@@ -1035,25 +1011,18 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	protected bool _jumpSpeedUp;
 
-	public float _jumpSpeedRate = 1.35f;
 
-	public float _recoverSpeedRate = 1.35f;
 
 	protected bool _dashSpeedBuff;
 
 	protected float _talentRecoverTime = 1.5f;
 
-	protected bool _dashCountDown;
 
-	protected float _intervalDash;
 
 	private float _intervalDashTime = 1.5f;
 
-	private int _dashCount;
 
-	public bool _isEnergyDash;
 
-	public GameObject _chargeMask;
 
 	private bool _isSaved;
 
@@ -1071,7 +1040,6 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	protected float _curholdAttackTimeStep_3 = 3.5f;
 
-	protected bool _isChargeSkill;
 
 	public float HoldSkillRatedefault = 0.5f;
 
@@ -1087,13 +1055,9 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	private Vector2 _ringMeshVecMax = new Vector2(1f, 1.5f);
 
-	private Vector2 _ringCastVecMax = new Vector2(1f, 1f);
 
-	private Vector2 _ringMeshVec;
 
-	private Vector2 _ringCastVec;
 
-	private float _curChargeTime;
 
 	/// <summary>
 	/// Fraction of a ring's maximum at which it counts as full, needed because the lerp never
@@ -1101,18 +1065,10 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 	/// </summary>
 	private float _deltaChargeRate = 0.95f;
 
-	private MRRunnerController.ChargeSkillState _chargeSkillState;
 
-	public static float MOVE_TRACK_SPEED = 2f;
 
 	public GameObject _fireEffectObj;
 
 	public GameObject _ghostEffectObj;
 
-	public enum ChargeSkillState
-	{
-		Charge,
-		Full,
-		Cast
-	}
 }

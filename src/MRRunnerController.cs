@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public delegate void MRRunnerStateChangedEventHandler(int status);
+public delegate void MRRunnerStateChangedEventHandler(object sender, MRRunnerStateChangedEventArgs e);
 
 public partial class MRRunnerController: MonoBehaviour, IComparable, ISkillUser
 {
@@ -141,14 +141,11 @@ public partial class MRRunnerController: MonoBehaviour, IComparable, ISkillUser
 	/// entirely, and RATE3 speeds it up by half again.
 	/// </summary>
 	private const float RATE0_SPEED = 1f;
-	private const float RATE1_SPEED = 0.85f;
 	private const float RATE2_SPEED = 0.7f;
 	private const float RATE3_SPEED = 1.5f;
 	private const float RATE0_MOVESPEED = 1f;
 	private const float RATE1_MOVESPEED = 0.5f;
 	private const float RATE_NOSPEED = 0f;
-	private const float RATE1_ENERGY = 0.372f;
-	private const float RATE2_ENERGY = 0.86f;
 	private float _talentMoveSpeedRate = 1.0f;
 	private float _talentDashSpeedRate = 1.0f;
 	
@@ -195,7 +192,6 @@ public partial class MRRunnerController: MonoBehaviour, IComparable, ISkillUser
 	/// </summary>
 	private float _attackBDistance = ATTACKFDISTANCE;
 	
-	private float _intervalDashTime = 1.0f;
 	
 	private bool _isEnergyDash;
 	private float _energyDashSpeed = 1.8f;
@@ -308,9 +304,6 @@ public partial class MRRunnerController: MonoBehaviour, IComparable, ISkillUser
 	
 	private bool _isDropFromTop;
 	private float _dropFromTopTime;
-	private float _startDropDownTime = 0.2f;
-	private float _endDropDownTime = 0.8f;
-	private float _dropDownSpeed = 2.5f;
 	private const float DROPFROMTOPTIME = 1f;
 	
 	private bool _runOutAndChange;
@@ -387,23 +380,22 @@ public partial class MRRunnerController: MonoBehaviour, IComparable, ISkillUser
 	private MRRunnerModelInfo _runnerModelInfo;
 	private UnityEngine.GameObject fallEffect;
 
-	private MRRunnerStateChangedEventHandler _stateChanged;
+	private MRRunnerStateChangedEventHandler lm;
 	private static TimerEventCallback _timerEventCallback;
 	private float HoldSkillTime = 0.5f;
-	private float HoldSkillRate = 0.8f;
+	private static float HoldSkillRate = 0.8f;
 	private float ChargeSkillTime = 10.0f;
 	/// <summary>
 	/// These are the phases of a charged skill, set into _chargeSkillState.
 	/// </summary>
-	protected enum ChargeSkillState
+	public enum ChargeSkillState
 	{
 		None,
-		Holding,
-		Releasing,
-		Dashing
+		Charge,
+		Full,
+		Cast
 	}
 
-	private float _deltaChargeRate = 0.95f;
 
 	protected ChargeSkillState _chargeSkillState;
 	protected MRRunnerFX.SkillRing _skillRing;
@@ -415,9 +407,9 @@ public partial class MRRunnerController: MonoBehaviour, IComparable, ISkillUser
 	
 	/// <summary>
 	/// The event is backed by a private delegate field. Handlers added here are invoked only where
-	/// that field is raised, and they receive the new state as an int.
+	/// that field is raised (ChangeState), and they receive the runner and its old and new state.
 	/// </summary>
-	public event MRRunnerStateChangedEventHandler StateChanged {add    { _stateChanged += value; } remove { _stateChanged -= value; }}
+	public event MRRunnerStateChangedEventHandler StateChanged {add    { lm += value; } remove { lm -= value; }}
 	
 	public int ID {set{_ID = value;} get{return _ID;}}
 	public GameObject AllCrlObj {get{return _allCrlObj;}}
@@ -604,7 +596,6 @@ public partial class MRRunnerController: MonoBehaviour, IComparable, ISkillUser
 	/// These are the upper bounds for the ring mesh and cast vectors. The current vectors start at
 	/// zero.
 	/// </summary>
-	private Vector2 _ringMeshVecMax = new Vector2(0.5f, 0.25f);
 	private Vector2 _ringMeshVec = Vector2.zero;
 	private Vector2 _ringCastVecMax = new Vector2(1f, 1f);
 	private Vector2 _ringCastVec = Vector2.zero;

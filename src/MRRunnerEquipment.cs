@@ -1,4 +1,3 @@
-using ObjectPooling;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -558,8 +558,8 @@ public partial class MRScene : MonoBehaviour {
 
 	public void ResetRelayBatonMonsters()
 	{
-		UserProfile userProfile = MRData.Instance.UserProfile;
-		CharacterProfile characterProfile = userProfile.CharacterProfile;
+		MRUserProfile userProfile = MRData.Instance.UserProfile;
+		MRCharacterProfile characterProfile = userProfile.CharacterProfile;
 
 		characterProfile.SetRelayBatonMonstersInGame(_mainRunnerCharacter);
 	}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Common;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -13,7 +13,7 @@ public class MRSkillActionTime : MRSkillBase
 		_runner = GetComponent<MRRunner> ();
 		_runnerController = _runner.GetController ();
 		
-		_talentBaseInfo = Singleton<CALVINEX.MRData>.Instance.UserProfile.GetCurTakentInfo();
+		_talentBaseInfo = Singleton<MRData>.Instance.UserProfile.GetCurTakentInfo();
 		// The chosen talent of this type removes the cooldown.
 		if (_talentBaseInfo != null && _talentBaseInfo.Info.SType == skillType)
 		{
@@ -34,7 +34,7 @@ public class MRSkillActionTime : MRSkillBase
 	/// </summary>
 	public override void Reset ()
 	{
-		_talentBaseInfo = Singleton<CALVINEX.MRData>.Instance.UserProfile.GetCurTakentInfo();
+		_talentBaseInfo = Singleton<MRData>.Instance.UserProfile.GetCurTakentInfo();
 		if (_talentBaseInfo != null && _talentBaseInfo.Info.SType == skillType)
 		{
 			_runnerController.DashTimeRate = _talentBaseInfo.Addition;
@@ -60,7 +60,7 @@ public class MRSkillActionTime : MRSkillBase
 	public override void InitSkillData()
 	{
 
-		_talentBaseInfo = Singleton<CALVINEX.MRData>.Instance.UserProfile.GetCurTakentInfo();
+		_talentBaseInfo = Singleton<MRData>.Instance.UserProfile.GetCurTakentInfo();
 		if (_talentBaseInfo != null && _talentBaseInfo.Info.SType == skillType)
 		{
 			_runnerController.DashTimeRate = _talentBaseInfo.Addition;

@@ -55,7 +55,7 @@ public class MRSkillFireShot : MRSkillBase
 		// Expects ten siblings named ShotFire0 to ShotFire9 under the parent; a missing one makes
 		// FindInChildren's result fail on first use.
 		for(int i = 0; i < 10; i++) {
-			GameObject shotIns = CALVINEX.MRHelper.FindInChildren(gameObject.transform.parent.gameObject, "ShotFire" + i.ToString(), false);
+			GameObject shotIns = MRHelper.FindInChildren(gameObject.transform.parent.gameObject, "ShotFire" + i.ToString(), false);
 			shotIns.GetComponent<MRRunner>().MRStart(MRScene.Instance);
 			_shotFireGroup.Add(shotIns);
 			_fireControllerGroup.Add(shotIns.GetComponent<MRFireBallController>());
@@ -221,7 +221,7 @@ public class MRSkillFireShot : MRSkillBase
 		// The shot starts 30 units behind the player's distance.
 		_fireControllerGroup[index].ForwardLength = _mainRunnerController.Runner.Distance - 30;
 		_fireControllerGroup[index].trackId = randomTrackID;
-		CALVINEX.MRHelper.MRShowController(_shotFireGroup[index]);
+		MRHelper.MRShowController(_shotFireGroup[index]);
 		
 		var particleArr = _shotFireGroup[index].GetComponentsInChildren<ParticleSystem>();
 		foreach (var par in particleArr) {
@@ -301,7 +301,7 @@ public class MRSkillFireShot : MRSkillBase
 				_fireControllerGroup[index].Reset();
 				_fireControllerGroup[index].ForwardLength = _mainRunnerController.Runner.Distance - 30;
 				_fireControllerGroup[index].trackId = randomTrackID;
-				CALVINEX.MRHelper.MRShowController(_shotFireGroup[index]);
+				MRHelper.MRShowController(_shotFireGroup[index]);
 				_fireControllerGroup[index].StartNow(_skillRate, 0, 0);
 				_summonOneIndex++;
 			}

@@ -346,7 +346,7 @@ public class MRSkillFireStorm : MRSkillBase
         }
         else if (_mainRunnerController.Runner.TrackLine.trackId < 2)
         {
-            _mainRunnerController.Runner.Move(_targetTrackLine, _mainRunnerController.RunnerMoveSpeed, _scene.TrackWidth);
+            _mainRunnerController.Runner.Move(_targetTrackLine, _mainRunnerController.RunnerMoveSpeed, _scene.TrackWidth, false);
             _mainRunnerController.ChangeState(MRRunnerState.RS_Jump);
             MRAudioManager.Instance.playSound(SoundType.Sound_Level_Move, _scene.MainCamera.gameObject);
         }

@@ -35,7 +35,7 @@ public class MRSkillHitDefence : MRSkillBase
 
     public override void Reset()
     {
-        _runnerController.IsHitDefence = false;
+        _runnerController.IsHitDefence = 0;
     }
 
 

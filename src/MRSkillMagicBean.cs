@@ -298,7 +298,7 @@ public class MRSkillMagicBean : MRSkillBase
 			{
 				if(npc._canBeAttacked && !npc.IsDead && npc.IsRunning && _hasHurtNum < SkillValue)
 				{
-					if (npc.IsInvincible || npc.useShield)
+					if (npc.IsInvincible || npc.IsDefend)
 						continue;
 					if (!npc.IsExtraTrack && MRHelper.IntersectsOBB(npc.Runner.bodyBounds, npc.Runner.transform, _lightingCollider.transform, new Bounds(_currentPos, _curSize)))
 					{

@@ -1,6 +1,4 @@
 using UnityEngine;
-using MarsTime = MarsTimeSys.MarsTimer;
-
 /// <summary>
 /// Skill that sets the skill-time rate from the talent and, at race start, adds the effect value of
 /// an equipped double-time item.

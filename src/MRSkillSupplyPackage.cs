@@ -1,6 +1,4 @@
 using UnityEngine;
-using MarsTime = MarsTimeSys.MarsTimer;
-
 /// <summary>
 /// Skill that adds one supply package to the scene counter each time its logic runs.
 /// </summary>

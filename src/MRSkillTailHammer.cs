@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using MarsSetting;
-
 /// <summary>
 /// Hazard that warns the runner's lane, waits out a countdown, then strikes with a tentacle, and
 /// repeats for a set number of strikes.
@@ -195,7 +193,7 @@ public class MRSkillTailHammer : MRSkillController
     {
 		// Hurt applies only while active, visible, in race and still on the struck lane.
 		if(isActive && _controller.isRender && MRScene.Instance.State == MRRaceState.InRace && _track.trackId == _controller.Runner.TrackLine.trackId){
-			_controller.MainHurtEvent();
+			_controller.MainHurtEvent(null);
 		}
 		this._tentacleAnimator.speed = 1;
 		_tentacleAnimator.Play("Tentacle_Attack",0,0);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using CALVINEX;
 
 /// <summary>
 /// Lava strike on a 5x5 grid of tiles centred on the player: each round marks tiles, then explodes

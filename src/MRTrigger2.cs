@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using CALVINEX;
-using MRDataDef;
-using DG.Tweening;
 #if UNITY_EDITOR
 using UnityEditor;
 #endif

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using MiniJSON;
 using System;
-using UnityEngine.UI;
 using CALVINEX;
 
 using StringBuilder = System.Text.StringBuilder;

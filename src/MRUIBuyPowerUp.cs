@@ -618,7 +618,7 @@ public class MRUIBuyPowerUp : MRUIPopBase
 
             // Positions are taken in order, so the k-th visible item goes to anchor k. A group
             // with fewer anchors than visible items would throw.
-            if (MRScene.Instance.CurrentLevel.Mode == MRLevel.ModeType.Normal)
+            if (MRScene.Instance.CurrentLevel.Mode == MRMode.Normal)
             {
                 int availableIndex = 0;
                 for (int i = 0; i < powerupItems.Length; i++)

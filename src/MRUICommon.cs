@@ -3,9 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using CALVINEX;
-using game.moon.shared.ext;
-using FullInspector;
-
 /// <summary>
 /// HUD shown over the monster selection scene. It keeps the coin, crystal and tries labels and
 /// their gain/loss popups, the player level and experience, the selected monster's XP bars, the ten
@@ -1089,16 +1086,16 @@ public class MRUICommon : MRUICommonBase
         {
             if (_energyBarPFX.activeSelf && !((MRUIMonsterInfo)this._uiManager.UIs[Convert.ToInt32(MRUIType.UIMonsterInfo)]).gameObject.activeSelf &&
                 !((MRUIShopMgr)this._uiManager.UIs[Convert.ToInt32(MRUIType.UIShop)]).gameObject.activeSelf &&
-                !((MRUITriesShop)this._uiManager.UIs[Convert.ToInt32(MRUIType.UITiresShop)]).gameObject.activeSelf &&
-                !((MRUICoinShop)this._uiManager.UIs[Convert.ToInt32(MRUIType.UICoinShop)]).gameObject.activeSelf &&
+                !((MRUITiresShop)this._uiManager.UIs[Convert.ToInt32(MRUIType.UITiresShop)]).gameObject.activeSelf &&
+                !((MRCoinShop)this._uiManager.UIs[Convert.ToInt32(MRUIType.UICoinShop)]).gameObject.activeSelf &&
                 !((MRUIPowerUpList)this._uiManager.UIs[Convert.ToInt32(MRUIType.UIPowerUpList)]).gameObject.activeSelf &&
                 !((MRUIBuyCoin)this._uiManager.UIs[Convert.ToInt32(MRUIType.UIBuyCoin)]).gameObject.activeSelf &&
                 !((MRUITutorial)this._uiManager.UIs[Convert.ToInt32(MRUIType.UITutorial)]).gameObject.activeSelf &&
-                !((MRUIGoldShop)this._uiManager.UIs[Convert.ToInt32(MRUIType.UICrystalShop)]).gameObject.activeSelf &&
+                !((MRCrystalShop)this._uiManager.UIs[Convert.ToInt32(MRUIType.UICrystalShop)]).gameObject.activeSelf &&
                 !((MRUILevelUpSkill)this._uiManager.UIs[Convert.ToInt32(MRUIType.UILevelUpSkill)]).gameObject.activeSelf &&
-                !((MRUIConfirmWindow)this._uiManager.UIs[Convert.ToInt32(MRUIType.UIConfirm)]).gameObject.activeSelf &&
-                !((MRUITryMonsterUI)this._uiManager.UIs[Convert.ToInt32(MRUIType.UITryMonster)]).gameObject.activeSelf &&
-                !((MRUIMonsterPurchased)this._uiManager.UIs[Convert.ToInt32(MRUIType.UIMonsterPurchased)]).gameObject.activeSelf &&
+                !((MRUIConfirmDialog)this._uiManager.UIs[Convert.ToInt32(MRUIType.UIConfirm)]).gameObject.activeSelf &&
+                !((MRUITryMonster)this._uiManager.UIs[Convert.ToInt32(MRUIType.UITryMonster)]).gameObject.activeSelf &&
+                !((MRUIPurchasedMonster)this._uiManager.UIs[Convert.ToInt32(MRUIType.UIMonsterPurchased)]).gameObject.activeSelf &&
                 !((MRUITransaction)this._uiManager.UIs[Convert.ToInt32(MRUIType.UITransaction)]).gameObject.activeSelf &&
                 !((MRUITipPanel)this._uiManager.UIs[Convert.ToInt32(MRUIType.UITip)]).gameObject.activeSelf &&
                 (int)_uiManager.mUICamera.eventReceiverMask == 512 &&

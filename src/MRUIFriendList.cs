@@ -2,11 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using CALVINEX;
-using TorrelixStudio;
 using UnityEngine.SocialPlatforms;
-using MR.AssetBundles;
-
-
 /// <summary>
 /// Leaderboard popup. Each request caches its parsed reply for 300 seconds under a key built from
 /// the request; profile pictures are cached for 600 seconds.

@@ -64,7 +64,7 @@ public class MRUIGameStop : MRUIPopBase
 
             // ContinueGame and the on-screen counter apply only once play has begun; pausing
             // during preparation just lifts the cover.
-            if(MRScene.Instance.State > State.BeginGame)
+            if(MRScene.Instance.State > MRRaceState.BeginGame)
             {
                 mMRScene.ContinueGame();
 				MRScene.Instance.Counter.OnScreenDisplay.SetActive(true);
@@ -93,7 +93,7 @@ public class MRUIGameStop : MRUIPopBase
         {
             // Quitting before the game has begun adds fatigue to the current monster and saves it
             // at once, since the scene is about to unload.
-            if (mMRScene.State <= State.BeginGame)
+            if (mMRScene.State <= MRRaceState.BeginGame)
             {
                 Singleton<MRData>.Instance.UserProfile.CharacterProfile.CurMonster.AddFatigue();
                 Singleton<MRData>.Instance.UserProfile.saveCharacterProfilesToStorage();
@@ -166,7 +166,7 @@ public class MRUIGameStop : MRUIPopBase
 
             MRScene.Instance.GamePause = false;
 
-            if (MRScene.Instance.State > State.BeginGame)
+            if (MRScene.Instance.State > MRRaceState.BeginGame)
             {
                 mMRScene.ContinueGame();
                 MRScene.Instance.Counter.OnScreenDisplay.SetActive(true);
@@ -198,7 +198,7 @@ public class MRUIGameStop : MRUIPopBase
 
             // During play with no fatigue left, the stamina shop opens instead of restarting; the
             // game stays paused and this handler returns early.
-            if (MRScene.Instance.State > State.BeginGame && Singleton<MRData>.Instance.UserProfile.CharacterProfile.CurMonster.currentfatigue <= 0)
+            if (MRScene.Instance.State > MRRaceState.BeginGame && Singleton<MRData>.Instance.UserProfile.CharacterProfile.CurMonster.currentfatigue <= 0)
             {
                 Time.timeScale = 1;
                 MRScene.Instance.GamePause = true;
@@ -213,7 +213,7 @@ public class MRUIGameStop : MRUIPopBase
                 MRAudioManager.Instance.playSound(SoundType.Sound_UI_Clic, MRScene.Instance.MainCamera.gameObject);
                 return;
             }
-            else if (MRScene.Instance.State > State.BeginGame)
+            else if (MRScene.Instance.State > MRRaceState.BeginGame)
             {
                 // One fatigue point is spent only when restarting mid-play; a restart before the
                 // game begins costs nothing.
@@ -240,7 +240,7 @@ public class MRUIGameStop : MRUIPopBase
     {
         if(Singleton<MRData>.Instance.UserProfile.CharacterProfile.CurMonster.currentfatigue > 0)
         {
-            if (MRScene.Instance.State > State.BeginGame)
+            if (MRScene.Instance.State > MRRaceState.BeginGame)
             {
                 Singleton<MRData>.Instance.UserProfile.ConsumeFatigue();
             }

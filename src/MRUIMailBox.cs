@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using CALVINEX;
-using MR.AssetBundles;
-
 public class MRUIMailBox : MRUIPopBase
 {
     private const string FriendTextureStr = "FriendTextureStr_";
@@ -799,7 +797,7 @@ public class MRUIMailBox : MRUIPopBase
                     // cannot send it twice. The local lists are only updated when the reply
                     // succeeds.
                     NetRequestManager.Instance.AddFriend(friendItemInfos[i].Data.mrid);
-                    MRAnalytics.Instance.LogEvent(Game.Util.EventName.agreeAddFriend);
+                    MRAnalytics.Instance.LogEvent(EventName.agreeAddFriend);
                     break;
                 }
             }

@@ -910,7 +910,7 @@ public class MRUIMonsterBuy : MRUINormalBase
     {
         // Board clicks are ignored while the selection mouth is not fully closed, so they cannot
         // overlap the open-mouth animation.
-        if (_selectMonsterIndex == -1 || monsterSelection.MouthState != MonsterSelectionMouth.MouthState.Close) return;
+        if (_selectMonsterIndex == -1 || monsterSelection.MouthState != MouthState.Close) return;
         int monsterID = _selectMonsterIndex + Global.MONSTER_INDEX_START;
         MonsterInfo monsterInfo = MonsterInfoMgr.GetInstance().getInfoById(monsterID);
         MRMonsterProfile monsterProfile = Singleton<MRData>.Instance.UserProfile.CharacterProfile.GetMRMonsterProfile(monsterID);

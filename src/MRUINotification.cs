@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 
 /// <summary>
@@ -29,22 +28,22 @@ public class MRUINotification : MRUIPopBase
         _camera = _uiManager.gameObject.GetComponentInChildren<Camera>();
         if (CloseButton == null)
         {
-            CloseButton = CALVINEX.MRHelper.FindInChildren(gameObject, "GUI_X");
+            CloseButton = MRHelper.FindInChildren(gameObject, "GUI_X");
         }
         if (PreviousButton == null)
         {
             // Unlike the close button, these lookups are chained without null checks, so a missing
             // child throws here.
-            PreviousButton = CALVINEX.MRHelper.FindInChildren(gameObject, "Button_Previous").GetComponentInChildren<UIEventListener>().gameObject;
+            PreviousButton = MRHelper.FindInChildren(gameObject, "Button_Previous").GetComponentInChildren<UIEventListener>().gameObject;
         }
         if (NextButton == null)
         {
-            NextButton = CALVINEX.MRHelper.FindInChildren(gameObject, "Button_Next").GetComponentInChildren<UIEventListener>().gameObject;
+            NextButton = MRHelper.FindInChildren(gameObject, "Button_Next").GetComponentInChildren<UIEventListener>().gameObject;
         }
 
         if (NotificationPicture == null)
         {
-            NotificationPicture = CALVINEX.MRHelper.FindInChildren(gameObject, "Texture").GetComponent<UITexture>();
+            NotificationPicture = MRHelper.FindInChildren(gameObject, "Texture").GetComponent<UITexture>();
         }
         // The texture set in the scene is kept as the fallback shown when there is nothing to page
         // through.

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using CALVINEX;
-using MR.AntiCheat.ApplicationHandle;
-
 //this UI handling gifts from friend-list
 public class MRUIReceiveGift : MRUIPopBase
 {

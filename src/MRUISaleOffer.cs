@@ -171,7 +171,7 @@ public class MRUISaleOffer : MRUIPopBase
             case SaleType.Monster:
                 {
                     int id = int.Parse(icon.Data);
-                    result = Singleton<CALVINEX.MRData>.Instance.UserProfile.CharacterProfile.MonsterUnlock[id - Global.MONSTER_INDEX_START];
+                    result = Singleton<MRData>.Instance.UserProfile.CharacterProfile.MonsterUnlock[id - Global.MONSTER_INDEX_START];
                 }
                 break;
             case SaleType.Equipment:

@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using CALVINEX;
-using MR.AssetBundles;
-
 using Object = UnityEngine.Object;
 
 public class MRUIWinLose : MRUIPopBase
@@ -1162,7 +1160,7 @@ public class MRUIWinLose : MRUIPopBase
 				#region Add Currency
 				//Add user award gold and crystal
 				currency = new MRCurrency();
-                if (Global.LevelDifficulty == LevelDifficulty.Normal)
+                if (Global.LevelDifficulty == LevelMonsterDifficulty.Normal)
                 {
                     // On Normal difficulty the chapter's coin rate also applies. For example, (100
                     // gold + 50 bonus) × 1.2 × coinScale 1.5 × (1 + 0.1) = 297 after rounding.

@@ -447,7 +447,7 @@ public class MRUserProfile : NetDataBase
                 ui._coincost = count - NormalCurrency;
                 ui._isPopUI = isPopui;
                 ui.callBackEvent += callback;
-                UIManager.Instance.openTopUI(MRUIType.UIBuyCoin, firstOpen: true);
+                UIManager.Instance.openTopUI(MRUIType.UIBuyCoin);
                 return false;
             }
             else
@@ -460,7 +460,7 @@ public class MRUserProfile : NetDataBase
             if (SpecialCurrency < count)
             {
                 UIManager.Instance.HideAllUI();
-                UIManager.Instance.openPopUI(MRUIType.UICrystalShop, firstOpen: true);
+                UIManager.Instance.openPopUI(MRUIType.UICrystalShop);
                 return false;
             }
             else
@@ -489,7 +489,7 @@ public class MRUserProfile : NetDataBase
                 else
                 {
                     UIManager.Instance.HideAllUI();
-                    UIManager.Instance.openPopUI(MRUIType.UICrystalShop, firstOpen: true);
+                    UIManager.Instance.openPopUI(MRUIType.UICrystalShop);
                 }
                 Singleton<CALVINEX.NetRequestManager>.Instance.UpdateAllUserData();
                 break;
@@ -505,7 +505,7 @@ public class MRUserProfile : NetDataBase
                 {
                     MRUIBuyCoin ui = (MRUIBuyCoin)UIManager.Instance.UIs[Convert.ToInt32(MRUIType.UIBuyCoin)];
                     ui._coincost = count - NormalCurrency;
-                    UIManager.Instance.openTopUI(MRUIType.UIBuyCoin, firstOpen: true);
+                    UIManager.Instance.openTopUI(MRUIType.UIBuyCoin);
                 }
                 break;
             // Friendship and Relive shortfalls fail silently, with no UI.
@@ -1578,7 +1578,7 @@ public class MRUserProfile : NetDataBase
 
     void loadOfferGot()
     {
-        string offergot = PlayerPrefs.GetString(USER_OFFER_GOT, string.Empty);
+        string offergot = MRHelper.PlayerPrefsGetString(USER_OFFER_GOT, string.Empty);
         if (string.IsNullOrEmpty(offergot))
         {
             offerGot = new List<int>();
@@ -2744,7 +2744,7 @@ public class MRUserProfile : NetDataBase
     {
         for (int i = 0; i < MissionInfoMgr.GetInstance().Info.Count; i++)
         {
-            if (missionProfiles[i].state == MRMissionState.INCOMPLETE)
+            if (missionProfiles[i].state == MissionState.NOCOMPLETE)
             {
                 AchievementInfo info = MissionInfoMgr.GetInstance().GetInfoById(missionProfiles[i].id);
                 if (info != null)
@@ -2768,7 +2768,7 @@ public class MRUserProfile : NetDataBase
     {
         for (int i = 0; i < MissionInfoMgr.GetInstance().Info.Count; i++)
         {
-            if (missionProfiles[i].state == MRMissionState.INCOMPLETE)
+            if (missionProfiles[i].state == MissionState.NOCOMPLETE)
             {
                 AchievementInfo info = MissionInfoMgr.GetInstance().GetInfoById(missionProfiles[i].id);
                 if (info != null)

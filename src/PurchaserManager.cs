@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Extension;
-using UnityEngine.UI;
 public class PurchaserManager : Singleton<PurchaserManager>, IDisposable, IStoreListener
 {
     private IStoreController mStoreController;
@@ -79,6 +78,7 @@ public class PurchaserManager : Singleton<PurchaserManager>, IDisposable, IStore
             }
             configurationBuilder.AddProduct(current.Id, current.Type, iDs);
         }
+        UnityPurchasing.Initialize(this, configurationBuilder);
     }
 
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
@@ -246,7 +246,7 @@ public class PurchaserManager : Singleton<PurchaserManager>, IDisposable, IStore
             request();
             request = null;
         }
-        MRCrystalShop uIByType = (MRCrystalShop)UIManager.Instance.getUIByType(MRUIType.UICrystalShop);
+        MRUISaleOffer uIByType = (MRUISaleOffer)UIManager.Instance.getUIByType(MRUIType.UISaleOffer);
         string orderId = uIByType.OrderId;
         MRUC.Instance.Pay(Name, SpendMoney.ToString(), orderId, sucessAction, failAction);
     }

@@ -46,3 +46,17 @@ public class TrackInfoList
         get { return Tracks.FirstOrDefault(x => x.Id == i); }
     }
 }
+
+/// <summary>
+/// The track table, read whole as a TrackInfoList.
+/// </summary>
+public class TrackInfoMgr : InfoMgrBase<TrackInfoMgr>
+{
+    TrackInfoList _list = new TrackInfoList();
+
+    public override void Rest() { _list.Tracks.Clear(); }
+
+    public override void parseXML(string text) { _list = (TrackInfoList)new XmlSerializer(typeof(TrackInfoList)).Deserialize(new System.IO.StringReader(text)); }
+
+    public TrackInfo GetTrackById(int id) { return _list[id]; }
+}

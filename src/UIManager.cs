@@ -254,7 +254,7 @@ public class UIManager : MonoBehaviour {
         {
             // The start screen is entered only on a fresh entry or when it is UIMonsterBuy; on
             // other returns the caller chooses the screen.
-            if (Global.startType == BackSceneType.enter || startUI == MRUIType.UIMonsterBuy)
+            if (Global.startType == MRUIType.None || startUI == MRUIType.UIMonsterBuy)
             {
                 changeUI(startUI, 0);
             }
@@ -360,7 +360,7 @@ public class UIManager : MonoBehaviour {
     /// Only the string-started leavePopUI coroutine can be stopped here, which keeps a pending
     /// delayed hide from hiding a popup that has just been reopened.
     /// </summary>
-    public void openPopUI(MRUIType uiType, float delayTime, bool isHideCurrentUI=true)
+    public void openPopUI(MRUIType uiType, float delayTime = 0, bool isHideCurrentUI=true)
     {
         if (isHideCurrentUI)
         {
@@ -432,7 +432,7 @@ public class UIManager : MonoBehaviour {
     /// <summary>
     /// Input switches layer immediately even when the actual hide is delayed.
     /// </summary>
-    public void hidePopUI(MRUIType uiType, float delayTime,bool _isNeedBackToPopUI=false)
+    public void hidePopUI(MRUIType uiType, float delayTime = 0,bool _isNeedBackToPopUI=false)
     {
         MRUIPopBase popUI = _uis[System.Convert.ToInt32(uiType)] as MRUIPopBase;
         if (popUI == null)
@@ -605,7 +605,7 @@ public class UIManager : MonoBehaviour {
     /// Returns the instance, or null if the slot is not an MRUITopBase; on the delayed path the
     /// instance is returned before it is shown.
     /// </summary>
-    public MRUIBase openTopUI(MRUIType uiType, float delayTime, bool isHideCurrentUI =true)
+    public MRUIBase openTopUI(MRUIType uiType, float delayTime = 0, bool isHideCurrentUI =true)
     {
         MRUITopBase TopUI = _uis[System.Convert.ToInt32(uiType)] as MRUITopBase;
         if (isHideCurrentUI)
@@ -638,7 +638,7 @@ public class UIManager : MonoBehaviour {
         return TopUI;
     }
 
-    public void hideTopUI(MRUIType uiType, float delayTime,bool backToPopUI = true)
+    public void hideTopUI(MRUIType uiType, float delayTime = 0,bool backToPopUI = true)
     {
         MRUITopBase popUI = _uis[System.Convert.ToInt32(uiType)] as MRUITopBase;
         if (popUI == null)

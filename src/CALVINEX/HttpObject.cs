@@ -1,7 +1,5 @@
 using System.Net;
 using UnityEngine;
-using UnityEngine.Networking;
-
 namespace CALVINEX
 {
     /// <summary>

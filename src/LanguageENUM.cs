@@ -1,0 +1,5 @@
+public enum LanguageENUM
+{
+    CHINESE,
+    ENGLISH
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// The AutoJump skill component; SkillManager files it under MRSkillType.AutoJump.
+/// </summary>
+public class MRSkillAutoJump : MRSkillBase
+{
+	public override void MRStart()
+	{
+		skillType = MRSkillType.AutoJump;
+		base.MRStart();
+	}
+}

@@ -1,0 +1,133 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of every skill component. A cast goes excute (only when the last one has finished and
+/// the cooldown is over) then doLogic; skillFnish ends it, tells the user and starts the
+/// cooldown: _cdInTime counts up to CDTime. The component updates itself once started, except
+/// while the scene is paused.
+/// </summary>
+public abstract class MRSkillBase : MonoBehaviour
+{
+	public MRSkillType skillType;
+	public float Duration = 5f;
+	public float CDTime;
+	public float curduration;
+	public float _cdInTime;
+	public bool canCD;
+	public bool isSkillFinished = true;
+	public bool canNextSkill;
+	public bool interrupt;
+	public bool isStrengthen;
+	public bool IsExtraSkill;
+	public int extraSkillCount;
+	public int SkillValue;
+	public int EffectValue;
+	public float EffectDuration;
+	protected float _skillRate = 1f;
+	protected float _ownRate;
+	protected bool _useEndConditon;
+	private SkillManager _skillMgr;
+	private bool _started;
+
+	protected SkillManager skillMgr { get { return _skillMgr != null ? _skillMgr : (_skillMgr = GetComponent<SkillManager>()); } }
+	protected ISkillUser skillUser { get { return skillMgr != null ? skillMgr.SkillUser : null; } }
+	public float SkillRate { get { return _skillRate; } set { _skillRate = value; } }
+	public float OwnRate { get { return _ownRate; } set { _ownRate = value; } }
+	public virtual int UsageCount { get { return 0; } }
+
+	public virtual void MRStart()
+	{
+		_started = true;
+		_cdInTime = CDTime;
+	}
+
+	public virtual void MRUpdate()
+	{
+		if (canCD)
+		{
+			_cdInTime += Time.deltaTime;
+			if (_cdInTime >= CDTime)
+			{
+				_cdInTime = CDTime;
+				canCD = false;
+			}
+		}
+	}
+
+	public virtual void Reset()
+	{
+		isSkillFinished = true;
+		canCD = false;
+		interrupt = false;
+		curduration = 0f;
+		_cdInTime = CDTime;
+	}
+
+	public virtual void ResetData()
+	{
+		_skillRate = 1f;
+		_ownRate = 0f;
+	}
+
+	public virtual void InitSkillData()
+	{
+	}
+
+	public virtual void excute()
+	{
+		if (isSkillFinished && !canCD)
+		{
+			doLogic();
+		}
+	}
+
+	public virtual void doLogic()
+	{
+		isSkillFinished = false;
+		interrupt = false;
+	}
+
+	public virtual void skillFnish()
+	{
+		isSkillFinished = true;
+		canCD = CDTime > 0f;
+		_cdInTime = 0f;
+		if (skillUser != null)
+		{
+			skillUser.doSkillFinish(skillType);
+		}
+	}
+
+	public virtual void Interruped()
+	{
+		interrupt = true;
+	}
+
+	public virtual bool IsSkillEffectOn()
+	{
+		return !isSkillFinished;
+	}
+
+	public virtual bool CheckStrengthenSkill()
+	{
+		return isStrengthen;
+	}
+
+	/// <summary>
+	/// A shop ability upgraded to the highest level in the skill level table is strengthened.
+	/// </summary>
+	protected void InitSkillByLevel()
+	{
+		MRShopAbilityProfile profile = MRData.Instance.UserProfile.GetCurAbilityProfile();
+		isStrengthen = profile != null && SkillLevelInfoMgr.SkillMaxLevel > 0 && profile.level >= SkillLevelInfoMgr.SkillMaxLevel;
+	}
+
+	void Update()
+	{
+		if (!_started || (MRScene.Instance != null && (MRScene.Instance.GamePause || MRScene.Instance.Paused)))
+		{
+			return;
+		}
+		MRUpdate();
+	}
+}

@@ -1,0 +1,26 @@
+// Stand-in for Unity's AssetBundle, AssetBundleRequest and ResourceRequest: the art is not here, so assets load as Resources' blank placeholders.
+using System;
+
+namespace UnityEngine
+{
+	public class AssetBundle : Object
+	{
+		public static AssetBundle LoadFromMemory(byte[] binary) { return binary == null || binary.Length == 0 ? null : new AssetBundle(); }
+		// A load without a type is taken as a prefab.
+		public Object LoadAsset(string name) { return LoadAsset(name, typeof(GameObject)); }
+		public Object LoadAsset(string name, Type type) { return Resources.Placeholder(type, name); }
+		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
+		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest { asset = LoadAsset(name, typeof(T)) }; }
+		public void Unload(bool unloadAllLoadedObjects) { }
+	}
+
+	// Done at once.
+	public class AssetBundleRequest : AsyncOperation
+	{
+		public Object asset;
+		public override bool isDone { get { return true; } }
+		public override float progress { get { return 1f; } }
+	}
+
+	public class ResourceRequest : AsyncOperation { }
+}

@@ -1,0 +1,140 @@
+// Stand-in for Unity's UnityEngine.Transform: the hierarchy and local/world position, rotation and scale.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum Space { World, Self }
+
+	public class Transform : Component, IEnumerable
+	{
+		internal readonly List<Transform> children = new List<Transform>();
+		Transform parentRef;
+		Quaternion localRot = Quaternion.identity;
+
+		public Vector3 localPosition { get; set; }
+		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
+		public Vector3 localScale { get; set; } = Vector3.one;
+		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
+
+		public Vector3 position
+		{
+			get { return parentRef == null ? localPosition : parentRef.TransformPoint(localPosition); }
+			set { localPosition = parentRef == null ? value : parentRef.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation
+		{
+			get { return parentRef == null ? localRot : parentRef.rotation * localRot; }
+			set { localRot = parentRef == null ? value : Quaternion.Inverse(parentRef.rotation) * value; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 lossyScale { get { return parentRef == null ? localScale : Vector3.Scale(parentRef.lossyScale, localScale); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 inParent = localPosition + localRot * Vector3.Scale(localScale, p);
+			return parentRef == null ? inParent : parentRef.TransformPoint(inParent);
+		}
+		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			Vector3 inParent = parentRef == null ? p : parentRef.InverseTransformPoint(p);
+			Vector3 v = Quaternion.Inverse(localRot) * (inParent - localPosition);
+			Vector3 s = localScale;
+			return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
+		}
+		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
+		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
+		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
+
+		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Rotate(Quaternion.Euler(eulers), relativeTo); }
+		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(Quaternion.Euler(x, y, z), relativeTo); }
+		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
+		void Rotate(Quaternion q, Space relativeTo)
+		{
+			if (relativeTo == Space.Self) localRot = localRot * q; else rotation = q * rotation;
+		}
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
+		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
+		{
+			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+		}
+		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
+		public void Translate(Vector3 translation, Transform relativeTo) { position += relativeTo == null ? translation : relativeTo.TransformDirection(translation); }
+		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
+		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 direction = worldPosition - position;
+			if (direction.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(direction, worldUp);
+		}
+
+		// ---- hierarchy ----
+		public Transform parent { get { return parentRef; } set { SetParent(value, true); } }
+		public Transform root { get { Transform t = this; while (t.parentRef != null) t = t.parentRef; return t; } }
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int index) { return children[index]; }
+		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform t = this; t != null; t = t.parentRef) if (t == parent) return true;
+			return false;
+		}
+		public Transform Find(string name)
+		{
+			Transform t = this;
+			foreach (string part in name.Split('/'))
+				if ((t = t.children.FirstOrDefault(c => c.name == part)) == null) return null;
+			return t;
+		}
+		public Transform FindChild(string name) { return Find(name); }
+		public int GetSiblingIndex() { return parentRef == null ? 0 : parentRef.children.FindIndex(c => ReferenceEquals(c, this)); }
+		public void SetSiblingIndex(int index)
+		{
+			if (parentRef == null) return;
+			RemoveRef(parentRef.children, this);
+			parentRef.children.Insert(Mathf.Clamp(index, 0, parentRef.children.Count), this);
+		}
+		public void SetAsFirstSibling() { SetSiblingIndex(0); }
+		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+		public void DetachChildren() { foreach (Transform child in children.ToArray()) child.SetParent(null, true); }
+
+		public void SetParent(Transform parent) { SetParent(parent, true); }
+		public void SetParent(Transform parent, bool worldPositionStays)
+		{
+			if (parent != null && parent.IsChildOf(this))
+			{
+				Debug.LogError("Cannot set the parent of '" + name + "' to one of its own children.");
+				return;
+			}
+			bool wasActive = gameObject.activeInHierarchy;
+			SetParentQuiet(parent, worldPositionStays);
+			if (wasActive != gameObject.activeInHierarchy) PlayerHost.SyncTree(gameObject);
+		}
+
+		// Moves in the hierarchy without any message (Instantiate, destroys).
+		internal void SetParentQuiet(Transform parent, bool worldPositionStays)
+		{
+			Vector3 p = position, s = lossyScale;
+			Quaternion r = rotation;
+			if (parentRef != null) RemoveRef(parentRef.children, this);
+			parentRef = parent;
+			parent?.children.Add(this);
+			if (!worldPositionStays) return;
+			position = p;
+			rotation = r;
+			Vector3 ps = parent == null ? Vector3.one : parent.lossyScale;
+			localScale = new Vector3(ps.x == 0 ? s.x : s.x / ps.x, ps.y == 0 ? s.y : s.y / ps.y, ps.z == 0 ? s.z : s.z / ps.z);
+		}
+	}
+}
