@@ -73,11 +73,12 @@ public class MRMonsterProfile
     }
 
     /// <summary>
-    /// Stored as a file-time long so that it serialises; the value is read back as UTC.
+    /// Stored as a file-time long so that it serialises; the value is read back as local time,
+    /// comparable with UnbiasedTime.Instance.Now().
     /// </summary>
     public DateTime RestEndTime
     {
-        get { return DateTime.FromFileTimeUtc(this.restEndTime); }
+        get { return DateTime.FromFileTime(this.restEndTime); }
         set { this.restEndTime = value.ToFileTimeUtc(); }
     }
 

@@ -31,7 +31,7 @@ public enum MRRaceState { Pending, Foreplay1, Foreplay2, Starting, Start, BeginG
 /// A level's mode. The first seven index the per-mode profile arrays and EventName.levelMode,
 /// Idle closes them, and Count means "no mode".
 /// </summary>
-public enum MRMode { Normal, TimeAttack, Collect, Boss, Tutorial, Special, Challenge, Idle, TutorialCutscene, Fight, NPC, AllInOne, OriginNormal, Campaign, Scenario, Count }
+public enum MRMode { Normal, TimeAttack, Collect, Boss, Fight, Special, Challenge, Idle, Tutorial, TutorialCutscene, NPC, AllInOne, OriginNormal, Campaign, Scenario, Count }
 
 public enum MRGamePlayType { Race, NormalRace, BossBattle, Tutorial, Infinity }
 

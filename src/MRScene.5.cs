@@ -9,7 +9,8 @@ using UnityEngine;
 public partial class MRScene : MonoBehaviour
 {
 	/// <summary>
-	/// The scene of the running race; set in Awake and cleared when the scene goes.
+	/// The scene of the running race, set in Awake. It is kept when the scene goes (it then equals
+	/// null), so the race objects destroyed after it (MRPickup.OnDestroy) still reach its lists.
 	/// </summary>
 	public static MRScene Instance { get; private set; }
 
@@ -179,14 +180,6 @@ public partial class MRScene : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
-	}
-
-	void OnDestroy()
-	{
-		if (Instance == this)
-		{
-			Instance = null;
-		}
 	}
 
 	/// <summary>

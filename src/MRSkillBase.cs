@@ -2,9 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Base of every skill component. A cast goes excute (only when the last one has finished and
-/// the cooldown is over) then doLogic; skillFnish ends it, tells the user and starts the
-/// cooldown: _cdInTime counts up to CDTime. The component updates itself once started, except
-/// while the scene is paused.
+/// the cooldown is over) then doLogic; skillFnish ends it, tells the user (the ISkillUser beside
+/// the SkillManager, handed to it at MRStart) and starts the cooldown: _cdInTime counts up to
+/// CDTime. The component updates itself once started, except while the scene is paused.
 /// </summary>
 public abstract class MRSkillBase : MonoBehaviour
 {
@@ -39,6 +39,10 @@ public abstract class MRSkillBase : MonoBehaviour
 	{
 		_started = true;
 		_cdInTime = CDTime;
+		if (skillMgr != null && skillMgr.SkillUser == null)
+		{
+			skillMgr.SkillUser = GetComponent<ISkillUser>();
+		}
 	}
 
 	public virtual void MRUpdate()

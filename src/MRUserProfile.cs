@@ -1561,6 +1561,7 @@ public class MRUserProfile : NetDataBase
         this.loadMonsterEquipmentProgressFromStorage();
         this.loadLevelStarsProgressFromStorage();
         this.loadPlayerExperienceProgressFromStorage();
+        this.loadFriendAmountRewardProgressFromStorage();
 
         this.loadOwnHelpMonsterProfileFromStorage();
         this.loadRobotHelpMonsterProfileFromStorage();
@@ -2198,6 +2199,7 @@ public class MRUserProfile : NetDataBase
 
     public void saveFreeItemProfileToStorage(MRFreeItemProfile profile)
     {
+        freeItemProfile = profile;
         MRHelper.PlayerPrefsSetInt(MRDefine.FREEITEMMONSTER, profile.MonsterID);
         MRHelper.PlayerPrefsSetInt(MRDefine.FREEITEMID, profile.ItemID);
         MRHelper.PlayerPrefsSetInt(MRDefine.FREEITEMCOUNT, profile.Count);

@@ -139,10 +139,8 @@ namespace CALVINEX
                                 // The record must be replaced before the usage check. Otherwise
                                 // the old record would still count as using its own pack, and the
                                 // pack would never be deleted.
-                                _gameAssetInfo[kvp.Key] = kvp.Value;
                                 string savePath = _gameAssetInfo[kvp.Key].SavePath;
-                                // savePath is read from the replacement record, not from the one
-                                // it replaced.
+                                _gameAssetInfo[kvp.Key] = kvp.Value;
                                 if (!IsAssetBundleUsed(savePath))
                                 {
                                     DelUnUsedAssetBundle(savePath);

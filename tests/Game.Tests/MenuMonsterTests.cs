@@ -1,0 +1,359 @@
+using System.Collections.Generic;
+using System.Reflection;
+using CALVINEX;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The menu and monster jobs: chapter map, chapter unlock, starting a level, training skip, modes,
+/// monsters, gear, skills, helpers and the player level-up reward. Their screens find their widgets
+/// in scenes that are not in the repository, so most tests make the profile calls a handler makes,
+/// in its order; handlers that run without scene content are called themselves.
+/// </summary>
+public class MenuMonsterTests : System.IDisposable
+{
+	MRUserProfile profile;
+	UIManager ui;
+
+	public MenuMonsterTests()
+	{
+		Play.Boot();
+		Global.UseHelpMonster = false;
+		Global.inSelectionMonster = 0;
+		profile = Singleton<MRData>.Instance.UserProfile;
+		// The menu's manager with the camera its MRStart looks up and the coin-shortfall dialog
+		// that ConsumeCurrency opens.
+		GameObject root = new GameObject("UI Root");
+		new GameObject("Camera").transform.SetParent(root.transform);
+		MRUIBuyCoin buyCoin = new GameObject("BuyCoin").AddComponent<MRUIBuyCoin>();
+		buyCoin.transform.SetParent(root.transform);
+		buyCoin.CancleBtn = new GameObject("Cancle");
+		buyCoin.OkBtn = new GameObject("Ok");
+		ui = root.AddComponent<UIManager>();
+		ui.UIDatas = new[] { MRUIType.UIBuyCoin };
+		ui.MRStart();
+	}
+
+	// A borrowed helper would replace the player's monster in later races.
+	public void Dispose()
+	{
+		Global.UseHelpMonster = false;
+	}
+
+	static ChapterInfo Chapter(int id) { return CampaignInfoMgr.GetInstance().GetChapterById(id); }
+
+	static LevelInfo Level(string key) { return LevelInfo.GetLevelByKey(key); }
+
+	static MRUserProfile Restart()
+	{
+		Play.Boot(firstRun: false);
+		return Singleton<MRData>.Instance.UserProfile;
+	}
+
+	static void Seconds(float seconds)
+	{
+		for (float t = 0; t < seconds; t += 0.25f)
+			PlayerHost.RunFrame(0.25f);
+	}
+
+	// The level list screen with its ten energy pips (found under the scene's EnergyBar in MRStart),
+	// none lit; disabled so that its per-frame refresh of scene widgets does not run.
+	MRUIStageSelection StageSelection()
+	{
+		MRUIStageSelection stage = new GameObject("StageSelection").AddComponent<MRUIStageSelection>();
+		stage.SetUIManager(ui);
+		stage.enabled = false;
+		var pips = (List<MRUIEnergyBarPFX>)typeof(MRUIStageSelection).GetField("_energyPFXList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stage);
+		for (int i = 0; i < 10; i++)
+			pips.Add(new MRUIEnergyBarPFX());
+		return stage;
+	}
+
+	// C1: MRUIStage.MREnter / MRChapterSelectButton.InitContents.
+	[Fact]
+	public void ChapterMapOpensTheNextChapterOnceTheLevelItRequiresIsComplete()
+	{
+		Assert.False(profile.IsChapterLocked(Chapter(1)));
+		Assert.True(profile.IsChapterLocked(Chapter(2)));
+		// The tile offers the currency unlock because the previous chapter is open.
+		Assert.False(profile.IsChapterLocked(profile.GetPreviousChapter(Chapter(2))));
+		// The tutorial's first level counts no stars; every other level three.
+		Assert.Equal(new Vector2(0, 6), profile.GetStars(Chapter(1)));
+
+		profile.SetLevelComplete(Level("cs.1.3"), true);
+
+		Assert.False(profile.IsChapterLocked(Chapter(2)));
+		Assert.False(Restart().IsChapterLocked(Chapter(2)));
+	}
+
+	// C1: MRUIStage.UnlockChapterByStar walks the tiles in order, carrying the stars.
+	[Fact]
+	public void StarUnlockCarriesEarlierStarsAndLeavesUnmetOrOpenChaptersAsTheyAre()
+	{
+		Transform grid = new GameObject("UIGrid").transform;
+		MRChapterSelectButton first = new MRChapterSelectButton(Chapter(1), grid);
+		MRChapterSelectButton second = new MRChapterSelectButton(Chapter(2), grid);
+		profile.GetLevelProfile(Level("cs.1.3")).EarnStars(1);
+
+		Assert.Equal(0, first.UnlockChapterByStar(null, 0));
+		Assert.Equal(1, second.UnlockChapterByStar(Chapter(1), 0));
+		Assert.True(profile.IsChapterLocked(Chapter(2)));
+
+		// Enough stars for a chapter already open: nothing to unlock (the tile is not redrawn).
+		profile.GetLevelProfile(Level("cs.1.3")).EarnStars(2);
+		profile.SetLevelComplete(Level("cs.1.3"), true);
+		Assert.Equal(2, second.UnlockChapterByStar(Chapter(1), 0));
+	}
+
+	// C2: MRChapterSelectButton.okConfirmClick -> UnlockChapter.
+	[Fact]
+	public void UnlockingAChapterWithCurrencySpendsItsPriceAndKeepsItOpenAfterARestart()
+	{
+		ChapterInfo chapter = Chapter(2);
+		profile.AwardCurrency(MRCurrencyType.Coin, chapter.UnlockCoin);
+		profile.AwardCurrency(MRCurrencyType.Crystal, chapter.UnlockCrystal);
+
+		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Coin, chapter.UnlockCoin, string.Empty) &&
+			profile.ConsumeCurrency(MRCurrencyType.Crystal, chapter.UnlockCrystal, "unlock chapter"));
+		LevelInfo level = chapter.Levels[1];
+		level.Requirement = "none";
+		MRLevelProfile levelProfile = profile.GetLevelProfile(level);
+		levelProfile.isCurrencyUnlock = true;
+		profile.saveSingleLevelProfilesToStorage(levelProfile);
+
+		profile = Restart();
+		Assert.False(profile.IsChapterLocked(Chapter(2)));
+		// Only the chapter's first level opens; the next still needs it completed.
+		Assert.True(profile.IsLevelLocked(Chapter(2).Levels[2]));
+		Assert.True(profile.IsChapterLocked(Chapter(3)));
+		Assert.Equal(0, profile.NormalCurrency);
+		Assert.Equal(0, profile.SpecialCurrency);
+	}
+
+	// C3: MRUIStageSelection.onLevelItemClick (second tap) -> UseEnergy, as StartSelectLevel runs it.
+	[Fact]
+	public void StartingALevelSpendsOneEnergyAndLoadsItsTrackThroughLoadingMachine()
+	{
+		Global.selectedLevel = Level("cs.1.3");
+		int energy = profile.CharacterProfile.CurMonster.currentfatigue;
+
+		StageSelection().StartSelectLevel();
+		Seconds(3);
+
+		Assert.Equal("LoadingMachine", Application.loadedLevelName);
+		Assert.Equal("Track_01", Global.loadName);
+		Assert.Equal(energy - 1, Restart().CharacterProfile.CurMonster.currentfatigue);
+	}
+
+	// C3: no energy means no charge (the tap opens the tires shop instead); during the tutorial a
+	// monster other than the first keeps its last point.
+	[Fact]
+	public void EnergyIsNeverSpentBelowZeroAndTheTutorialSparesASecondMonstersLastPoint()
+	{
+		profile.CharacterProfile.CurMonster.currentfatigue = 0;
+		profile.ConsumeFatigue();
+		Assert.Equal(0, profile.CharacterProfile.CurMonster.currentfatigue);
+
+		profile.UnLockMonster(1);
+		profile.SetCurMonster(1);
+		profile.CharacterProfile.CurMonster.currentfatigue = 1;
+		Assert.True(profile.ConsumeFatigue());
+		Assert.Equal(1, profile.CharacterProfile.CurMonster.currentfatigue);
+	}
+
+	// C4: MRUIStageSelection.SkipExerciseTimeConfirmPress.
+	[Fact]
+	public void SkippingTrainingChargesTheCrystalsForTheTimeLeftAndEndsIt()
+	{
+		profile.TutorialProfile.progress = MRTutorialProgress.Finished;
+		MRMonsterProfile monster = profile.CharacterProfile.CurMonster;
+		monster.LevelUp(1);
+		profile.saveCharacterProfilesToStorage();
+		Seconds(1);
+		Assert.True(monster.InExercise);
+
+		int secondsLeft = -(int)(UnbiasedTime.Instance.Now() - monster.RestEndTime).TotalSeconds;
+		int cost = UpgradeTimeCrystalMgr.Instance.GetCrystalByTime(secondsLeft);
+		Assert.Equal(3, cost);
+		profile.AwardCurrency(MRCurrencyType.Crystal, cost);
+		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Crystal, cost, "skip exercise"));
+		monster.RecoverAllRest();
+		Seconds(1);
+
+		Assert.False(monster.InExercise);
+		profile = Restart();
+		Assert.False(profile.CharacterProfile.CurMonster.InExercise);
+		Assert.Equal(0, profile.SpecialCurrency);
+	}
+
+	// C5: MRUIStage.EnterSpecialMode (it has no caller in the present code).
+	[Fact]
+	public void SpecialModeFadesIntoLoadingMachineWithTheSpecialLevelsTrack()
+	{
+		int energy = profile.CharacterProfile.CurMonster.currentfatigue;
+		MRUIStage stage = new GameObject("Stage").AddComponent<MRUIStage>();
+		stage.enabled = false;
+
+		stage.EnterSpecialMode();
+		Seconds(2);
+
+		Assert.Equal("LoadingMachine", Application.loadedLevelName);
+		Assert.Same(Chapter(0).Levels[2], Global.selectedLevel);
+		Assert.Equal("Track_02", Global.loadName);
+		Assert.Equal(energy, profile.CharacterProfile.CurMonster.currentfatigue);
+	}
+
+	// C5: MRUIModeSelection.ChallengeModeClick and MRUIEndlessSelection.EnterintoEndlessMode open a
+	// chapter's endless race only once its last level is unlocked.
+	[Fact]
+	public void ChallengeModeOpensOnceTheLastLevelOfTheChapterIsUnlocked()
+	{
+		Dictionary<int, LevelInfo> levels = CampaignInfoMgr.GetInstance().GetLevelsByChapter(1);
+		Assert.True(profile.IsLevelLocked(levels[levels.Count]));
+
+		profile.SetLevelComplete(levels[levels.Count - 1], true);
+
+		Assert.False(profile.IsLevelLocked(levels[levels.Count]));
+	}
+
+	// D1: MRUIMonsterBuy.onBoardClick / PurchaseMonsterEffect; the price from MRMonsterSelection.
+	[Fact]
+	public void BuyingAMonsterSpendsItsPriceUnlocksItAndMakesItTheCurrentMonster()
+	{
+		Global.inSelectionMonster = 2;
+		MRMonsterSelection.MonsterUnlock price = MRMonsterSelection.GetPrice();
+		Assert.Equal(1, price.unlockType);
+		Assert.Equal(30, price.price);
+		profile.AwardCurrency(MRCurrencyType.Crystal, price.price);
+
+		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Crystal, price.price, "monster"));
+		profile.UnLockMonster(2);
+		profile.SetCurMonster(2);
+
+		profile = Restart();
+		Assert.True(profile.CharacterProfile.MonsterUnlock[2]);
+		Assert.Equal(2, profile.SelectedCharacterId);
+		Assert.Equal(1003, profile.CharacterProfile.CurMonster.MonsterID);
+		Assert.Equal(0, profile.SpecialCurrency);
+	}
+
+	// D1: a monster won by a level has no price; unlocking one already owned adds no copy.
+	[Fact]
+	public void ALevelWonMonsterHasNoPriceAndAnOwnedMonsterIsNotAddedTwice()
+	{
+		Global.inSelectionMonster = 3;
+		MRMonsterSelection.MonsterUnlock price = MRMonsterSelection.GetPrice();
+		Assert.Equal(2, price.unlockType);
+		Assert.Equal(0, price.price);
+		Assert.Equal(Level("cs.1.3").StageName, price.text);
+
+		int owned = profile.CharacterProfile.Monsters.Count;
+		profile.UnLockMonster(0);
+		Assert.Equal(owned, profile.CharacterProfile.Monsters.Count);
+	}
+
+	// D2: MRUIShopMgr.OnBuyBtnPress -> BuyItem.
+	[Fact]
+	public void BuyingGearSpendsItsPriceAndKeepsItEquippedAfterARestart()
+	{
+		ShopInfo hat = ShopInfoMgr.GetInstance().getInfoById(1201);
+		int monster = Global.inSelectionMonster + Global.MONSTER_INDEX_START;
+		profile.AwardCurrency(MRCurrencyType.Coin, hat.Price);
+
+		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Coin, hat.Price, hat.Name));
+		MRMonsterItemShopCollect collect = profile.GetMonsterItemShopCollect(monster);
+		MRItemShopProfile item = profile.GetItemShopProfile(collect, hat.Id);
+		item.ItemState = ItemState.EQUIP;
+		profile.SaveMonsterItemShopToStorage(item, collect.id);
+		profile.saveMonsterEquipmentProgressProfile();
+
+		profile = Restart();
+		Assert.Same(ShopInfoMgr.GetInstance().getInfoById(1201), profile.GetMonsterEquippedItemByType(monster, ShopEnum.HEAD));
+		Assert.Equal(0, profile.NormalCurrency);
+	}
+
+	// D2: a free item granted to the player is used once; the shop then stores an empty grant.
+	[Fact]
+	public void AFreeGearGrantIsUsedOnlyOnce()
+	{
+		int monster = Global.inSelectionMonster + Global.MONSTER_INDEX_START;
+		profile.FreeItemProfile.MonsterID = monster;
+		profile.FreeItemProfile.ItemID = 1201;
+		profile.FreeItemProfile.Count = 1;
+		Assert.True(profile.FreeItemProfile.CheckFreeItem(monster, 1201));
+
+		profile.saveFreeItemProfileToStorage(new MRFreeItemProfile());
+
+		Assert.False(profile.FreeItemProfile.CheckFreeItem(monster, 1201));
+		Assert.False(Restart().FreeItemProfile.CheckFreeItem(monster, 1201));
+	}
+
+	// D3: MRUIPowerUpList.BuySkill, then MRUILevelUpSkill.OKButtonPress -> LevelUpSkill.
+	[Fact]
+	public void BuyingASkillUnlocksItAndAnUpgradeRaisesItsSavedLevel()
+	{
+		MRShopAbilityProfile skill = profile.GetAbilityProfileByID(2);
+		SkillBaseInfo next = SkillLevelInfoMgr.Instance.GetSkillLevelInfo(skill.info, skill.level + 1);
+		profile.AwardCurrency(MRCurrencyType.Coin, skill.Info.Price + next.Price);
+
+		profile.ConsumeCurrency(MRCurrencyType.Coin, skill.Info.Price, skill.Info.Name);
+		profile.UnLockAbility(skill.info - 1);
+		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Coin, next.Price, next.Info.Name));
+		skill.level++;
+		profile.saveAbilityToStorage(skill);
+
+		profile = Restart();
+		Assert.Equal(AbilityState.buyed, profile.GetAbilityProfileByID(2).state);
+		Assert.Equal(2, profile.GetAbilityProfileByID(2).level);
+		Assert.Equal(0, profile.NormalCurrency);
+	}
+
+	// D3: the skills page equips only unlocked skills (MRUIPowerUpList -> SetCurAbility); a skill
+	// unlocked again (a race pickup unlocks the skill it gives) stays equipped.
+	[Fact]
+	public void OnlyAnUnlockedSkillCanBeEquippedAndUnlockingItAgainKeepsItEquipped()
+	{
+		profile.SetCurAbility(2);
+		profile.UnLockAbility(0);
+		profile.SetCurAbility(1);
+		profile.UnLockAbility(0);
+
+		profile = Restart();
+		Assert.Equal(AbilityState.locked, profile.GetAbilityProfileByID(2).state);
+		Assert.Equal(AbilityState.assign, profile.GetAbilityProfileByID(1).state);
+	}
+
+	// D4: MRUIExtraSupport.CheckExtraSupport with a mercenary, then StartSelectLevel.
+	[Fact]
+	public void BorrowingAMercenaryChargesItsPriceInItsCurrencyAndStartsTheLevel()
+	{
+		MRHelpMonsterProfile robot = profile.RobotHelpMonsterProfile[1];
+		HelpMonsterInfo info = HelpMonsterInfoMgr.GetInstance().GetHelpMonsterInfoByLevel(robot.level);
+		profile.AwardCurrency(MRCurrencyType.Crystal, info.Cost);
+		Global.selectedLevel = Level("cs.1.3");
+
+		Assert.True(profile.ConsumeCurrency((MRCurrencyType)info.CurrencyType, info.Cost, EventName.extrasupport));
+		Global.UseHelpMonster = true;
+		profile.CurHelpMonsterProfile = robot;
+		profile.CharacterProfile.HelpMonsterProfile = robot.monsterProfile;
+		StageSelection().StartSelectLevel();
+		Seconds(3);
+
+		Assert.Equal("LoadingMachine", Application.loadedLevelName);
+		Assert.Equal("Track_01", Global.loadName);
+		Assert.Equal(0, profile.SpecialCurrency);
+	}
+
+	// E8: MRUIWinLose.CheckLevelUp -> MRUserProfile.LootReward.
+	[Fact]
+	public void PlayerLevelUpsAwardTheRewardTablesCoinsThenCrystals()
+	{
+		profile.LootReward();
+		profile.LootReward();
+
+		profile = Restart();
+		Assert.Equal(3, profile.CharacterProfile.characterLevel);
+		Assert.Equal(500, profile.NormalCurrency);
+		Assert.Equal(5, profile.SpecialCurrency);
+	}
+}

@@ -1,0 +1,328 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using CALVINEX;
+using SimpleJson;
+using UnityEngine;
+using Xunit;
+
+// The game-server stand-in (stubs/GameServer, built with the tests) on a free loopback port while
+// NetworkTests run. The game reaches it through http_proxy, which HttpClient reads once per process:
+// the variable is set when the test assembly loads, before any request.
+public sealed class GameServer : IDisposable
+{
+	public const string Notice = "Race week";
+	static readonly int Port = FreePort();
+	Process _process;
+
+	[ModuleInitializer]
+	internal static void UseProxy()
+	{
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Port);
+		Environment.SetEnvironmentVariable("no_proxy", null);
+		Environment.SetEnvironmentVariable("NO_PROXY", null);
+	}
+
+	static int FreePort()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
+	public GameServer() { Start(); }
+
+	// Starts the server and waits (bounded) until it accepts connections.
+	public void Start()
+	{
+		string dir = AppContext.BaseDirectory.Replace(Path.Combine("tests", "Game.Tests"), Path.Combine("stubs", "GameServer"));
+		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+		foreach (string arg in new[] { Path.Combine(dir, "GameServer.dll"), "--urls", "http://127.0.0.1:" + Port, "--notice", Notice })
+			start.ArgumentList.Add(arg);
+		_process = Process.Start(start);
+		_process.BeginOutputReadLine();
+		_process.BeginErrorReadLine();
+		for (Stopwatch w = Stopwatch.StartNew(); ; Thread.Sleep(50))
+		{
+			try { using (new TcpClient("127.0.0.1", Port)) return; }
+			catch (SocketException) when (w.Elapsed.TotalSeconds < 20 && !_process.HasExited) { }
+		}
+	}
+
+	public void Stop()
+	{
+		_process.Kill();
+		_process.WaitForExit(5000);
+		_process.Dispose();
+	}
+
+	public void Dispose() { Stop(); }
+}
+
+public class NetworkTests : IClassFixture<GameServer>
+{
+	readonly GameServer _server;
+
+	public NetworkTests(GameServer server) { _server = server; }
+
+	static MRUserProfile Profile { get { return Singleton<MRData>.Instance.UserProfile; } }
+	static NetRequestManager Net { get { return Singleton<NetRequestManager>.Instance; } }
+	static MREventSystem Events { get { return Singleton<MREventSystem>.Instance; } }
+
+	// Runs frames until done (bounded: the game's own request timeout is 10 s).
+	static void Frames(Func<bool> done)
+	{
+		for (Stopwatch w = Stopwatch.StartNew(); !done() && w.Elapsed.TotalSeconds < 12; Thread.Sleep(1))
+			Play.Frames(1);
+		Assert.True(done());
+	}
+
+	// Sends as a screen does, then runs frames until the reply's handler raises the event.
+	static T Reply<T>(Action<EventHandler<T>> listen, Action send) where T : NetEventArgs
+	{
+		List<T> got = new List<T>();
+		listen((s, a) => got.Add(a));
+		send();
+		Frames(() => got.Count > 0);
+		return got[0];
+	}
+
+	// Sign-in as MRUILogo makes it: the authorized device id and name, user/create, then as
+	// CreateUserCallBack: the server id kept and, for a new binding, the local profile uploaded.
+	static NetResCreateUser SignIn(string name, string userid = null)
+	{
+		Profile.MrID = 0;
+		Profile.UserID = userid ?? "udid_UC" + Guid.NewGuid().ToString("N");
+		Profile.NickName = name;
+		CreateUserResultArg arg = Reply<CreateUserResultArg>(h => Events.CreateUserHandler += h, Net.CreateUserData);
+		Assert.Equal(NetCode.RespondSuccess, arg.code);
+		Profile.SaveAuthorizeInfo(arg.data.mrid);
+		MRHelper.SetMRIdByKey(arg.data.userid, arg.data.mrid);
+		if (arg.data.isbind)
+			Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Net.UpdateUserData(JsonUtility.ToJson(Profile)));
+		return arg.data;
+	}
+
+	static MRUserProfile Fetch()
+	{
+		GetUserDataArg arg = Reply<GetUserDataArg>(h => Events.GetUserDataHandler += h, Net.GetUserData);
+		Assert.Equal(NetCode.RespondSuccess, arg.code);
+		return arg.data;
+	}
+
+	// Entering the game as MRUILogo.HandlerGetUserData does: the newer progress wins, the local
+	// profile takes the server's social data otherwise.
+	static bool Enter()
+	{
+		MRUserProfile net = Fetch();
+		Singleton<MRData>.Instance.ChangeLocalUserProfile(net.MrID);
+		bool useNet = Profile.CheckUpdateByProgress(net.MonsterExperienceProgress, net.MonsterEquipmentProgress, net.LevelStarsProgress, net.PlayerExperienceProgress);
+		if (useNet)
+			Singleton<MRData>.Instance.UseNetUserProfile(net);
+		else
+			Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Singleton<MRData>.Instance.UseLocalUserProfile(net));
+		return useNet;
+	}
+
+	static NetCode Score(string level, int score)
+	{
+		UpdateScoreInfo info = new UpdateScoreInfo { userid = Profile.UserID, key = level, type = 0, score = score, time = MRGameUtility.GetUTCTime() };
+		return Reply<NetEventArgs>(h => Events.UpdateScoreInfoHandler += h, () => Net.MarkScore(info)).code;
+	}
+
+	[Fact] // B3 and issue 11: user/create binds the device id once; the uploaded profile comes back.
+	public void SignInCreatesTheAccountOnceAndFetchesItsProfile()
+	{
+		Play.Boot();
+		NetResCreateUser created = SignIn("Ann");
+		Assert.True(created.isbind);
+		Assert.True(Singleton<GameManager>.Instance.SocialManager.IsSocialFirstBind);
+		MRUserProfile net = Fetch();
+		Assert.Equal(new object[] { created.mrid, "Ann" }, new object[] { net.MrID, net.NickName });
+		Assert.Equal(JsonUtility.ToJson(Profile.CharacterProfile), JsonUtility.ToJson(net.CharacterProfile));
+
+		Play.Boot(firstRun: false);
+		NetResCreateUser again = SignIn("Ann", created.userid);
+		Assert.Equal(created.mrid, again.mrid);
+		Assert.False(again.isbind);
+	}
+
+	[Fact] // A4: saved profile changes go up in LateUpdate; queued scores wait in PlayerPrefs until sent.
+	public void ProfileChangesAndScoresSyncInTheBackground()
+	{
+		Play.Boot();
+		SignIn("Ben");
+		UpdateProfileArg sync = Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Profile.AwardCurrency(MRCurrencyType.Coin, 250));
+		Assert.Equal(sync.data.time, Profile.Date);
+		Assert.Equal(250, Fetch().NormalCurrency);
+
+		List<NetEventArgs> sent = new List<NetEventArgs>();
+		Events.UpdateScoreInfoHandler += (s, a) => sent.Add(a);
+		Net.MarkScore(new UpdateScoreInfo { userid = Profile.UserID, key = "1_1", score = 900 });
+		Assert.Contains("900", PlayerPrefs.GetString("scoreInfo"));
+		Frames(() => sent.Count > 0);
+		Assert.Equal(NetCode.RespondSuccess, sent[0].code);
+		Assert.Equal("[]", PlayerPrefs.GetString("scoreInfo"));
+	}
+
+	[Fact] // B2: the server's notices reach the notification popup's handler.
+	public void NoticesArriveFromTheServer()
+	{
+		Play.Boot();
+		GetNotificationArg arg = Reply<GetNotificationArg>(h => Events.GetNotificationInfoHandler += h, Net.GetNotice);
+		NotificationData notice = Assert.Single(arg.notice.notices);
+		Assert.Equal(GameServer.Notice, notice.title);
+		Assert.InRange(MRGameUtility.GetUTCTime(), notice.starttime, notice.endtime);
+	}
+
+	[Fact] // B4: without newer progress on the server the local profile stays and takes the server's
+	       // social data (and goes up); with newer progress the server's profile replaces it.
+	public void EnteringTheGameMergesTheServerProfile()
+	{
+		Play.Boot();
+		NetResCreateUser dan = SignIn("Dan");
+		SignIn("Eve");
+		Reply<NetEventArgs>(h => Events.SendFriendReqInfoHandler += h, () => Net.SendFriendRequest(dan.mrid));
+		SignIn("Dan", dan.userid);
+		Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Profile.AwardCurrency(MRCurrencyType.Coin, 40));
+		Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Net.UpdateUserData(new JsonObject { { "coin", 4321 } }));
+		Assert.False(Enter());
+		Assert.Equal(new[] { 40, 1 }, new[] { Profile.NormalCurrency, Profile.FriendsRequest.Count });
+		Assert.Equal(40, Fetch().NormalCurrency);
+
+		// Another device uploaded more progress: its profile replaces the local one.
+		Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Net.UpdateUserData(new JsonObject { { "playerExperienceProgress", 99999 }, { "coin", 4321 } }));
+		Assert.True(Enter());
+		Assert.Equal(4321, Profile.NormalCurrency);
+	}
+
+	[Fact] // B5: the user-info upload sends the pending changes; the download's date is the last sync's.
+	public void UserInfoSyncUploadsAndShowsTheSyncDate()
+	{
+		Play.Boot();
+		SignIn("Fay");
+		UpdateProfileArg up = Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () =>
+		{
+			NetRequestManager.Mark(new JsonObject { { "friendship", 33 } });
+			Net.UpdateUserData();
+		});
+		Assert.Equal(up.data.time, Profile.Date);
+		MRUserProfile net = Fetch();
+		Assert.Equal(new long[] { Profile.Date, 33 }, new long[] { net.Date, net.FriendshipCurrency });
+	}
+
+	[Fact] // C6: the per-level board ranks the best scores, with the player's own place.
+	public void LevelLeaderboardRanksTheBestScores()
+	{
+		Play.Boot();
+		string level = "lv" + Guid.NewGuid().ToString("N");
+		SignIn("Gil");
+		Assert.Equal(NetCode.RespondSuccess, Score(level, 500));
+		SignIn("Hal");
+		Score(level, 300);
+		Score(level, 800);
+		NetReqFetchLeadBoard req = new NetReqFetchLeadBoard { mrid = Profile.MrID, type = "alltime", leveltype = "0", levelid = level };
+		FetchLeadboardInfoArg arg = Reply<FetchLeadboardInfoArg>(h => Events.FetchLeadboardInfoHandler += h, () => Net.FetchLeadboard(req));
+		Assert.Equal(new[] { "Hal:800", "Gil:500" }, arg.info.rank.Select(r => r.nickname + ":" + r.score));
+		Assert.Equal(1, arg.info.self);
+	}
+
+	[Fact] // G1: the friends list is fetched, a gift sent (with its record), a friend removed.
+	public void FriendsListSendsGiftsAndRemovesFriends()
+	{
+		Play.Boot();
+		NetResCreateUser kim = SignIn("Kim");
+		int lee = SignIn("Lee").mrid;
+		Reply<AddFriendResultArg>(h => Events.AddFriendDataHandler += h, () => Net.AddFriend(kim.mrid));
+		Enter();
+		FetchFriendsArgs list = Reply<FetchFriendsArgs>(h => Events.FetchFriendsDataHandler += h, Net.FetchFriends);
+		Assert.Equal("Kim", Assert.Single(list.data.friends).nickname);
+
+		// A gift as MRUIGameFriend.OnButtonSendClick sends it: the record, user/sendgift, the record up.
+		List<NetEventArgs> gift = new List<NetEventArgs>();
+		Events.SendGiftInfoHandler += (s, a) => gift.Add(a);
+		Profile.SendFriendsGifts.Add(new MRGiftData { mrid = kim.mrid, date = MRGameUtility.GetUTCTime() });
+		Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Net.SendGiftToFriend(kim.mrid));
+		Frames(() => gift.Count > 0);
+		Assert.Equal(NetCode.RespondSuccess, gift[0].code);
+		Reply<NetEventArgs>(h => Events.RemoveFriendInfoHandler += h, () => Net.RemoveFriend(kim.mrid));
+		MRUserProfile net = Fetch();
+		Assert.Empty(net.FriendList);
+		Assert.Equal(kim.mrid, Assert.Single(net.SendFriendsGifts).mrid);
+
+		SignIn("Kim", kim.userid);
+		net = Fetch();
+		Assert.Empty(net.FriendList);
+		Assert.Equal(lee, Assert.Single(net.FriendGifts).mrid);
+	}
+
+	[Fact] // G2: the mailbox shows requesters, accepts one, declines one and claims a gift.
+	public void MailboxAnswersFriendRequestsAndReceivesGifts()
+	{
+		Play.Boot();
+		NetResCreateUser max = SignIn("Max");
+		int ned = SignIn("Ned").mrid;
+		Reply<NetEventArgs>(h => Events.SendFriendReqInfoHandler += h, () => Net.SendFriendRequest(max.mrid));
+		Reply<NetEventArgs>(h => Events.SendGiftInfoHandler += h, () => Net.SendGiftToFriend(max.mrid));
+		int oli = SignIn("Oli").mrid;
+		Reply<NetEventArgs>(h => Events.SendFriendReqInfoHandler += h, () => Net.SendFriendRequest(max.mrid));
+		SignIn("Max", max.userid);
+		Enter();
+
+		GetBasicUserDatasArg rows = Reply<GetBasicUserDatasArg>(h => Events.GetBasicUserDatasInfoHandler += h, () => Net.GetBasicUserData(Profile.FriendsRequest));
+		Assert.Equal(new[] { "Ned", "Oli" }, rows.data.userBasicDatas.Select(u => u.nickname));
+		Assert.Equal(ned, Reply<AddFriendResultArg>(h => Events.AddFriendDataHandler += h, () => Net.AddFriend(ned)).data.mrid);
+		Reply<NetEventArgs>(h => Events.RemoveFriendRequestHandler += h, () => Net.RemoveFriendRequest(oli));
+		GetGiftDataArg gifts = Reply<GetGiftDataArg>(h => Events.ReceieveGiftInfoHandler += h, () => Net.ReceieveGift(Profile.FriendGifts));
+		Assert.Equal(ned, Assert.Single(gifts.data.gifts).mrid);
+		MRUserProfile net = Fetch();
+		Assert.Equal(new[] { ned }, net.FriendList);
+		Assert.Empty(net.FriendsRequest);
+		Assert.Empty(net.FriendGifts);
+	}
+
+	[Fact] // Error paths: non-200 → RequestError, no answer in time → TimeOut, no server → RespondError;
+	       // a score that failed stays queued and goes up on the next launch.
+	public void FailedRequestsReachTheHandlersAndQueuedScoresWait()
+	{
+		Play.Boot();
+		SignIn("Ivy");
+		int mrid = Profile.MrID;
+		Profile.MrID = int.MaxValue;
+		GetUserDataArg unknown = Reply<GetUserDataArg>(h => Events.GetUserDataHandler += h, Net.GetUserData);
+		Assert.Equal(new object[] { NetCode.RequestError, null }, new object[] { unknown.code, unknown.data });
+		Profile.MrID = mrid;
+		long date = Profile.Date;
+		UpdateProfileArg late = Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () =>
+		{
+			Net.UpdateUserData(new JsonObject { { "coin", 1 } });
+			PlayerHost.RunFrame(11f);
+		});
+		Assert.Equal(new object[] { NetCode.TimeOut, date }, new object[] { late.code, Profile.Date });
+
+		_server.Stop();
+		try
+		{
+			Assert.Equal(NetCode.RespondError, Score("1_2", 700));
+		}
+		finally
+		{
+			_server.Start();
+		}
+		Assert.Contains("700", PlayerPrefs.GetString("scoreInfo"));
+		List<NetEventArgs> sent = new List<NetEventArgs>();
+		Play.Boot(firstRun: false);
+		Events.UpdateScoreInfoHandler += (s, a) => sent.Add(a);
+		Frames(() => sent.Count > 0);
+		Assert.Equal(NetCode.RespondSuccess, sent[0].code);
+		Assert.Equal("[]", PlayerPrefs.GetString("scoreInfo"));
+	}
+}

@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using CALVINEX;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Xunit;
+
+// The crystal shop (F1) through PurchaserManager, MRUC and the UC SDK stand-in; the currency rules
+// of MRUserProfile with their shortfall shops (F5); sign-in through Game Center and KTPlay (B3, G3).
+// Each test boots the game and builds the two shop screens that the title scene's UI would hold.
+public class PurchaseTests
+{
+	static MRUserProfile P { get { return Singleton<MRData>.Instance.UserProfile; } }
+
+	UIManager ui;
+
+	public PurchaseTests()
+	{
+		Play.Boot();
+		GameObject root = new GameObject("UI Root");
+		Child(root, "Camera").AddComponent<UICamera>();
+		GameObject shop = Child(root, "CrystalShop");
+		shop.AddComponent<MRCrystalShop>().CloseBtn = Child(shop, "GUI_X");
+		GameObject item = Child(shop, "buyCrystal_01");
+		Child(item, "buttonBuy");
+		Child(item, "Label_Amount").AddComponent<UILabel>();
+		Child(item, "Label_Price").AddComponent<UILabel>();
+		Child(item, "Label_Name").AddComponent<UILabel>();
+		Child(item, "gui_Currency").AddComponent<UISprite>();
+		MRUIBuyCoin buyCoin = Child(root, "BuyCoin").AddComponent<MRUIBuyCoin>();
+		buyCoin.CancleBtn = Child(buyCoin.gameObject, "Cancle");
+		buyCoin.OkBtn = Child(buyCoin.gameObject, "Ok");
+		ui = root.AddComponent<UIManager>();
+		ui.UIDatas = new[] { MRUIType.UICrystalShop, MRUIType.UIBuyCoin };
+		ui.startUI = MRUIType.None;
+		ui.MRStart();
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform);
+		return go;
+	}
+
+	// What the action writes to the log (Debug.Log goes to standard output).
+	static string Log(Action action)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return log.ToString();
+	}
+
+	// Opens the crystal shop and presses the first pack's buy button (30 crystals).
+	string BuyFirstPack()
+	{
+		ui.openPopUI(MRUIType.UICrystalShop);
+		GameObject button = GameObject.Find("buttonBuy");
+		return Log(() => UIEventListener.Get(button).onClick(button));
+	}
+
+	[Fact]
+	public void UnpaidPurchaseGrantsNothingAndRunsTheFailurePath()
+	{
+		string log = BuyFirstPack();
+
+		Assert.Equal(0, P.SpecialCurrency);
+		Assert.Contains("(buy_crystals_failed)", log);
+		Assert.DoesNotContain("(buy_crystals_success)", log);
+	}
+
+	[Fact]
+	public void PaidPurchaseGrantsTheCrystalsAndSavesThem()
+	{
+		SDKUnityCore.PaidForTests = true;
+		try { BuyFirstPack(); }
+		finally { SDKUnityCore.PaidForTests = false; }
+
+		Assert.Equal(30, P.SpecialCurrency);
+		Assert.Equal(30, MRHelper.PlayerPrefsGetInt("userSpecialCurrency"));
+	}
+
+	[Fact]
+	public void ConsumeCurrencyWithEnoughSpendsAndSaves()
+	{
+		P.AwardCurrency(MRCurrencyType.Crystal, 10);
+
+		Assert.True(P.ConsumeCurrency(MRCurrencyType.Crystal, 4));
+		Assert.Equal(6, P.SpecialCurrency);
+		Assert.Equal(6, MRHelper.PlayerPrefsGetInt("userSpecialCurrency"));
+	}
+
+	[Fact]
+	public void ConsumeCurrencyShortOfCrystalsSpendsNothingAndOpensTheCrystalShop()
+	{
+		P.AwardCurrency(MRCurrencyType.Crystal, 3);
+
+		Assert.False(P.ConsumeCurrency(MRCurrencyType.Crystal, 4));
+		Assert.Equal(3, P.SpecialCurrency);
+		Assert.IsType<MRCrystalShop>(ui.CurrentActiveUI);
+	}
+
+	[Fact]
+	public void CheckHasEnoughCurrencyWithEnoughCoinsSpendsNothing()
+	{
+		P.AwardCurrency(MRCurrencyType.Coin, 100);
+
+		Assert.True(P.CheckHasEnoughCurrency(true, 100));
+		Assert.Equal(100, P.NormalCurrency);
+		Assert.Null(ui.CurrentActiveUI);
+	}
+
+	[Fact]
+	public void CheckHasEnoughCurrencyShortOfCoinsOpensBuyCoinForTheMissingCoins()
+	{
+		P.AwardCurrency(MRCurrencyType.Coin, 50);
+
+		Assert.False(P.CheckHasEnoughCurrency(true, 120));
+		MRUIBuyCoin buyCoin = Assert.IsType<MRUIBuyCoin>(ui.CurrentActiveUI);
+		Assert.Equal(70, buyCoin._coincost);
+		Assert.Equal(50, P.NormalCurrency);
+	}
+
+	[Fact]
+	public void GameCenterLeaderboardAnswersNotAuthenticated()
+	{
+		bool answered = false;
+		ILeaderboard board = null;
+		Singleton<MRGameCenter>.Instance.GetGlobalLeaderboard("1", MRMode.Normal, b => { answered = true; board = b; });
+
+		Assert.True(answered);
+		Assert.Null(board);
+	}
+
+	[Fact]
+	public void KTPlaySignInIsRefused()
+	{
+		Singleton<MRKTPlay>.Instance.Init();
+		PlayerHost.RunFrame();
+		GetAuthorizeUserInfoArg arg = new GetAuthorizeUserInfoArg { userid = "udid_UC1", nickname = "Tester" };
+		string log = Log(() =>
+		{
+			Singleton<MREventSystem>.Instance.FireGetAuthorizeUserInfoEvent(this, arg);
+			PlayerHost.RunFrame(0.5f);
+		});
+
+		Assert.Contains("LoginWithGameUser, error.code = -1", log);
+	}
+}
