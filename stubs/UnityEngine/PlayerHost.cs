@@ -351,6 +351,7 @@ namespace UnityEngine
 			foreach (GameObject go in sceneObjects.Where(g => g.transform.parent == null && !g.keepOnLoad).ToArray()) DestroyNow(go);
 			loadedLevel = index;
 			levelLoadTime = Time.time;
+			Debug.Log("Scene " + index + " \"" + scenes[index].name + "\" loaded");
 			try { scenes[index].build(); }
 			catch (Exception e) { Debug.LogException(e); }
 			if (notify)

@@ -71,7 +71,7 @@ public class RaceTests
 	public void APerkBoughtBeforeTheRaceIsKeptAndUsedUpInTheRace()
 	{
 		Play.Boot();
-		// MRUIBuyPowerUp.OnSelectBtnClick on an item not owned: charged (ConsumeCurrency), counted, equipped, saved.
+		// MRUIBuyPowerUp.OnSelectBtnClick on an item not owned: charged (ConsumeCurrency), then counted, equipped, saved.
 		MREquippedItem item = Profile.EquippedItemProfile.GetEquippedItem("Magneto");
 		Assert.Equal(0, item.Count);
 		Assert.False(Profile.SetEquippedItem("Magneto", true));
@@ -133,7 +133,7 @@ public class RaceTests
 			c.ReachTime = t;
 			return c;
 		});
-		// MRScene.CheckEnding sorts the runners so, the winner first.
+		// MRScene.CheckEnding sorts the runners by this rule and ranks the main runner among them.
 		Array.Sort(runners);
 		Assert.Equal(new[] { 30.25f, 31.5f, 0f, 0f }, Array.ConvertAll(runners, r => r.ReachTime));
 	}
