@@ -402,6 +402,7 @@ public class MRUISaleOffer : MRUIPopBase
                     int itemID = int.Parse(icon.Data1);
                     string itemName = PowerupItemMgr.GetInstance().GetInfoById(itemID).nameENG;
                     Singleton<MRData>.Instance.UserProfile.EquippedItemProfile.GetEquippedItem(itemName).Count += num;
+                    Singleton<MRData>.Instance.UserProfile.saveEquippedItemProfileToStorage(Singleton<MRData>.Instance.UserProfile.EquippedItemProfile);
                 }
                 break;
             case SaleType.Equipment:

@@ -14,7 +14,7 @@ public enum ShopEnum
 }
 
 /// <summary>
-/// State of a shop item for a monster; a new item is NON (not bought, buyable).
+/// State of a shop item for a monster; a new item is NON (not bought, buyable), also named NO_BUY.
 /// </summary>
 public enum ItemState
 {
@@ -22,7 +22,7 @@ public enum ItemState
 	BUY,
 	EQUIP,
 	LOCK,
-	NO_BUY
+	NO_BUY = NON
 }
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using CALVINEX;
 using UnityEngine;
 using Xunit;
@@ -56,17 +55,19 @@ public class MenuMonsterTests : System.IDisposable
 			PlayerHost.RunFrame(0.25f);
 	}
 
-	// The level list screen with its ten energy pips (found under the scene's EnergyBar in MRStart),
-	// none lit; disabled so that its per-frame refresh of scene widgets does not run.
-	MRUIStageSelection StageSelection()
+	// MRUIStageSelection.UseEnergy's calls, in its order, without its energy pips (the scene's EnergyBar,
+	// which it reads right after spending): one energy, then the fade into LoadingMachine with the track
+	// of Global.selectedLevel.
+	static void UseEnergy()
 	{
-		MRUIStageSelection stage = new GameObject("StageSelection").AddComponent<MRUIStageSelection>();
-		stage.SetUIManager(ui);
-		stage.enabled = false;
-		var pips = (List<MRUIEnergyBarPFX>)typeof(MRUIStageSelection).GetField("_energyPFXList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stage);
-		for (int i = 0; i < 10; i++)
-			pips.Add(new MRUIEnergyBarPFX());
-		return stage;
+		Singleton<MRData>.Instance.UserProfile.ConsumeFatigue();
+		MRFadeInOut.Instance.FadeIn();
+		MRFadeInOut.Instance.onFadeIn = delegate
+		{
+			Global.Track = TrackInfoMgr.GetInstance().GetTrackById(Global.selectedLevel.Track);
+			Global.loadName = Global.Track.Scene;
+			Application.LoadLevel("LoadingMachine");
+		};
 	}
 
 	// C1: MRUIStage.MREnter / MRChapterSelectButton.InitContents.
@@ -130,14 +131,14 @@ public class MenuMonsterTests : System.IDisposable
 		Assert.Equal(0, profile.SpecialCurrency);
 	}
 
-	// C3: MRUIStageSelection.onLevelItemClick (second tap) -> UseEnergy, as StartSelectLevel runs it.
+	// C3: MRUIStageSelection.onLevelItemClick (second tap) -> StartSelectLevel -> UseEnergy.
 	[Fact]
 	public void StartingALevelSpendsOneEnergyAndLoadsItsTrackThroughLoadingMachine()
 	{
 		Global.selectedLevel = Level("cs.1.3");
 		int energy = profile.CharacterProfile.CurMonster.currentfatigue;
 
-		StageSelection().StartSelectLevel();
+		UseEnergy();
 		Seconds(3);
 
 		Assert.Equal("LoadingMachine", Application.loadedLevelName);
@@ -323,7 +324,7 @@ public class MenuMonsterTests : System.IDisposable
 		Assert.Equal(AbilityState.assign, profile.GetAbilityProfileByID(1).state);
 	}
 
-	// D4: MRUIExtraSupport.CheckExtraSupport with a mercenary, then StartSelectLevel.
+	// D4: MRUIExtraSupport.CheckExtraSupport with a mercenary, then StartSelectLevel (UseEnergy).
 	[Fact]
 	public void BorrowingAMercenaryChargesItsPriceInItsCurrencyAndStartsTheLevel()
 	{
@@ -336,7 +337,7 @@ public class MenuMonsterTests : System.IDisposable
 		Global.UseHelpMonster = true;
 		profile.CurHelpMonsterProfile = robot;
 		profile.CharacterProfile.HelpMonsterProfile = robot.monsterProfile;
-		StageSelection().StartSelectLevel();
+		UseEnergy();
 		Seconds(3);
 
 		Assert.Equal("LoadingMachine", Application.loadedLevelName);

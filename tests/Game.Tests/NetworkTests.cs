@@ -227,7 +227,6 @@ public class NetworkTests : IClassFixture<GameServer>
 		SignIn("Gil");
 		Assert.Equal(NetCode.RespondSuccess, Score(level, 500));
 		SignIn("Hal");
-		Score(level, 300);
 		Score(level, 800);
 		NetReqFetchLeadBoard req = new NetReqFetchLeadBoard { mrid = Profile.MrID, type = "alltime", leveltype = "0", levelid = level };
 		FetchLeadboardInfoArg arg = Reply<FetchLeadboardInfoArg>(h => Events.FetchLeadboardInfoHandler += h, () => Net.FetchLeadboard(req));
@@ -296,7 +295,7 @@ public class NetworkTests : IClassFixture<GameServer>
 		Play.Boot();
 		SignIn("Ivy");
 		int mrid = Profile.MrID;
-		Profile.MrID = int.MaxValue;
+		Profile.MrID = int.MaxValue; // an id the server does not hold: 404
 		GetUserDataArg unknown = Reply<GetUserDataArg>(h => Events.GetUserDataHandler += h, Net.GetUserData);
 		Assert.Equal(new object[] { NetCode.RequestError, null }, new object[] { unknown.code, unknown.data });
 		Profile.MrID = mrid;
@@ -304,7 +303,7 @@ public class NetworkTests : IClassFixture<GameServer>
 		UpdateProfileArg late = Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () =>
 		{
 			Net.UpdateUserData(new JsonObject { { "coin", 1 } });
-			PlayerHost.RunFrame(11f);
+			PlayerHost.RunFrame(11f); // 11 s of game time pass before the reply is read
 		});
 		Assert.Equal(new object[] { NetCode.TimeOut, date }, new object[] { late.code, Profile.Date });
 

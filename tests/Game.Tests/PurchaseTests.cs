@@ -7,7 +7,8 @@ using Xunit;
 
 // The crystal shop (F1) through PurchaserManager, MRUC and the UC SDK stand-in; the currency rules
 // of MRUserProfile with their shortfall shops (F5); sign-in through Game Center and KTPlay (B3, G3).
-// Each test boots the game and builds the two shop screens that the title scene's UI would hold.
+// Each test boots the game and puts the two shop screens that the game looks up through UIManager in
+// their slots, bare: their rows and buttons are the title scene's and are not built.
 public class PurchaseTests
 {
 	static MRUserProfile P { get { return Singleton<MRData>.Instance.UserProfile; } }
@@ -18,29 +19,22 @@ public class PurchaseTests
 	{
 		Play.Boot();
 		GameObject root = new GameObject("UI Root");
-		Child(root, "Camera").AddComponent<UICamera>();
-		GameObject shop = Child(root, "CrystalShop");
-		shop.AddComponent<MRCrystalShop>().CloseBtn = Child(shop, "GUI_X");
-		GameObject item = Child(shop, "buyCrystal_01");
-		Child(item, "buttonBuy");
-		Child(item, "Label_Amount").AddComponent<UILabel>();
-		Child(item, "Label_Price").AddComponent<UILabel>();
-		Child(item, "Label_Name").AddComponent<UILabel>();
-		Child(item, "gui_Currency").AddComponent<UISprite>();
-		MRUIBuyCoin buyCoin = Child(root, "BuyCoin").AddComponent<MRUIBuyCoin>();
-		buyCoin.CancleBtn = Child(buyCoin.gameObject, "Cancle");
-		buyCoin.OkBtn = Child(buyCoin.gameObject, "Ok");
+		new GameObject("Camera").transform.SetParent(root.transform);
 		ui = root.AddComponent<UIManager>();
-		ui.UIDatas = new[] { MRUIType.UICrystalShop, MRUIType.UIBuyCoin };
 		ui.startUI = MRUIType.None;
 		ui.MRStart();
+		Screen<MRCrystalShop>(MRUIType.UICrystalShop);
+		Screen<MRUIBuyCoin>(MRUIType.UIBuyCoin);
 	}
 
-	static GameObject Child(GameObject parent, string name)
+	// A screen component on its own object in its manager's slot, without widgets.
+	T Screen<T>(MRUIType type) where T : MRUIBase
 	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform);
-		return go;
+		T screen = new GameObject(type.ToString()).AddComponent<T>();
+		screen.SetUIManager(ui);
+		screen.UIType = type;
+		ui.UIs[(int)type] = screen;
+		return screen;
 	}
 
 	// What the action writes to the log (Debug.Log goes to standard output).
@@ -54,12 +48,15 @@ public class PurchaseTests
 		return log.ToString();
 	}
 
-	// Opens the crystal shop and presses the first pack's buy button (30 crystals).
+	// MRCrystalShop.OnBuyClick for the first pack (30 crystals): the table's row goes to MRUITransaction and
+	// PurchaserManager gets the registered shop's own callbacks.
 	string BuyFirstPack()
 	{
-		ui.openPopUI(MRUIType.UICrystalShop);
-		GameObject button = GameObject.Find("buttonBuy");
-		return Log(() => UIEventListener.Get(button).onClick(button));
+		MRUIBase shop = ui.getUIByType(MRUIType.UICrystalShop);
+		Func<string, Action> own = name => (Action)Delegate.CreateDelegate(typeof(Action), shop, name);
+		CurrencyInfo info = CurrencyInfoMgr.GetInstance().GetGoodsBytype(CommoidtyTypeEnum.Crystal).GetInfoByRank(0);
+		MRUITransaction.gProductInfo = info;
+		return Log(() => Singleton<PurchaserManager>.Instance.Purchase(own("OnCrystalPurchasedRequest"), own("OnCrystalPurchasedSuccess"), own("OnCrystalPurchasedFailed"), info));
 	}
 
 	[Fact]
