@@ -28,13 +28,12 @@ public class PurchaseTests
 	}
 
 	// A screen component on its own object in its manager's slot, without widgets.
-	T Screen<T>(MRUIType type) where T : MRUIBase
+	void Screen<T>(MRUIType type) where T : MRUIBase
 	{
 		T screen = new GameObject(type.ToString()).AddComponent<T>();
 		screen.SetUIManager(ui);
 		screen.UIType = type;
 		ui.UIs[(int)type] = screen;
-		return screen;
 	}
 
 	// What the action writes to the log (Debug.Log goes to standard output).
