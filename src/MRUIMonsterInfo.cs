@@ -1,11 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// Popup over the monster selection with the name and story of the monster selected there.
+/// Popup over the monster selection with the name and story of the monster shown there
+/// (Global.inSelectionMonster, which MRUIMonsterBuy keeps on its selected index and
+/// MRMonsterSelection.GetPrice prices). A locked monster with a price gets a buy button, an owned
+/// monster whose race experience reached its level (CanLevelUp) an upgrade button.
 /// </summary>
 public class MRUIMonsterInfo : MRUIPopBase
 {
     public GameObject CloseBtn;
+    public GameObject BuyBtn;
+    public GameObject UpgradeBtn;
     public UILabel NameLabel;
     public UILabel InfoLabel;
 
@@ -13,20 +18,83 @@ public class MRUIMonsterInfo : MRUIPopBase
     {
         base.MRStart();
         UIEventListener.Get(CloseBtn).onPress = OnCloseBtnPress;
+        UIEventListener.Get(BuyBtn).onPress = OnBuyBtnPress;
+        UIEventListener.Get(UpgradeBtn).onPress = OnUpgradeBtnPress;
     }
 
     public override void MREnter()
     {
         base.MREnter();
-        MRUIMonsterBuy monsterBuy = _uiManager.getUIByType(MRUIType.UIMonsterBuy) as MRUIMonsterBuy;
-        int index = monsterBuy != null ? monsterBuy.SelectMonsterIndex : Singleton<MRData>.Instance.UserProfile.SelectedCharacterId;
-        MonsterInfo info = MonsterInfoMgr.GetInstance().getInfoById(index + Global.MONSTER_INDEX_START);
+        RefreshButtons();
+        MonsterInfo info = MonsterInfoMgr.GetInstance().getInfoById(Global.inSelectionMonster + Global.MONSTER_INDEX_START);
         if (info == null)
         {
             return;
         }
         NameLabel.text = info.Name;
         InfoLabel.text = info.Info;
+    }
+
+    MRCharacterProfile Characters { get { return Singleton<MRData>.Instance.UserProfile.CharacterProfile; } }
+
+    public bool CanBuy()
+    {
+        return !Characters.MonsterUnlock[Global.inSelectionMonster] && MRMonsterSelection.GetPrice().price > 0;
+    }
+
+    public bool CanUpgrade()
+    {
+        return Characters.MonsterUnlock[Global.inSelectionMonster] && Characters.GetMRMonsterProfile(Global.inSelectionMonster + Global.MONSTER_INDEX_START).CanLevelUp;
+    }
+
+    void RefreshButtons()
+    {
+        BuyBtn.SetActive(CanBuy());
+        UpgradeBtn.SetActive(CanUpgrade());
+    }
+
+    /// <summary>
+    /// Charges the price, coins for unlock type 0 and crystals otherwise (as buyMonsterConfirmPress
+    /// reads it); short of it, ConsumeCurrency opens its shop and nothing is charged. The unlock is
+    /// MRUIMonsterBuy.PurchaseMonsterEffect's, called by the button once this is paid.
+    /// </summary>
+    public bool Buy()
+    {
+        MRMonsterSelection.MonsterUnlock price = MRMonsterSelection.GetPrice();
+        return Singleton<MRData>.Instance.UserProfile.ConsumeCurrency(price.unlockType == 0 ? MRCurrencyType.Coin : MRCurrencyType.Crystal, price.price, EventName.unlock + EventName.monster);
+    }
+
+    /// <summary>
+    /// The level the race held back (MRUIWinLose.CheckMonsterLevelUp), for no cost: one level-up
+    /// point, which the stage selection's upgrade hint waits for, and the new level's training rest.
+    /// </summary>
+    public void Upgrade()
+    {
+        Characters.GetMRMonsterProfile(Global.inSelectionMonster + Global.MONSTER_INDEX_START).LevelUp(1);
+        Singleton<MRData>.Instance.UserProfile.saveCharacterProfilesToStorage();
+    }
+
+    private void OnBuyBtnPress(GameObject obj, bool pressed)
+    {
+        if (pressCheck(obj, pressed))
+        {
+            if (Buy())
+            {
+                ((MRUIMonsterBuy)_uiManager.getUIByType(MRUIType.UIMonsterBuy)).PurchaseMonsterEffect();
+                RefreshButtons();
+            }
+            MRAudioManager.Instance.playSound(SoundType.Sound_UI_Select, _uiManager.bgCamera);
+        }
+    }
+
+    private void OnUpgradeBtnPress(GameObject obj, bool pressed)
+    {
+        if (pressCheck(obj, pressed))
+        {
+            Upgrade();
+            RefreshButtons();
+            MRAudioManager.Instance.playSound(SoundType.Sound_UI_Select, _uiManager.bgCamera);
+        }
     }
 
     private void OnCloseBtnPress(GameObject obj, bool pressed)

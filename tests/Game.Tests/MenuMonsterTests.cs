@@ -49,6 +49,16 @@ public class MenuMonsterTests : System.IDisposable
 		return Singleton<MRData>.Instance.UserProfile;
 	}
 
+	// The monster info popup in its slot, bare: its name, story and buttons are MonsterSelection2's.
+	MRUIMonsterInfo InfoScreen()
+	{
+		MRUIMonsterInfo info = new GameObject("MonsterInfo").AddComponent<MRUIMonsterInfo>();
+		info.SetUIManager(ui);
+		info.UIType = MRUIType.UIMonsterInfo;
+		ui.UIs[(int)MRUIType.UIMonsterInfo] = info;
+		return info;
+	}
+
 	static void Seconds(float seconds)
 	{
 		for (float t = 0; t < seconds; t += 0.25f)
@@ -253,6 +263,28 @@ public class MenuMonsterTests : System.IDisposable
 		Assert.Equal(owned, profile.CharacterProfile.Monsters.Count);
 	}
 
+	// D1: MRUIMonsterInfo's buy button, on the monster MRUIMonsterBuy shows: offered for a locked
+	// monster with a price only; Buy charges it, then PurchaseMonsterEffect (MonsterSelection2's
+	// models and boards) unlocks and selects it, here by its profile calls.
+	[Fact]
+	public void TheInfoScreenSellsOnlyALockedMonsterWithAPriceAndChargesItsPrice()
+	{
+		MRUIMonsterInfo info = InfoScreen();
+		Assert.False(info.CanBuy());
+		Global.inSelectionMonster = 3;
+		Assert.False(info.CanBuy());
+		Global.inSelectionMonster = 2;
+		Assert.True(info.CanBuy());
+		profile.AwardCurrency(MRCurrencyType.Crystal, 30);
+
+		Assert.True(info.Buy());
+		profile.UnLockMonster(2);
+		profile.SetCurMonster(2);
+
+		Assert.False(info.CanBuy());
+		Assert.Equal(0, Restart().SpecialCurrency);
+	}
+
 	// D2: MRUIShopMgr.OnBuyBtnPress -> BuyItem.
 	[Fact]
 	public void BuyingGearSpendsItsPriceAndKeepsItEquippedAfterARestart()
@@ -343,6 +375,29 @@ public class MenuMonsterTests : System.IDisposable
 		Assert.Equal("LoadingMachine", Application.loadedLevelName);
 		Assert.Equal("Track_01", Global.loadName);
 		Assert.Equal(0, profile.SpecialCurrency);
+	}
+
+	// E7: a race left the monster at its level's experience with CanLevelUp
+	// (MRUIWinLose.CheckMonsterLevelUp) and sent the player to MRUIMonsterInfo, whose upgrade button
+	// raises the level and starts the new level's training.
+	[Fact]
+	public void UpgradingAMonsterThatCanLevelUpRaisesItsLevelAndStartsItsTraining()
+	{
+		MRUIMonsterInfo info = InfoScreen();
+		MRMonsterProfile monster = profile.CharacterProfile.CurMonster;
+		Assert.False(info.CanUpgrade());
+		monster.CanLevelUp = true;
+		monster.Experience = 100;
+		Assert.True(info.CanUpgrade());
+
+		info.Upgrade();
+
+		monster = Restart().CharacterProfile.CurMonster;
+		Assert.Equal(2, monster.Level);
+		Assert.Equal(1, monster.LevelUpPoint);
+		Assert.False(monster.CanLevelUp);
+		Assert.True(monster.InExercise);
+		Assert.InRange((monster.RestEndTime - UnbiasedTime.Instance.Now()).TotalSeconds, 100, 120);
 	}
 
 	// E8: MRUIWinLose.CheckLevelUp -> MRUserProfile.LootReward.
