@@ -1,12 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// A camera effect placed on the track: doEffectAction plays its animation on the race camera,
-/// once per race until Reset.
+/// A camera effect placed on the track: doEffectAction shakes the race camera, once per race
+/// until Reset.
 /// </summary>
 public class CameraEffectManager : MonoBehaviour
 {
-	public string effectAnimation = "Camera_shake";
 	private bool _played;
 
 	public void MRStart()
@@ -24,7 +23,7 @@ public class CameraEffectManager : MonoBehaviour
 		if (!_played)
 		{
 			_played = true;
-			MRScene.Instance.CameraTrad.PlayAnimationEvent(effectAnimation);
+			MRScene.Instance.CameraTrad.PlayAnimationEvent("Camera_shake");
 		}
 	}
 }

@@ -1,14 +1,7 @@
-using System.Collections.Generic;
-using System.Xml;
-
 /// <summary>
-/// The channel names.
+/// The channel names table: loaded with the others, and nothing reads it.
 /// </summary>
 public class ChannelInfoMgr : InfoMgrBase<ChannelInfoMgr>
 {
-	public List<string> Names = new List<string>();
-
-	public override void Rest() { Names.Clear(); }
-
-	protected override void ParseRow(XmlReader reader) { Names.Add(reader["name"]); }
+	public override void Rest() { }
 }

@@ -1,23 +1,11 @@
-using System.Collections.Generic;
-using System.Xml;
-
 public enum ExchangeType
 {
 }
 
 /// <summary>
-/// The exchange offers, by id.
+/// The exchange offers table: loaded with the others, and nothing reads it.
 /// </summary>
 public class ExchangeInfoMgr : InfoMgrBase<ExchangeInfoMgr>
 {
-	public Dictionary<int, ExchangeInfo> Infos = new Dictionary<int, ExchangeInfo>();
-
-	public override void Rest() { Infos.Clear(); }
-
-	protected override void ParseRow(XmlReader reader)
-	{
-		ExchangeInfo info = new ExchangeInfo();
-		info.parseXML(reader);
-		Infos[info.Id] = info;
-	}
+	public override void Rest() { }
 }

@@ -42,7 +42,7 @@ public enum MusicType
 
 /// <summary>
 /// Sound and music requests of the game. The audio device is not rebuilt, so nothing is heard:
-/// it keeps what is asked (the music track playing, the last sound) and the switches that the
+/// it keeps the music track playing and the switches that the
 /// settings turn (GameManager.MusicOn/SoundOn, Global.Ismute with AudioListener.pause).
 /// </summary>
 public class MRAudioManager : Singleton<MRAudioManager>
@@ -55,22 +55,17 @@ public class MRAudioManager : Singleton<MRAudioManager>
     /// </summary>
     public MusicType? CurrentMusic;
 
-    public SoundType? LastSound;
-
     /// <summary>
     /// The object the music plays at (a camera of the current scene).
     /// </summary>
-    public GameObject MusicListener;
+    private GameObject _musicListener;
 
     /// <summary>
-    /// Muted sounds are dropped; muted music keeps its track, as a muted source keeps playing.
+    /// A sound is over at once: nothing keeps it. Muted music keeps its track, as a muted source
+    /// keeps playing.
     /// </summary>
     public void playSound(SoundType type, GameObject listener)
     {
-        if (SoundOn && !Global.Ismute)
-        {
-            LastSound = type;
-        }
     }
 
     /// <summary>
@@ -78,10 +73,10 @@ public class MRAudioManager : Singleton<MRAudioManager>
     /// </summary>
     public void playMusic(MusicType type, GameObject listener, bool restart = false)
     {
-        if (CurrentMusic == type && MusicListener == listener && !restart)
+        if (CurrentMusic == type && _musicListener == listener && !restart)
             return;
         CurrentMusic = type;
-        MusicListener = listener;
+        _musicListener = listener;
     }
 
     public void StopMusic(MusicType type, GameObject listener)
@@ -89,7 +84,7 @@ public class MRAudioManager : Singleton<MRAudioManager>
         if (CurrentMusic == type)
         {
             CurrentMusic = null;
-            MusicListener = null;
+            _musicListener = null;
         }
     }
 

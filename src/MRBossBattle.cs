@@ -13,9 +13,7 @@ public class MRBossBattle : IMRGamePlay
 
 	public void MRStart() { }
 	public void MRReset() { }
-	public void MRPrepare() { }
 	public void MRUpdate(float time) { }
-	public void MREndRace(int rank) { }
 
 	public void ForwardInLine(float forwardLength)
 	{

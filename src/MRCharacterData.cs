@@ -1,4 +1,8 @@
 using System;
+
+
+
+
 using UnityEngine;
 
 

@@ -2,6 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using CALVINEX;
+
+
 public class CrystalShopItem
 {
     public UILabel _crystalLabel;

@@ -15,7 +15,16 @@ public enum MRCurrencyType
 	Crystal,
 
 	Friendship,
-	Cash, Relive, Currency = Coin, Coins = Coin // Currency and Coins are older names of Coin.
+
+	Cash,
+
+	Relive,
+
+	// Coin as MRSkillSkillTime and the coin loot drop name it.
+
+	Currency = Coin,
+
+	Coins = Coin
 
 }
 

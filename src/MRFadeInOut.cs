@@ -7,7 +7,7 @@ public delegate void FadeCallback();
 /// Full-screen fade overlay. _alphaFadeValue runs from 0 (clear) to 1 (covered) at fadeSpeed per
 /// second of scaled time: FadeIn covers the screen and then calls onFadeIn, FadeOut clears it and
 /// then calls onFadeOut; pause holds the fade where it is. Nothing is drawn here: the overlay
-/// keeps the alpha, the label switch and the tip for whoever reads them.
+/// keeps the alpha for whoever reads it.
 /// </summary>
 public class MRFadeInOut : MonoBehaviour
 {
@@ -36,8 +36,6 @@ public class MRFadeInOut : MonoBehaviour
     public float _alphaFadeValue;
     public bool pause;
     public bool _useWhiteSprite;
-    public bool LabelShown;
-    public string SystemTip;
 
     public FadeCallback onFadeIn;
     public FadeCallback onFadeOut;
@@ -87,7 +85,6 @@ public class MRFadeInOut : MonoBehaviour
 
     public void ShowLabel(bool show)
     {
-        LabelShown = show;
     }
 
     /// <summary>
@@ -95,7 +92,6 @@ public class MRFadeInOut : MonoBehaviour
     /// </summary>
     public void FadeSystemTip(string tip, bool fadeAway)
     {
-        SystemTip = tip;
         Debug.Log("Tip: " + tip);
     }
 

@@ -1,13 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Scenery that fades out while it stands between the camera and the runner: a hit on one of
-/// its colliders fades its renderers to fadeAlpha, no hit brings them back.
+/// Scenery that fades out while it stands between the camera and the runner: the camera tells it
+/// whether one of its colliders was hit. The renderers are not rebuilt, so nothing fades here.
 /// </summary>
 public class MRFadeShader : MonoBehaviour
 {
 	public Collider[] FadeBoxColliders = new Collider[0];
-	public float fadeAlpha = 0.3f;
 
 	public bool CheckCollision(RaycastHit[] hits)
 	{
@@ -23,11 +22,5 @@ public class MRFadeShader : MonoBehaviour
 
 	public void FadeShaderEffect(bool fade)
 	{
-		foreach (Renderer r in GetComponentsInChildren<Renderer>())
-		{
-			Color c = r.material.GetColor("_Color");
-			c.a = fade ? fadeAlpha : 1f;
-			r.material.SetColor("_Color", c);
-		}
 	}
 }

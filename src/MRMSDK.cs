@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using CALVINEX;
+
 public class MRMSDK : Singleton<MRMSDK>
 {
     public bool isLogin = false;

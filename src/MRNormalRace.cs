@@ -6,7 +6,5 @@ public class MRNormalRace : IMRGamePlay
 	public void SetScene(MRScene scene) { }
 	public void MRStart() { }
 	public void MRReset() { }
-	public void MRPrepare() { }
 	public void MRUpdate(float time) { }
-	public void MREndRace(int rank) { }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+
 /// <summary>
 /// One power-up shop entry; holds references to its widgets plus the ability state and skill id it
 /// shows.

@@ -55,14 +55,9 @@ public interface IMRGamePlay
 	void SetScene(MRScene scene);
 	void MRStart();
 	void MRReset();
-	void MRPrepare();
 	void MRUpdate(float time);
-	void MREndRace(int rank);
 }
 
 public interface IMRGamePlayGUI
 {
-	void MRStartGUI();
-	void MRUpdateGUI(float time);
-	void MRResetGUI();
 }

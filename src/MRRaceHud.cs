@@ -40,7 +40,7 @@ public class MRNpcInfo
 /// </summary>
 public class MRFlyEffect
 {
-	public const float FLYTIME = 0.5f;
+	private const float FLYTIME = 0.5f;
 	public bool finished;
 	protected GameObject _object;
 	private Vector3 _from;

@@ -1,4 +1,5 @@
 using UnityEngine;
+
 public partial class MRRunnerController : MonoBehaviour, System.IComparable , ISkillUser{
 
     private void RunnersCollidedHanlder(object sender, MRRunnersCollidedEventArgs args) {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+
 public partial class MRRunnerController : MonoBehaviour, System.IComparable, ISkillUser {
     #region Attack
 	/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+
 public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 {
 	private void RecoverFromHurt()
@@ -919,7 +920,6 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	public static float RATE1_SPEED = 0.8f;
 
-
 	public static float RATE1_ENERGY = 15f;
 
 	public static float RATE2_ENERGY = 30f;
@@ -932,16 +932,11 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	private string _recoverAnim = string.Empty;
 
-
-
-
 	protected int _effectIndex = -1;
-
 
 	protected MRInputManager _manager;
 
 	protected bool _recoverFromHurt;
-
 
 	protected float _dropDownTime = 0.033333335f;
 
@@ -951,17 +946,11 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	protected float _dropDownSpeed = 1.3f;
 
-
-
-
-
 	protected float _gCollosionY = 1f;
-
 
 	public bool _ChaseMusic;
 
 	public string _IdleChaseMusic;
-
 
 	public static float _attackRestraint = 1f;
 
@@ -977,10 +966,6 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	private Vector3 _curPosition = Vector3.one;
 
-
-
-
-
 	public bool IsRender = true;
 
 	public bool CanMoveZHor = true;
@@ -989,13 +974,11 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	public int _comboFlag;
 
-
 	protected bool _hadBoost;
 
 	public AudioClip[] defendHitAudios;
 
 	private bool _isPreventSkillLimit;
-
 
 	protected bool _animationSpeddUp;
 
@@ -1011,18 +994,11 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	protected bool _jumpSpeedUp;
 
-
-
 	protected bool _dashSpeedBuff;
 
 	protected float _talentRecoverTime = 1.5f;
 
-
-
 	private float _intervalDashTime = 1.5f;
-
-
-
 
 	private bool _isSaved;
 
@@ -1040,7 +1016,6 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	protected float _curholdAttackTimeStep_3 = 3.5f;
 
-
 	public float HoldSkillRatedefault = 0.5f;
 
 	private float _holdSkillRate = 0.23f;
@@ -1055,17 +1030,11 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	private Vector2 _ringMeshVecMax = new Vector2(1f, 1.5f);
 
-
-
-
-
 	/// <summary>
 	/// Fraction of a ring's maximum at which it counts as full, needed because the lerp never
 	/// reaches its target.
 	/// </summary>
 	private float _deltaChargeRate = 0.95f;
-
-
 
 	public GameObject _fireEffectObj;
 

@@ -17,7 +17,7 @@ public partial class MRScene : MonoBehaviour
 	/// <summary>
 	/// Lanes are two units apart, with lane 2 at x = 0.
 	/// </summary>
-	public const float TRACKWIDTH = 2f;
+	private const float TRACKWIDTH = 2f;
 	private const float MENUSTAYTIME = 1f;
 
 	#region race state
@@ -38,6 +38,7 @@ public partial class MRScene : MonoBehaviour
 	private int _rank;
 	private float _menuStayTime = MENUSTAYTIME;
 	private bool _affectorShowWarning;
+	private bool MenuStay;
 	private MREventHandler ns = delegate { };
 	#endregion
 
@@ -67,6 +68,8 @@ public partial class MRScene : MonoBehaviour
 	private MRRunnerController[] _controllers = new MRRunnerController[0];
 	private MRTrackLine[] _trackLines = new MRTrackLine[0];
 	private int _triggerDataGroupCount = 1;
+	private GameObject pickupFX;
+	private MRRunnerEquipment equip;
 	#endregion
 
 	#region pools and pairs
@@ -104,12 +107,9 @@ public partial class MRScene : MonoBehaviour
 	#region public fields
 	public GameObject mainRunner;
 	public GameObject pickupZoneGO;
-	public GameObject pickupFX;
-	public MRRunnerEquipment equip;
 	public MRRunnerInfos _runnerInfos;
 	public bool _skyModeStart;
 	public bool InEnding;
-	public bool MenuStay;
 	public bool IsLookFromBack;
 	public int cameraMode = -1;
 	public PlayerControlType playerControl = PlayerControlType.normal;
@@ -143,7 +143,7 @@ public partial class MRScene : MonoBehaviour
 	public float TrackWidth { get { return TRACKWIDTH; } }
 	public bool GamePause { get { return _gamePause; } set { _gamePause = value; } }
 	public bool Paused { get { return _paused; } }
-	public int EndRank { get { return _rank; } }
+	private int EndRank { get { return _rank; } }
 	public int ReviveCount { get { return _reviveCount; } }
 	public bool TutorialMode { get { return _gamePlayType == MRGamePlayType.Tutorial; } }
 	public GameObject InGameGUI { get { return _inGameGUI; } }
@@ -566,7 +566,7 @@ public partial class MRScene : MonoBehaviour
 	/// <summary>
 	/// Special mode: the built trigger groups go back under TriggersZone, available again.
 	/// </summary>
-	public void RecycleTriggerData()
+	private void RecycleTriggerData()
 	{
 		foreach (MRTriggerData data in _triggerDataZone)
 		{

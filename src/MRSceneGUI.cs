@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The race HUD beside the race cameras: it starts the in-game UIManager (which starts every
 /// screen, the results popup too) and holds the HUD panels the race and the tutorial show and
-/// hide. The panels are set in the scene.
+/// hide. The panels are set in the scene; the combo, score and countdown displays are not among
+/// them.
 /// </summary>
 public class MRSceneGUI : MonoBehaviour
 {
@@ -12,10 +13,6 @@ public class MRSceneGUI : MonoBehaviour
 	public GameObject MinimapPanel;
 	public GameObject DashPanel;
 	public GameObject ScoreGoldPanel;
-	public GameObject ComboPanel;
-	public UILabel ComboLabel;
-	public UILabel RewardScoreLabel;
-	public GameObject CountDownPanel;
 	public GameObject TutorialCollecting;
 	public GameObject TutorialSwipeLeft;
 	public GameObject TutorialSwipeRight;
@@ -40,22 +37,17 @@ public class MRSceneGUI : MonoBehaviour
 		}
 	}
 
-	/// <summary>Before the start: no combo and no countdown yet.</summary>
 	public void LeavingGUI()
 	{
-		HidCombo();
-		MRHelper.MRHideController(CountDownPanel);
 	}
 
 	public void StartCountDown()
 	{
-		MRHelper.MRShowController(CountDownPanel);
 	}
 
 	/// <summary>The main runner finished: the in-race panels go.</summary>
 	public void EndRace()
 	{
-		HidCombo();
 		MRHelper.MRHideController(DashPanel);
 		MRHelper.MRHideController(MinimapPanel);
 	}
@@ -63,34 +55,22 @@ public class MRSceneGUI : MonoBehaviour
 	/// <summary>The race is over; the results popup opens itself on the Ended race event.</summary>
 	public void EndedRace()
 	{
-		MRHelper.MRHideController(CountDownPanel);
 	}
 
 	public void Reset()
 	{
-		LeavingGUI();
 		MRHelper.MRShowController(DashPanel);
 	}
 
 	public void ShowCombo(int combo, int coins, int score)
 	{
-		MRHelper.MRShowController(ComboPanel);
-		if (ComboLabel != null)
-		{
-			ComboLabel.text = combo.ToString();
-		}
 	}
 
 	public void HidCombo()
 	{
-		MRHelper.MRHideController(ComboPanel);
 	}
 
 	public void ShowRewardScore(Vector3 position, int score, bool positive)
 	{
-		if (RewardScoreLabel != null)
-		{
-			RewardScoreLabel.text = (positive ? "+" : "-") + score;
-		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+
 #region  ability
 
 

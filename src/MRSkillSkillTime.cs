@@ -1,4 +1,5 @@
 using UnityEngine;
+
 /// <summary>
 /// Skill that sets the skill-time rate from the talent and, at race start, adds the effect value of
 /// an equipped double-time item.

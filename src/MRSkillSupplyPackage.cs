@@ -1,4 +1,5 @@
 using UnityEngine;
+
 /// <summary>
 /// Skill that adds one supply package to the scene counter each time its logic runs.
 /// </summary>

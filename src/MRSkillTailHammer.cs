@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+
 /// <summary>
 /// Hazard that warns the runner's lane, waits out a countdown, then strikes with a tentacle, and
 /// repeats for a set number of strikes.

@@ -8,7 +8,6 @@ using UnityEngine;
 /// </summary>
 public class MRTouchInfo
 {
-	public int fingerId;
 	public Vector2 startPosition;
 	public Vector2 currentPosition;
 	public Vector2 endPosition;
@@ -69,7 +68,7 @@ public class MRMultiTouchManager
 			Vector2 position = touches[i].position;
 			if (i >= _touches.Count)
 			{
-				MRTouchInfo info = new MRTouchInfo { fingerId = i, startPosition = position, currentPosition = position, startTime = Time.time };
+				MRTouchInfo info = new MRTouchInfo { startPosition = position, currentPosition = position, startTime = Time.time };
 				_touches.Add(info);
 				Raise(touchDown, info);
 			}
@@ -103,11 +102,10 @@ public class MRMultiTouchManager
 }
 
 /// <summary>
-/// The mouse as one finger, with the same events as MRMultiTouchManager.
+/// The mouse as one finger, with MRMultiTouchManager's events but touchDown.
 /// </summary>
 public class MRMouseTouchManager
 {
-	public event EventHandler<MRMouseTouchEventArg> touchDown;
 	public event EventHandler<MRMouseTouchEventArg> touchMoved;
 	public event EventHandler<MRMouseTouchEventArg> touchEnded;
 	public event EventHandler<MRMouseTouchEventArg> swiped;
@@ -120,7 +118,6 @@ public class MRMouseTouchManager
 		if (Input.GetMouseButtonDown(0))
 		{
 			_touch = new MRTouchInfo { startPosition = position, currentPosition = position, startTime = Time.time };
-			Raise(touchDown, _touch);
 		}
 		if (_touch == null)
 		{

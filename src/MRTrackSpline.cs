@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+
 /// <summary>
 /// Builds the route for the current level and answers position, direction and length queries along
 /// it. Normal levels read the route from this object's mesh; Special levels join pooled track

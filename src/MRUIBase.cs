@@ -134,5 +134,4 @@ public interface IMRUIProcessor
 
 public interface IMRButtonContent
 {
-    void MRStart(IMRUIProcessor processor);
 }

@@ -13,8 +13,8 @@ public class MRUIBuyCoin : MRUITopBase
 
     public GameObject CancleBtn;
     public GameObject OkBtn;
-    public UILabel CoinLabel;
-    public UILabel CrystalLabel;
+    [SerializeField] private UILabel _coinLabel;
+    [SerializeField] private UILabel _crystalLabel;
 
     public int _coincost;
     public bool _isPopUI;
@@ -35,8 +35,8 @@ public class MRUIBuyCoin : MRUITopBase
         CurrencyInfo pack = coins != null ? coins.GetInfoByRank(0) : null;
         // Rounded up, so the player never pays less than the pack's rate.
         _crystalcost = pack != null && pack.GetCoins > 0 ? (_coincost * pack.SpendCrystals + pack.GetCoins - 1) / pack.GetCoins : 0;
-        if (CoinLabel != null) CoinLabel.text = _coincost.ToString();
-        if (CrystalLabel != null) CrystalLabel.text = _crystalcost.ToString();
+        if (_coinLabel != null) _coinLabel.text = _coincost.ToString();
+        if (_crystalLabel != null) _crystalLabel.text = _crystalcost.ToString();
     }
 
     private void OnOkBtnPress(GameObject obj, bool pressed)

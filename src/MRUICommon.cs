@@ -3,6 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using CALVINEX;
+
 /// <summary>
 /// HUD shown over the monster selection scene. It keeps the coin, crystal and tries labels and
 /// their gain/loss popups, the player level and experience, the selected monster's XP bars, the ten

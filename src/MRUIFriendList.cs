@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using CALVINEX;
 using UnityEngine.SocialPlatforms;
+
+
 /// <summary>
 /// Leaderboard popup. Each request caches its parsed reply for 300 seconds under a key built from
 /// the request; profile pictures are cached for 600 seconds.

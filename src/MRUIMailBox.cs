@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using CALVINEX;
+
 public class MRUIMailBox : MRUIPopBase
 {
     private const string FriendTextureStr = "FriendTextureStr_";

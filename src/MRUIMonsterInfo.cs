@@ -8,18 +8,18 @@ using UnityEngine;
 /// </summary>
 public class MRUIMonsterInfo : MRUIPopBase
 {
-    public GameObject CloseBtn;
-    public GameObject BuyBtn;
-    public GameObject UpgradeBtn;
-    public UILabel NameLabel;
-    public UILabel InfoLabel;
+    [SerializeField] private GameObject _closeBtn;
+    [SerializeField] private GameObject _buyBtn;
+    [SerializeField] private GameObject _upgradeBtn;
+    [SerializeField] private UILabel _nameLabel;
+    [SerializeField] private UILabel _infoLabel;
 
     public override void MRStart()
     {
         base.MRStart();
-        UIEventListener.Get(CloseBtn).onPress = OnCloseBtnPress;
-        UIEventListener.Get(BuyBtn).onPress = OnBuyBtnPress;
-        UIEventListener.Get(UpgradeBtn).onPress = OnUpgradeBtnPress;
+        UIEventListener.Get(_closeBtn).onPress = OnCloseBtnPress;
+        UIEventListener.Get(_buyBtn).onPress = OnBuyBtnPress;
+        UIEventListener.Get(_upgradeBtn).onPress = OnUpgradeBtnPress;
     }
 
     public override void MREnter()
@@ -31,8 +31,8 @@ public class MRUIMonsterInfo : MRUIPopBase
         {
             return;
         }
-        NameLabel.text = info.Name;
-        InfoLabel.text = info.Info;
+        _nameLabel.text = info.Name;
+        _infoLabel.text = info.Info;
     }
 
     MRCharacterProfile Characters { get { return Singleton<MRData>.Instance.UserProfile.CharacterProfile; } }
@@ -49,8 +49,8 @@ public class MRUIMonsterInfo : MRUIPopBase
 
     void RefreshButtons()
     {
-        BuyBtn.SetActive(CanBuy());
-        UpgradeBtn.SetActive(CanUpgrade());
+        _buyBtn.SetActive(CanBuy());
+        _upgradeBtn.SetActive(CanUpgrade());
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using CALVINEX;
+
 //this UI handling gifts from friend-list
 public class MRUIReceiveGift : MRUIPopBase
 {

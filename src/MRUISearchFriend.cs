@@ -7,22 +7,22 @@ using CALVINEX;
 /// </summary>
 public class MRUISearchFriend : MRUIPopBase
 {
-    public UIInput IdInput;
-    public GameObject SearchBtn;
-    public GameObject AddBtn;
-    public GameObject CloseBtn;
-    public GameObject ResultObj;
-    public UILabel NameLabel;
-    public UILabel LevelLabel;
+    [SerializeField] private UIInput _idInput;
+    [SerializeField] private GameObject _searchBtn;
+    [SerializeField] private GameObject _addBtn;
+    [SerializeField] private GameObject _closeBtn;
+    [SerializeField] private GameObject _resultObj;
+    [SerializeField] private UILabel _nameLabel;
+    [SerializeField] private UILabel _levelLabel;
 
     private int _friendId;
 
     public override void MRStart()
     {
         base.MRStart();
-        UIEventListener.Get(SearchBtn).onPress = OnSearchBtnPress;
-        UIEventListener.Get(AddBtn).onPress = OnAddBtnPress;
-        UIEventListener.Get(CloseBtn).onPress = OnCloseBtnPress;
+        UIEventListener.Get(_searchBtn).onPress = OnSearchBtnPress;
+        UIEventListener.Get(_addBtn).onPress = OnAddBtnPress;
+        UIEventListener.Get(_closeBtn).onPress = OnCloseBtnPress;
         Singleton<MREventSystem>.Instance.SearchFriendInfoHandler += HandlerSearchFriend;
     }
 
@@ -38,8 +38,8 @@ public class MRUISearchFriend : MRUIPopBase
     {
         base.MREnter();
         _friendId = 0;
-        IdInput.value = string.Empty;
-        ResultObj.SetActive(false);
+        _idInput.value = string.Empty;
+        _resultObj.SetActive(false);
     }
 
     private void OnSearchBtnPress(GameObject obj, bool pressed)
@@ -49,8 +49,8 @@ public class MRUISearchFriend : MRUIPopBase
             return;
         }
         int id;
-        ResultObj.SetActive(false);
-        if (int.TryParse(IdInput.value.Trim(), out id) && id != Singleton<MRData>.Instance.UserProfile.MrID)
+        _resultObj.SetActive(false);
+        if (int.TryParse(_idInput.value.Trim(), out id) && id != Singleton<MRData>.Instance.UserProfile.MrID)
         {
             _friendId = id;
             Singleton<NetRequestManager>.Instance.SearchFriend(id);
@@ -67,9 +67,9 @@ public class MRUISearchFriend : MRUIPopBase
         }
         if (arg.code == NetCode.RespondSuccess && arg.data != null)
         {
-            NameLabel.text = arg.data.nickname;
-            LevelLabel.text = arg.data.level.ToString();
-            ResultObj.SetActive(true);
+            _nameLabel.text = arg.data.nickname;
+            _levelLabel.text = arg.data.level.ToString();
+            _resultObj.SetActive(true);
         }
         else
         {

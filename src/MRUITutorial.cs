@@ -10,8 +10,8 @@ using System.Collections.Generic;
 /// </summary>
 public class MRUITutorial : MRUIPopBase, UIManager.Listener
 {
-    public UILabel DialogLabel;
-    public GameObject Hand;
+    [SerializeField] private UILabel _dialogLabel;
+    [SerializeField] private GameObject _hand;
 
     private MRUITutorialStep _currentStep;
     private List<Collider> _disabledColliders = new List<Collider>();
@@ -37,8 +37,8 @@ public class MRUITutorial : MRUIPopBase, UIManager.Listener
         StopAllCoroutines();
         _currentStep = null;
         EnableAllButtons();
-        Hand.SetActive(false);
-        DialogLabel.gameObject.SetActive(false);
+        _hand.SetActive(false);
+        _dialogLabel.gameObject.SetActive(false);
     }
 
     /// <summary>
@@ -139,13 +139,13 @@ public class MRUITutorial : MRUIPopBase, UIManager.Listener
 
         public override IEnumerator Run(MRUITutorial tutorial)
         {
-            tutorial.DialogLabel.gameObject.SetActive(true);
+            tutorial._dialogLabel.gameObject.SetActive(true);
             foreach (string text in _texts)
             {
-                tutorial.DialogLabel.text = text;
+                tutorial._dialogLabel.text = text;
                 yield return tutorial.WaitForTap();
             }
-            tutorial.DialogLabel.gameObject.SetActive(false);
+            tutorial._dialogLabel.gameObject.SetActive(false);
         }
     }
 
@@ -178,8 +178,8 @@ public class MRUITutorial : MRUIPopBase, UIManager.Listener
             tutorial.DisableAllButtonsExcept(button);
             if (_handNormalClick)
             {
-                tutorial.Hand.transform.position = button.transform.position;
-                tutorial.Hand.SetActive(true);
+                tutorial._hand.transform.position = button.transform.position;
+                tutorial._hand.SetActive(true);
             }
             _clicked = false;
             UIEventListener.Get(button).onClick -= OnClick;
@@ -189,7 +189,7 @@ public class MRUITutorial : MRUIPopBase, UIManager.Listener
                 yield return null;
             }
             UIEventListener.Get(button).onClick -= OnClick;
-            tutorial.Hand.SetActive(false);
+            tutorial._hand.SetActive(false);
         }
 
         private void OnClick(GameObject go) { _clicked = true; }

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using CALVINEX;
+
 using Object = UnityEngine.Object;
 
 public class MRUIWinLose : MRUIPopBase

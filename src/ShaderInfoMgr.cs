@@ -1,14 +1,8 @@
-using System.Collections.Generic;
-using System.Xml;
-
 /// <summary>
-/// The shader names (one node per shader, as MRHelper.CreateShaderXML writes them).
+/// The shader names table (as MRHelper.CreateShaderXML writes it): loaded with the others, and
+/// nothing reads it.
 /// </summary>
 public class ShaderInfoMgr : InfoMgrBase<ShaderInfoMgr>
 {
-	public List<string> Names = new List<string>();
-
-	public override void Rest() { Names.Clear(); }
-
-	protected override void ParseRow(XmlReader reader) { Names.Add(reader["name"]); }
+	public override void Rest() { }
 }

@@ -16,17 +16,17 @@ public class TalentInfo
 /// </summary>
 public class TalentInfoMgr : InfoMgrBase<TalentInfoMgr>
 {
-	public Dictionary<int, TalentInfo> Infos = new Dictionary<int, TalentInfo>();
+	Dictionary<int, TalentInfo> _infos = new Dictionary<int, TalentInfo>();
 
-	public override void Rest() { Infos.Clear(); }
+	public override void Rest() { _infos.Clear(); }
 
 	protected override void ParseRow(XmlReader r)
 	{
 		TalentInfo info = new TalentInfo { ID = XmlRow.Int(r, "ID"), Type = XmlRow.Enum(r, "Type", TatentType.None), SType = XmlRow.Enum(r, "SType", MRSkillType.Total) };
-		Infos[info.ID] = info;
+		_infos[info.ID] = info;
 	}
 
-	public TalentInfo GetInfoById(int id) { return Find(Infos, id); }
+	public TalentInfo GetInfoById(int id) { return Find(_infos, id); }
 }
 
 /// <summary>

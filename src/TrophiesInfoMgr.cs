@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Xml;
-
 public enum ObjectiveCondition
 {
 }
@@ -10,18 +7,9 @@ public enum ObjectiveReward
 }
 
 /// <summary>
-/// The trophies, by id.
+/// The trophies table: loaded with the others, and nothing reads it.
 /// </summary>
 public class TrophiesInfoMgr : InfoMgrBase<TrophiesInfoMgr>
 {
-	public Dictionary<int, TrophiesInfo> Infos = new Dictionary<int, TrophiesInfo>();
-
-	public override void Rest() { Infos.Clear(); }
-
-	protected override void ParseRow(XmlReader reader)
-	{
-		TrophiesInfo info = new TrophiesInfo();
-		info.parseXML(reader);
-		Infos[info.Id] = info;
-	}
+	public override void Rest() { }
 }

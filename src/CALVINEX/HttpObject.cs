@@ -1,5 +1,6 @@
 using System.Net;
 using UnityEngine;
+
 namespace CALVINEX
 {
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the Fast Shadows asset's FS_ShadowManager: the shared manager object, made on first use; no shadows are drawn.
+// Stand-in for the shadow plug-in's FS_ShadowManager: the shared manager object, made on first use; no shadows are drawn.
 using UnityEngine;
 
 public class FS_ShadowManager : MonoBehaviour

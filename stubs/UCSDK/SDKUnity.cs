@@ -1,4 +1,4 @@
-// Stand-in for the UC (9game) Unity SDK (SDKUnityCore, SDKUnityProtocolKeys, SDKUnityCallbackListener): there is no
+// Stand-in for the UC channel SDK (SDKUnityCore, SDKUnityProtocolKeys, SDKUnityCallbackListener): there is no
 // UC account or payment here. Results come back as the SDK sends them: a message to the object named at init.
 using System;
 using UnityEngine;

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
 
-	public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+	public enum AnimatorCullingMode { AlwaysAnimate = 0 }
 
 	public class AnimationClip : Object
 	{

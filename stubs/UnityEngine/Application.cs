@@ -12,16 +12,12 @@ namespace UnityEngine
 		static string Folder(string name) { string path = dataPath + "/" + name; Directory.CreateDirectory(path); return path; }
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static string version { get { return "1.0"; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		public static int loadedLevel { get { return PlayerHost.loadedLevel; } }
 		public static string loadedLevelName { get { return PlayerHost.SceneName(PlayerHost.loadedLevel); } }
-		public static int levelCount { get { return PlayerHost.SceneCount; } }
 		public static bool isLoadingLevel { get { return PlayerHost.IsLoading; } }
 
 		// The level is loaded at the end of the frame.
@@ -36,12 +32,11 @@ namespace UnityEngine
 		}
 
 		public static void Quit() { PlayerHost.QuitRequested = true; }
-		public static void OpenURL(string url) { }
 		public static void CaptureScreenshot(string filename) { }
 		public static void CaptureScreenshot(string filename, int superSize) { }
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

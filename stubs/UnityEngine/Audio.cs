@@ -18,8 +18,6 @@ namespace UnityEngine
 		public bool isPlaying { get { return _playing && (loop || (clip != null && Time.time - _startTime < clip.length)); } }
 		public void Play() { _playing = true; _startTime = Time.time; }
 		public void Stop() { _playing = false; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	public class AudioListener : Behaviour

@@ -19,8 +19,6 @@ namespace UnityEngine
 		public void SetMinMax(Vector3 min, Vector3 max) { extentsValue = (max - min) * 0.5f; centerValue = min + extentsValue; }
 		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
 		public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
-		public void Expand(float amount) { extentsValue += new Vector3(amount, amount, amount) * 0.5f; }
-		public void Expand(Vector3 amount) { extentsValue += amount * 0.5f; }
 		public bool Contains(Vector3 p)
 		{
 			Vector3 lo = min, hi = max;
@@ -31,8 +29,6 @@ namespace UnityEngine
 			Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
 			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
 		}
-		public Vector3 ClosestPoint(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
-		public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
 		public override string ToString() { return "Center: " + centerValue + ", Extents: " + extentsValue; }
 	}
 }

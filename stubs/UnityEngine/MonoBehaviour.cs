@@ -29,8 +29,7 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) { foreach (Coroutine c in routines.ToArray()) if (c.methodName == methodName) c.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in routines.ToArray()) c.Stop(); }
 
-		public void Invoke(string methodName, float time) { PlayerHost.AddInvoke(this, methodName, time, 0f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerHost.AddInvoke(this, methodName, time, repeatRate); }
+		public void Invoke(string methodName, float time) { PlayerHost.AddInvoke(this, methodName, time); }
 		public void CancelInvoke() { PlayerHost.CancelInvokes(this, null); }
 		public void CancelInvoke(string methodName) { PlayerHost.CancelInvokes(this, methodName); }
 		public bool IsInvoking() { return PlayerHost.IsInvoking(this, null); }

@@ -14,7 +14,7 @@ namespace UnityEngine
 	/// destroys.</summary>
 	public static class PlayerHost
 	{
-		sealed class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; public bool cancelled; }
+		sealed class Invocation { public MonoBehaviour owner; public string method; public float at; public bool cancelled; }
 		sealed class SceneLoad : AsyncOperation { public int index; }
 
 		static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
@@ -282,9 +282,9 @@ namespace UnityEngine
 
 		// ---- Invoke ----
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
 		{
-			invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + delay, repeat = repeat });
+			invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + delay });
 		}
 		internal static void CancelInvokes(MonoBehaviour owner, string method)
 		{
@@ -301,7 +301,7 @@ namespace UnityEngine
 			{
 				if (i.cancelled || i.at > Time.time) continue;
 				if (i.owner.destroyed) { i.cancelled = true; continue; }
-				if (i.repeat > 0) i.at += i.repeat; else i.cancelled = true;
+				i.cancelled = true;
 				if (FindMethod(i.owner.GetType(), i.method, 0) == null)
 					Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
 				else Send(i.owner, i.method);
@@ -311,7 +311,6 @@ namespace UnityEngine
 
 		// ---- scenes ----
 
-		internal static int SceneCount { get { return scenes.Count; } }
 		internal static string SceneName(int index) { return index >= 0 && index < scenes.Count ? scenes[index].name : ""; }
 		internal static int SceneIndex(string name) { return scenes.FindIndex(s => s.name == name); }
 		internal static bool IsLoading { get { return pendingLoad >= 0 || asyncLoads.Count > 0; } }

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public static float unscaledTime { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float realtimeSinceStartup { get { return (float)PlayerHost.Clock(); } }
 		public static float timeSinceLevelLoad { get { return time - PlayerHost.levelLoadTime; } }
 

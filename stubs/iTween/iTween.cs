@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-    public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInCubic, easeInQuart, easeOutQuart, easeInOutQuart,
+    public enum EaseType { linear, easeOutQuad, easeInOutQuad, easeInCubic, easeInQuart, easeOutQuart, easeInOutQuart,
         easeOutQuint, easeOutExpo, easeInCirc, easeOutCirc, easeInBack, easeOutBack, easeInOutBack }
 
     private Hashtable args;

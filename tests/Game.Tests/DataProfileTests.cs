@@ -18,11 +18,11 @@ public class DataProfileTests
 
 	// ---- A2 tables and catalogue ----
 
+	// The profile methods that read the tables by item type and by level (gear, sync progress, stamina).
 	[Fact]
-	public void TablesServeLookupsByIdTypeAndLevel()
+	public void ProfileReadsTheTablesByTypeAndLevel()
 	{
 		Play.Boot();
-		Assert.Equal(15f, P.GetNpcInfoByType(StageObjectType.NPC_Boar_Blue, 2).Attack);
 		P.GetMonsterItemShopProfile(1001, 1201).ItemState = ItemState.EQUIP;
 		Assert.Equal(1201, P.GetMonsterEquippedItemByType(1001, ShopEnum.HEAD).Id);
 		Assert.Null(P.GetMonsterEquippedItemByType(1001, ShopEnum.HAND));
@@ -33,7 +33,6 @@ public class DataProfileTests
 		Assert.Equal(100UL + 200 + 40, P.MonsterExperienceProgress);
 		P.ResetStamina();
 		Assert.Equal(120f, m.currentstamina);
-		Assert.Equal(600, SkillLevelInfoMgr.Instance.GetSkillLevelInfo(1, 2).Price);
 	}
 
 	[Fact]

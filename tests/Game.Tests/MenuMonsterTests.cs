@@ -9,7 +9,7 @@ using Xunit;
 /// in scenes that are not in the repository, so most tests make the profile calls a handler makes,
 /// in its order; handlers that run without scene content are called themselves.
 /// </summary>
-public class MenuMonsterTests : System.IDisposable
+public class MenuMonsterTests
 {
 	MRUserProfile profile;
 	UIManager ui;
@@ -17,7 +17,6 @@ public class MenuMonsterTests : System.IDisposable
 	public MenuMonsterTests()
 	{
 		Play.Boot();
-		Global.UseHelpMonster = false;
 		Global.inSelectionMonster = 0;
 		profile = Singleton<MRData>.Instance.UserProfile;
 		// The menu's manager with the camera its MRStart looks up and the coin-shortfall dialog
@@ -31,12 +30,6 @@ public class MenuMonsterTests : System.IDisposable
 		ui = root.AddComponent<UIManager>();
 		ui.UIDatas = new[] { MRUIType.UIBuyCoin };
 		ui.MRStart();
-	}
-
-	// A borrowed helper would replace the player's monster in later races.
-	public void Dispose()
-	{
-		Global.UseHelpMonster = false;
 	}
 
 	static ChapterInfo Chapter(int id) { return CampaignInfoMgr.GetInstance().GetChapterById(id); }
@@ -116,7 +109,10 @@ public class MenuMonsterTests : System.IDisposable
 		Assert.Equal(2, second.UnlockChapterByStar(Chapter(1), 0));
 	}
 
-	// C2: MRChapterSelectButton.okConfirmClick -> UnlockChapter.
+	// C2: MRChapterSelectButton.okConfirmClick charges the tile's price (the chapter's), then
+	// UnlockChapter redraws the tile from its scene widgets before it flags the chapter's first level
+	// as bought and saves it: here that flag and its profile calls, without the in-memory clearing of
+	// the level's Requirement, so the chapter opens only through the saved flag.
 	[Fact]
 	public void UnlockingAChapterWithCurrencySpendsItsPriceAndKeepsItOpenAfterARestart()
 	{
@@ -126,11 +122,10 @@ public class MenuMonsterTests : System.IDisposable
 
 		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Coin, chapter.UnlockCoin, string.Empty) &&
 			profile.ConsumeCurrency(MRCurrencyType.Crystal, chapter.UnlockCrystal, "unlock chapter"));
-		LevelInfo level = chapter.Levels[1];
-		level.Requirement = "none";
-		MRLevelProfile levelProfile = profile.GetLevelProfile(level);
+		MRLevelProfile levelProfile = profile.GetLevelProfile(chapter.Levels[1]);
 		levelProfile.isCurrencyUnlock = true;
 		profile.saveSingleLevelProfilesToStorage(levelProfile);
+		Assert.False(profile.IsChapterLocked(chapter));
 
 		profile = Restart();
 		Assert.False(profile.IsChapterLocked(Chapter(2)));
@@ -215,37 +210,14 @@ public class MenuMonsterTests : System.IDisposable
 	}
 
 	// C5: MRUIModeSelection.ChallengeModeClick and MRUIEndlessSelection.EnterintoEndlessMode open a
-	// chapter's endless race only once its last level is unlocked.
+	// chapter's endless race only once its last level is unlocked, not once the chapter is open
+	// (a completed level unlocking the next is C1's).
 	[Fact]
-	public void ChallengeModeOpensOnceTheLastLevelOfTheChapterIsUnlocked()
+	public void ChallengeModeStaysClosedInAnOpenChapterUntilItsLastLevelIsUnlocked()
 	{
 		Dictionary<int, LevelInfo> levels = CampaignInfoMgr.GetInstance().GetLevelsByChapter(1);
+		Assert.False(profile.IsChapterLocked(Chapter(1)));
 		Assert.True(profile.IsLevelLocked(levels[levels.Count]));
-
-		profile.SetLevelComplete(levels[levels.Count - 1], true);
-
-		Assert.False(profile.IsLevelLocked(levels[levels.Count]));
-	}
-
-	// D1: MRUIMonsterBuy.onBoardClick / PurchaseMonsterEffect; the price from MRMonsterSelection.
-	[Fact]
-	public void BuyingAMonsterSpendsItsPriceUnlocksItAndMakesItTheCurrentMonster()
-	{
-		Global.inSelectionMonster = 2;
-		MRMonsterSelection.MonsterUnlock price = MRMonsterSelection.GetPrice();
-		Assert.Equal(1, price.unlockType);
-		Assert.Equal(30, price.price);
-		profile.AwardCurrency(MRCurrencyType.Crystal, price.price);
-
-		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Crystal, price.price, "monster"));
-		profile.UnLockMonster(2);
-		profile.SetCurMonster(2);
-
-		profile = Restart();
-		Assert.True(profile.CharacterProfile.MonsterUnlock[2]);
-		Assert.Equal(2, profile.SelectedCharacterId);
-		Assert.Equal(1003, profile.CharacterProfile.CurMonster.MonsterID);
-		Assert.Equal(0, profile.SpecialCurrency);
 	}
 
 	// D1: a monster won by a level has no price; unlocking one already owned adds no copy.
@@ -263,11 +235,12 @@ public class MenuMonsterTests : System.IDisposable
 		Assert.Equal(owned, profile.CharacterProfile.Monsters.Count);
 	}
 
-	// D1: MRUIMonsterInfo's buy button, on the monster MRUIMonsterBuy shows: offered for a locked
-	// monster with a price only; Buy charges it, then PurchaseMonsterEffect (MonsterSelection2's
-	// models and boards) unlocks and selects it, here by its profile calls.
+	// D1: MRUIMonsterBuy.onBoardClick opens MRUIMonsterInfo for a priced monster; its buy button is
+	// offered for a locked monster with a price only; Buy charges MRMonsterSelection's price (30
+	// crystals), then PurchaseMonsterEffect (MonsterSelection2's models and boards) unlocks and selects
+	// it, here by its profile calls.
 	[Fact]
-	public void TheInfoScreenSellsOnlyALockedMonsterWithAPriceAndChargesItsPrice()
+	public void BuyingAMonsterChargesItsPriceUnlocksItAndMakesItTheCurrentMonster()
 	{
 		MRUIMonsterInfo info = InfoScreen();
 		Assert.False(info.CanBuy());
@@ -282,7 +255,10 @@ public class MenuMonsterTests : System.IDisposable
 		profile.SetCurMonster(2);
 
 		Assert.False(info.CanBuy());
-		Assert.Equal(0, Restart().SpecialCurrency);
+		profile = Restart();
+		Assert.Equal(2, profile.SelectedCharacterId);
+		Assert.Equal(1003, profile.CharacterProfile.CurMonster.MonsterID);
+		Assert.Equal(0, profile.SpecialCurrency);
 	}
 
 	// D2: MRUIShopMgr.OnBuyBtnPress -> BuyItem.
@@ -356,24 +332,16 @@ public class MenuMonsterTests : System.IDisposable
 		Assert.Equal(AbilityState.assign, profile.GetAbilityProfileByID(1).state);
 	}
 
-	// D4: MRUIExtraSupport.CheckExtraSupport with a mercenary, then StartSelectLevel (UseEnergy).
+	// D4: MRUIExtraSupport.CheckExtraSupport with a mercenary charges the price of its level in its
+	// currency; then it sets the helper and calls StartSelectLevel, the level start of C3.
 	[Fact]
-	public void BorrowingAMercenaryChargesItsPriceInItsCurrencyAndStartsTheLevel()
+	public void BorrowingAMercenaryChargesThePriceOfItsLevelInItsCurrency()
 	{
 		MRHelpMonsterProfile robot = profile.RobotHelpMonsterProfile[1];
 		HelpMonsterInfo info = HelpMonsterInfoMgr.GetInstance().GetHelpMonsterInfoByLevel(robot.level);
-		profile.AwardCurrency(MRCurrencyType.Crystal, info.Cost);
-		Global.selectedLevel = Level("cs.1.3");
+		profile.AwardCurrency(MRCurrencyType.Crystal, 5);
 
 		Assert.True(profile.ConsumeCurrency((MRCurrencyType)info.CurrencyType, info.Cost, EventName.extrasupport));
-		Global.UseHelpMonster = true;
-		profile.CurHelpMonsterProfile = robot;
-		profile.CharacterProfile.HelpMonsterProfile = robot.monsterProfile;
-		UseEnergy();
-		Seconds(3);
-
-		Assert.Equal("LoadingMachine", Application.loadedLevelName);
-		Assert.Equal("Track_01", Global.loadName);
 		Assert.Equal(0, profile.SpecialCurrency);
 	}
 

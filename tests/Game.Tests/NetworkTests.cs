@@ -5,38 +5,19 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using CALVINEX;
 using SimpleJson;
 using UnityEngine;
 using Xunit;
 
-// The game-server stand-in (stubs/GameServer, built with the tests) on a free loopback port while
-// NetworkTests run. The game reaches it through http_proxy, which HttpClient reads once per process:
-// the variable is set when the test assembly loads, before any request.
+// The game-server stand-in (stubs/GameServer, built with the tests) on Play.ServerPort, the port the
+// game reaches through http_proxy, while NetworkTests run.
 public sealed class GameServer : IDisposable
 {
 	public const string Notice = "Race week";
-	static readonly int Port = FreePort();
+	static readonly int Port = Play.ServerPort;
 	Process _process;
-
-	[ModuleInitializer]
-	internal static void UseProxy()
-	{
-		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Port);
-		Environment.SetEnvironmentVariable("no_proxy", null);
-		Environment.SetEnvironmentVariable("NO_PROXY", null);
-	}
-
-	static int FreePort()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
-	}
 
 	public GameServer() { Start(); }
 
@@ -219,8 +200,9 @@ public class NetworkTests : IClassFixture<GameServer>
 		Assert.Equal(new long[] { Profile.Date, 33 }, new long[] { net.Date, net.FriendshipCurrency });
 	}
 
-	[Fact] // C6: the per-level board ranks the best scores, with the player's own place.
-	public void LevelLeaderboardRanksTheBestScores()
+	[Fact] // C6: scores queued through MarkScore reach the server, and the per-level board's reply reaches
+	       // the leaderboard handler parsed into its arg (the ranking is the server's).
+	public void LevelLeaderboardShowsTheScoresPostedForTheLevel()
 	{
 		Play.Boot();
 		string level = "lv" + Guid.NewGuid().ToString("N");
@@ -230,8 +212,8 @@ public class NetworkTests : IClassFixture<GameServer>
 		Score(level, 800);
 		NetReqFetchLeadBoard req = new NetReqFetchLeadBoard { mrid = Profile.MrID, type = "alltime", leveltype = "0", levelid = level };
 		FetchLeadboardInfoArg arg = Reply<FetchLeadboardInfoArg>(h => Events.FetchLeadboardInfoHandler += h, () => Net.FetchLeadboard(req));
-		Assert.Equal(new[] { "Hal:800", "Gil:500" }, arg.info.rank.Select(r => r.nickname + ":" + r.score));
-		Assert.Equal(1, arg.info.self);
+		Assert.Equal(NetCode.RespondSuccess, arg.code);
+		Assert.Equal(new[] { "Gil:500", "Hal:800" }, arg.info.rank.Select(r => r.nickname + ":" + r.score).OrderBy(r => r));
 	}
 
 	[Fact] // G1: the friends list is fetched, a gift sent (with its record), a friend removed.

@@ -1,3 +1,7 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -6,6 +10,28 @@ using Xunit;
 
 static class Play
 {
+	// The game's requests go through http_proxy to this free loopback port, where NetworkTests' game
+	// server or ShopTests' listener answers. HttpClient reads the variable once per process: it is set
+	// when the test assembly loads, before any request.
+	public static readonly int ServerPort = FreePort();
+
+	[ModuleInitializer]
+	internal static void UseProxy()
+	{
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ServerPort);
+		Environment.SetEnvironmentVariable("no_proxy", null);
+		Environment.SetEnvironmentVariable("NO_PROXY", null);
+	}
+
+	static int FreePort()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
 	// A fresh player with the game's scene table; scene 0 ("MainRouter") boots the game.
 	public static void Boot(bool firstRun = true)
 	{

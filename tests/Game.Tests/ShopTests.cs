@@ -91,10 +91,10 @@ public class ShopTests
 	}
 
 	// The request lines the game sends to the game server while frames run, until one names the route. They
-	// reach a listener on the http_proxy port (set for the test run in NetworkTests.cs), which answers nothing.
+	// reach a listener on Play.ServerPort (the http_proxy port), which answers nothing.
 	static List<string> Sent(Action action, string route)
 	{
-		TcpListener proxy = new TcpListener(IPAddress.Loopback, new Uri(Environment.GetEnvironmentVariable("http_proxy")).Port);
+		TcpListener proxy = new TcpListener(IPAddress.Loopback, Play.ServerPort);
 		List<TcpClient> clients = new List<TcpClient>();
 		List<string> lines = new List<string>();
 		proxy.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
