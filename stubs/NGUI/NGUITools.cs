@@ -1,39 +1,32 @@
-// Stand-in for NGUI's NGUITools and NGUIDebug: active states and layers of object trees, and debug output.
+// Stand-in for NGUI's NGUITools and NGUIDebug: showing/hiding objects, moving object trees to a layer, and a debug line.
 using UnityEngine;
 
 public static class NGUITools
 {
+	/// <summary>True when the object is on in the scene (its parents too).</summary>
 	public static bool GetActive(GameObject go)
 	{
 		return go != null && go.activeInHierarchy;
 	}
 
-	/// <summary>Deactivating turns off the object alone. Activating turns it on and, when none of its
-	/// children is on (the old all-off scheme), turns on each child the same way.</summary>
-	public static void SetActive(GameObject go, bool state)
+	/// <summary>The callers show and hide panels whose children keep their own on/off state.</summary>
+	public static void SetActive(GameObject go, bool on)
 	{
-		if (go == null) return;
-		go.SetActive(state);
-		if (!state) return;
-		Transform t = go.transform;
-		for (int i = 0; i < t.childCount; ++i)
-			if (t.GetChild(i).gameObject.activeSelf) return;
-		for (int i = 0; i < t.childCount; ++i)
-			SetActive(t.GetChild(i).gameObject, true);
+		if (go != null) go.SetActive(on);
 	}
 
+	/// <summary>Puts the object and everything under it on the layer.</summary>
 	public static void SetLayer(GameObject go, int layer)
 	{
 		go.layer = layer;
-		for (int i = 0; i < go.transform.childCount; ++i)
-			SetLayer(go.transform.GetChild(i).gameObject, layer);
+		foreach (Transform child in go.transform) SetLayer(child.gameObject, layer);
 	}
 }
 
 public static class NGUIDebug
 {
-	public static void Log(params object[] objs)
+	public static void Log(params object[] parts)
 	{
-		Debug.Log(string.Join(", ", objs));
+		Debug.Log(string.Join(" ", parts));
 	}
 }

@@ -1,166 +1,139 @@
-// Stand-in for NGUI's tweens (UITweener, TweenPosition, TweenScale, TweenColor, TweenAlpha): they move their value over the frames and apply it.
+// Stand-in for NGUI's tweens (UITweener, TweenPosition, TweenScale, TweenColor, TweenAlpha): each moves one value from `from` to `to` over the frames.
 using System.Collections.Generic;
 using AnimationOrTween;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once, PingPong }
 
-	/// <summary>The tween whose onFinished delegates are running.</summary>
-	public static UITweener current;
-
-	public Style style = Style.Once;
-	/// <summary>Null or keyless means linear.</summary>
-	public AnimationCurve animationCurve;
-	public bool ignoreTimeScale = true;
-	public float delay = 0f;
-	public float duration = 1f;
+	public Style style;
+	public float delay;
+	public float duration;
+	public bool ignoreTimeScale = true; // the callers switch it off where a tween must follow game time
+	/// <summary>Maps time (0..1) to progress; callers add keys to the 0→1 line or hand in curves of their own.</summary>
+	public AnimationCurve animationCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+	/// <summary>Run when a Once tween reaches the end it was heading for; may be replaced or set to null.</summary>
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-	bool mStarted;
-	float mDelayLeft;
-	float mFactor;
-	float mSign = 1f;
+	Direction heading = Direction.Forward;
+	float time;     // 0 at from, 1 at to
+	float waitLeft; // seconds of delay still to wait
 
-	public Direction direction { get { return mSign < 0f ? Direction.Reverse : Direction.Forward; } }
+	public Direction direction { get { return heading; } }
 
-	protected void Update()
+	public void SetOnFinished(EventDelegate.Callback call)
 	{
-		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		if (!mStarted)
-		{
-			mStarted = true;
-			mDelayLeft = delay;
-		}
-		if (mDelayLeft > 0f)
-		{
-			mDelayLeft -= delta;
-			if (mDelayLeft > 0f) return;
-			delta = -mDelayLeft;
-		}
-		mFactor += (duration > 0f ? delta / duration : 1000f) * mSign;
-
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f)
-			{
-				mFactor = 1f - (mFactor - Mathf.Floor(mFactor));
-				mSign = -mSign;
-			}
-			else if (mFactor < 0f)
-			{
-				mFactor = -mFactor;
-				mSign = -mSign;
-			}
-		}
-
-		if (style == Style.Once && (duration == 0f || mFactor > 1f || mFactor < 0f))
-		{
-			mFactor = Mathf.Clamp01(mFactor);
-			Sample(mFactor, true);
-			enabled = false;
-			if (current != this)
-			{
-				UITweener before = current;
-				current = this;
-				EventDelegate.Execute(onFinished);
-				current = before;
-			}
-		}
-		else Sample(mFactor, false);
-	}
-
-	public void Sample(float factor, bool isFinished)
-	{
-		float val = Mathf.Clamp01(factor);
-		if (animationCurve != null && animationCurve.length > 0) val = animationCurve.Evaluate(val);
-		OnUpdate(val, isFinished);
-	}
-
-	protected abstract void OnUpdate(float factor, bool isFinished);
-
-	public void SetOnFinished(EventDelegate.Callback del)
-	{
-		EventDelegate.Set(onFinished, del);
+		onFinished = new List<EventDelegate> { new EventDelegate(call) };
 	}
 
 	public void PlayForward() { Play(true); }
-
 	public void PlayReverse() { Play(false); }
 
-	/// <summary>Sets the direction and turns the tween on; a tween that was off waits its delay again.</summary>
+	/// <summary>Moves on in the given direction from where it stands; a tween that was off is switched on (and waits its delay).</summary>
 	public void Play(bool forward = true)
 	{
-		mSign = forward ? 1f : -1f;
-		if (!enabled)
-		{
-			mStarted = false;
-			enabled = true;
-		}
+		heading = forward ? Direction.Forward : Direction.Reverse;
+		enabled = true;
 	}
 
-	/// <summary>Rewinds to the start of the current direction and shows that value.</summary>
+	/// <summary>Snaps to the start of the current heading (from when forward, to when reversed) and waits the delay again.</summary>
 	public void ResetToBeginning()
 	{
-		mStarted = false;
-		mFactor = mSign < 0f ? 1f : 0f;
-		Sample(mFactor, false);
+		time = heading == Direction.Forward ? 0f : 1f;
+		waitLeft = delay;
+		Show(time);
+	}
+
+	protected void OnEnable()
+	{
+		waitLeft = delay;
+	}
+
+	protected void Update()
+	{
+		float step = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		waitLeft -= step;
+		if (waitLeft > 0f) return;
+		step = Mathf.Min(step, -waitLeft);
+		waitLeft = 0f;
+
+		int sign = (int)heading;
+		time += duration > 0f ? sign * step / duration : sign;
+		if (style == Style.PingPong)
+		{
+			// Bounces off either end and keeps going.
+			if (time > 1f) { time = 2f - time; heading = Direction.Reverse; }
+			else if (time < 0f) { time = -time; heading = Direction.Forward; }
+			time = Mathf.Clamp01(time);
+			Show(time);
+			return;
+		}
+		bool arrived = sign > 0 ? time >= 1f : time <= 0f;
+		time = Mathf.Clamp01(time);
+		Show(time);
+		if (!arrived) return;
+		// Off first, so a finish handler may start the tween again.
+		enabled = false;
+		if (onFinished != null)
+			foreach (EventDelegate done in onFinished.ToArray()) done.Run();
+	}
+
+	void Show(float t)
+	{
+		Apply(animationCurve.Evaluate(t));
+	}
+
+	/// <summary>Sets the value at progress p: exactly from at 0 and exactly to at 1 (callers compare with ==).</summary>
+	protected abstract void Apply(float p);
+
+	protected static Vector3 Between(Vector3 a, Vector3 b, float p)
+	{
+		return p == 0f ? a : p == 1f ? b : Vector3.LerpUnclamped(a, b, p);
 	}
 }
 
 public class TweenPosition : UITweener
 {
-	public Vector3 from;
-	public Vector3 to;
+	public Vector3 from, to;
 
 	public Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
 
-	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void Apply(float p) { value = Between(from, to, p); }
 }
 
 public class TweenScale : UITweener
 {
-	public Vector3 from = Vector3.one;
-	public Vector3 to = Vector3.one;
+	public Vector3 from, to;
 
 	public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
 
-	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void Apply(float p) { value = Between(from, to, p); }
 }
 
-/// <summary>Tweens the colour of the widget on the same object (or only its own value when there is none).</summary>
+/// <summary>Colours the widget on its object.</summary>
 public class TweenColor : UITweener
 {
-	public Color from = Color.white;
-	public Color to = Color.white;
-	Color mColor = Color.white;
+	public Color from, to;
 
-	public Color value
+	protected override void Apply(float p)
 	{
-		get { UIWidget w = GetComponent<UIWidget>(); return w != null ? w.color : mColor; }
-		set { mColor = value; UIWidget w = GetComponent<UIWidget>(); if (w != null) w.color = value; }
+		UIWidget widget = GetComponent<UIWidget>();
+		if (widget != null) widget.color = p == 0f ? from : p == 1f ? to : Color.Lerp(from, to, p);
 	}
-
-	protected override void OnUpdate(float factor, bool isFinished) { value = Color.Lerp(from, to, factor); }
 }
 
-/// <summary>Tweens the alpha of the widget or panel on the same object (or only its own value when there is none).</summary>
+/// <summary>Fades the widget on its object; without one it only keeps the value.</summary>
 public class TweenAlpha : UITweener
 {
-	public float from = 1f;
-	public float to = 1f;
-	float mAlpha = 1f;
+	public float from, to;
+	float own;
 
 	public float value
 	{
-		get { UIRect r = GetComponent<UIRect>(); return r != null ? r.alpha : mAlpha; }
-		set { mAlpha = value; UIRect r = GetComponent<UIRect>(); if (r != null) r.alpha = value; }
+		get { UIWidget widget = GetComponent<UIWidget>(); return widget != null ? widget.alpha : own; }
+		set { own = value; UIWidget widget = GetComponent<UIWidget>(); if (widget != null) widget.alpha = value; }
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void Apply(float p) { value = p == 0f ? from : p == 1f ? to : from + (to - from) * p; }
 }

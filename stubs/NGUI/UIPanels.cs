@@ -1,88 +1,71 @@
-// Stand-in for NGUI's UIPanel, UIRoot, UICamera, UIScrollView, SpringPanel, UIInput and UIButtonScale: they keep the values set; clipping, input and drawing are not rebuilt.
+// Stand-in for NGUI's UIPanel, UIScrollView, SpringPanel, UIRoot, UICamera, UIInput and UIButtonScale: the values the screens set and read; clipping, dragging and input are not rebuilt.
 using UnityEngine;
 
-public class UIPanel : UIRect
+public class UIPanel : MonoBehaviour
 {
-	float mAlpha = 1f;
+	/// <summary>x, y: where the clip window sits; z, w: its width and height.</summary>
 	public Vector4 baseClipRegion;
 	public Vector2 clipOffset;
 
-	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 	public float width { get { return baseClipRegion.z; } }
 }
 
-public class UIRoot : MonoBehaviour
-{
-	public int manualWidth = 1280;
-	public int manualHeight = 720;
-}
-
-public class UICamera : MonoBehaviour
-{
-	public LayerMask eventReceiverMask = -1;
-}
-
-public class UIInput : MonoBehaviour
-{
-	public string value = "";
-}
-
-public class UIButtonScale : MonoBehaviour
-{
-}
-
-/// <summary>Keeps the drag amounts and momentum; the content is not measured.</summary>
+/// <summary>Nothing drags it here, so it never has momentum and drag amounts move nothing.</summary>
 public class UIScrollView : MonoBehaviour
 {
-	public Vector3 currentMomentum = Vector3.zero;
-	public bool restrictWithinPanel = true;
-	Vector2 mDragAmount;
+	public Vector3 currentMomentum;
+	public bool restrictWithinPanel;
 
 	public UIPanel panel { get { return GetComponent<UIPanel>(); } }
 
-	public void SetDragAmount(float x, float y, bool updateScrollbars)
-	{
-		mDragAmount = new Vector2(x, y);
-	}
+	public void SetDragAmount(float x, float y, bool updateScrollbars) { }
 
-	public void ResetPosition()
-	{
-		mDragAmount = Vector2.zero;
-		currentMomentum = Vector3.zero;
-	}
+	public void ResetPosition() { }
 }
 
-/// <summary>Springs the panel's local position to a target (unscaled time), moving the clip offset the other way.</summary>
+/// <summary>Eases the object's local position to a target (in real time, so it also runs while the game is paused), then switches itself off.</summary>
 public class SpringPanel : MonoBehaviour
 {
-	public Vector3 target = Vector3.zero;
-	public float strength = 10f;
+	Vector3 target;
+	float strength;
 
-	public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
+	public static void Begin(GameObject go, Vector3 pos, float strength)
 	{
-		SpringPanel sp = go.GetComponent<SpringPanel>();
-		if (sp == null) sp = go.AddComponent<SpringPanel>();
-		sp.target = pos;
-		sp.strength = strength;
-		sp.enabled = true;
-		return sp;
+		SpringPanel spring = go.GetComponent<SpringPanel>();
+		if (spring == null) spring = go.AddComponent<SpringPanel>();
+		spring.target = pos;
+		spring.strength = strength;
+		spring.enabled = true;
 	}
 
 	protected void Update()
 	{
-		Vector3 before = transform.localPosition;
-		Vector3 after = Vector3.Lerp(before, target, 1f - Mathf.Exp(-strength * Time.unscaledDeltaTime));
-		if ((after - target).sqrMagnitude < 0.01f)
+		// Each frame covers a share of the distance left (strength 8 at 30 frames a second: about a quarter).
+		Vector3 now = Vector3.Lerp(transform.localPosition, target, strength * Time.unscaledDeltaTime);
+		if ((now - target).magnitude < 0.5f)
 		{
-			after = target;
+			now = target;
 			enabled = false;
 		}
-		transform.localPosition = after;
-		UIPanel panel = GetComponent<UIPanel>();
-		if (panel != null)
-		{
-			Vector3 moved = after - before;
-			panel.clipOffset = new Vector2(panel.clipOffset.x - moved.x, panel.clipOffset.y - moved.y);
-		}
+		transform.localPosition = now;
 	}
+}
+
+public class UIRoot : MonoBehaviour
+{
+	public int manualWidth, manualHeight;
+}
+
+public class UICamera : MonoBehaviour
+{
+	public LayerMask eventReceiverMask;
+}
+
+public class UIInput : MonoBehaviour
+{
+	public string value;
+}
+
+public class UIButtonScale : MonoBehaviour
+{
 }

@@ -1,24 +1,16 @@
-// Stand-in for NGUI's widgets (UIRect, UIWidget, UIBasicSprite, UISprite, UITexture, UILabel, UIDrawCall, UIFont, UIAtlas): they keep text, sprite names, colours, alpha, fill, depth and size; drawing is not rebuilt.
+// Stand-in for NGUI's widgets (UIWidget, UISprite, UITexture, UILabel, UIDrawCall, UIFont, UIAtlas): they keep what the screens set (text, sprite, colour, fill, fonts); nothing is drawn.
 using UnityEngine;
 
-public abstract class UIRect : MonoBehaviour
+public class UIWidget : MonoBehaviour
 {
-	public abstract float alpha { get; set; }
-}
+	public enum Pivot { Left, Center, Right, TopLeft, Top, TopRight, BottomLeft, Bottom, BottomRight }
 
-public class UIWidget : UIRect
-{
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public Color color;
+	public Pivot pivot;
+	public Vector2 localSize;
 
-	public Color color = Color.white;
-	public Pivot pivot = Pivot.Center;
-	public int depth;
-	public int width = 100;
-	public int height = 100;
-
-	public override float alpha { get { return color.a; } set { color.a = value; } }
-	public Vector2 localSize { get { return new Vector2(width, height); } }
-	/// <summary>Nothing is drawn, so a widget never has a draw call.</summary>
+	public float alpha { get { return color.a; } set { color.a = value; } }
+	/// <summary>Nothing is drawn, so no widget has a draw call.</summary>
 	public UIDrawCall drawCall { get { return null; } }
 }
 
@@ -27,33 +19,26 @@ public class UIDrawCall : MonoBehaviour
 	public int renderQueue;
 }
 
-public class UIBasicSprite : UIWidget
-{
-	float mFillAmount = 1f;
-	public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); } }
-}
-
-public class UISprite : UIBasicSprite
+public class UISprite : UIWidget
 {
 	public UIAtlas atlas;
 	public string spriteName;
+	public float fillAmount;
 }
 
-public class UITexture : UIBasicSprite
+public class UITexture : UIWidget
 {
 	public Texture mainTexture;
 }
 
 public class UILabel : UIWidget
 {
-	public string text = "";
+	public string text;
 	public UIFont bitmapFont;
 	public Font trueTypeFont;
-	public int fontSize = 16;
-	public int spacingX;
-	public int spacingY;
+	public int fontSize, spacingX, spacingY;
 
-	/// <summary>No glyphs are laid out: an estimate of half a font size per character and one font size (plus spacing) per line.</summary>
+	/// <summary>No glyphs are measured: each character counts half the font size wide (plus spacing), each line one font size high (plus spacing).</summary>
 	public Vector2 printedSize
 	{
 		get
