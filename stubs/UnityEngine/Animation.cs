@@ -11,10 +11,8 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
-		public float length;
-		public AnimationEvent[] events = new AnimationEvent[0];
-		// Events are kept; nothing plays the clip to fire them.
-		public void AddEvent(AnimationEvent evt) { List<AnimationEvent> l = new List<AnimationEvent>(events); l.Add(evt); events = l.ToArray(); }
+		// Nothing plays the clip, so its events never fire.
+		public void AddEvent(AnimationEvent evt) { }
 	}
 
 	public class AnimationEvent
@@ -25,11 +23,10 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object { }
 
-	// No clip data is loaded, so a clip without a length lasts this long (seconds of Time.time).
+	// No clip data is loaded, so a clip lasts this long (seconds of Time.time).
 	static class ClipClock
 	{
 		public const float DefaultLength = 1f;
-		public static float Length(AnimationClip clip) { return clip != null && clip.length > 0f ? clip.length : DefaultLength; }
 	}
 
 	public class AnimationState
@@ -41,7 +38,7 @@ namespace UnityEngine
 		public float weight = 1f;
 		public int layer;
 		public WrapMode wrapMode;
-		public float length { get { return ClipClock.Length(clip); } }
+		public float length { get { return ClipClock.DefaultLength; } }
 		public float time { get { return (Time.time - startTime) * speed; } set { startTime = Time.time - (speed != 0f ? value / speed : 0f); } }
 		public float normalizedTime { get { return time / length; } set { time = value * length; } }
 		internal bool IsRunning(WrapMode fallback)
@@ -57,7 +54,6 @@ namespace UnityEngine
 		// Kept beside the component, not in a field, so that a copy made by Instantiate starts with its own states.
 		static readonly ConditionalWeakTable<Animation, Dictionary<string, AnimationState>> States = new ConditionalWeakTable<Animation, Dictionary<string, AnimationState>>();
 		Dictionary<string, AnimationState> _states { get { return States.GetOrCreateValue(this); } }
-		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 
@@ -66,7 +62,7 @@ namespace UnityEngine
 			get
 			{
 				AnimationState s;
-				if (!_states.TryGetValue(name, out s)) _states[name] = s = new AnimationState { clip = clip != null && clip.name == name ? clip : new AnimationClip { name = name } };
+				if (!_states.TryGetValue(name, out s)) _states[name] = s = new AnimationState { clip = new AnimationClip { name = name } };
 				return s;
 			}
 		}
@@ -74,7 +70,7 @@ namespace UnityEngine
 		public bool isPlaying { get { foreach (AnimationState s in _states.Values) if (s.IsRunning(wrapMode)) return true; return false; } }
 		public bool IsPlaying(string name) { AnimationState s; return _states.TryGetValue(name, out s) && s.IsRunning(wrapMode); }
 
-		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
+		public bool Play() { return Play("Default"); }
 		public bool Play(string name)
 		{
 			AnimationState state = this[name];
@@ -131,21 +127,19 @@ namespace UnityEngine
 		public void ResetTrigger(string name) { _bools[name] = false; }
 
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
 			_current = new AnimatorStateInfo { name = stateName, speed = speed };
 			_current.startTime = Time.time - normalizedTime * _current.length / (speed != 0f ? speed : 1f);
 		}
 		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-		public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
 		public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) { Play(stateName, layer, normalizedTime); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return _current; }
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 		public bool IsInTransition(int layerIndex) { return false; }
 	}
 
-	public struct Keyframe
+	internal struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
 		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
@@ -158,8 +152,7 @@ namespace UnityEngine
 	{
 		List<Keyframe> _keys = new List<Keyframe>();
 		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { foreach (Keyframe k in keys) AddKey(k); }
-		public int length { get { return _keys.Count; } }
+		AnimationCurve(params Keyframe[] keys) { foreach (Keyframe k in keys) AddKey(k); }
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
@@ -176,7 +169,7 @@ namespace UnityEngine
 			return i;
 		}
 
-		public int AddKey(Keyframe key)
+		int AddKey(Keyframe key)
 		{
 			int i = 0;
 			while (i < _keys.Count && _keys[i].time < key.time) i++;

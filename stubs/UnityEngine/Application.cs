@@ -12,28 +12,17 @@ namespace UnityEngine
 		static string Folder(string name) { string path = dataPath + "/" + name; Directory.CreateDirectory(path); return path; }
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isPlaying { get { return true; } }
-		public static string version { get { return "1.0"; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
-		public static int loadedLevel { get { return PlayerHost.loadedLevel; } }
 		public static string loadedLevelName { get { return PlayerHost.SceneName(PlayerHost.loadedLevel); } }
 		public static bool isLoadingLevel { get { return PlayerHost.IsLoading; } }
 
 		// The level is loaded at the end of the frame.
-		public static void LoadLevel(string name) { LoadLevel(PlayerHost.SceneIndex(name), name); }
-		public static void LoadLevel(int index) { LoadLevel(index, PlayerHost.SceneName(index)); }
-		static void LoadLevel(int index, string name) { if (PlayerHost.CheckScene(index, name)) PlayerHost.RequestLoad(index); }
-		public static AsyncOperation LoadLevelAsync(string name) { return LoadLevelAsync(PlayerHost.SceneIndex(name), name); }
-		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(index, PlayerHost.SceneName(index)); }
-		static AsyncOperation LoadLevelAsync(int index, string name)
-		{
-			return PlayerHost.CheckScene(index, name) ? PlayerHost.RequestLoadAsync(index) : null;
-		}
+		public static void LoadLevel(string name) { int index = PlayerHost.SceneIndex(name); if (PlayerHost.CheckScene(index, name)) PlayerHost.RequestLoad(index); }
+		public static AsyncOperation LoadLevelAsync(string name) { int index = PlayerHost.SceneIndex(name); return PlayerHost.CheckScene(index, name) ? PlayerHost.RequestLoadAsync(index) : null; }
 
 		public static void Quit() { PlayerHost.QuitRequested = true; }
 		public static void CaptureScreenshot(string filename) { }
-		public static void CaptureScreenshot(string filename, int superSize) { }
 	}
 
 	public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }

@@ -1,16 +1,12 @@
 // Stand-in for Unity's AssetBundle, AssetBundleRequest and ResourceRequest: the art is not here, so assets load as Resources' blank placeholders.
-using System;
-
 namespace UnityEngine
 {
 	public class AssetBundle : Object
 	{
 		public static AssetBundle LoadFromMemory(byte[] binary) { return binary == null || binary.Length == 0 ? null : new AssetBundle(); }
 		// A load without a type is taken as a prefab.
-		public Object LoadAsset(string name) { return LoadAsset(name, typeof(GameObject)); }
-		public Object LoadAsset(string name, Type type) { return Resources.Placeholder(type, name); }
-		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
-		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest { asset = LoadAsset(name, typeof(T)) }; }
+		public Object LoadAsset(string name) { return Resources.Placeholder(typeof(GameObject), name); }
+		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest { asset = Resources.Placeholder(typeof(T), name) }; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
@@ -18,7 +14,7 @@ namespace UnityEngine
 	public class AssetBundleRequest : AsyncOperation
 	{
 		public Object asset;
-		public override bool isDone { get { return true; } }
+		internal override bool isDone { get { return true; } }
 		public override float progress { get { return 1f; } }
 	}
 

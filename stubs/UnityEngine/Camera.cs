@@ -3,28 +3,15 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		const float NearClipPlane = 0.3f;
 		public float fieldOfView = 60f;
-		public bool orthographic;
 		public float orthographicSize = 5f;
 		public int cullingMask = -1;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
-		// The first enabled camera tagged "MainCamera" in an active object.
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in FindObjectsOfType<Camera>())
-					if (c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera") return c;
-				return null;
-			}
-		}
-
-		// Half extents of the view at a depth (perspective) or of the box (orthographic); the view fills the screen.
+		// Half extents of the view at a depth (perspective); the view fills the screen.
 		Vector2 HalfExtents(float depth)
 		{
-			float h = orthographic ? orthographicSize : depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float h = depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			return new Vector2(h * Screen.width / Screen.height, h);
 		}
 
@@ -45,11 +32,6 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 position) { Vector3 v = WorldToViewportPoint(position); return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z)); }
 
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, NearClipPlane));
-			Vector3 direction = orthographic ? transform.rotation * Vector3.forward : (origin - transform.position).normalized;
-			return new Ray(origin, direction);
-		}
+		public Ray ScreenPointToRay(Vector3 position) { return new Ray(); }
 	}
 }

@@ -14,22 +14,18 @@ namespace UnityEngine
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	// A coroutine waits while keepWaiting is true.
-	public abstract class CustomYieldInstruction : IEnumerator
+	public abstract class CustomYieldInstruction
 	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
+		internal abstract bool keepWaiting { get; }
 	}
 
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool done;
 		internal float progressValue;
-		public virtual bool isDone { get { return done; } }
+		internal virtual bool isDone { get { return done; } }
 		public virtual float progress { get { return progressValue; } }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	public sealed class Coroutine : YieldInstruction

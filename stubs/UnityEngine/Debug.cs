@@ -12,18 +12,13 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Write(Console.Out, "Log", message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(Console.Error, "Warning", message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Write(Console.Error, "Error", message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write(Console.Error, "Exception", exception); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
 
 		// Drawing in the scene view: nothing to draw here.
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 	}
 }

@@ -19,21 +19,19 @@ namespace UnityEngine
 		static readonly Assembly Engine = typeof(JsonUtility).Assembly;
 		static readonly ConcurrentDictionary<Type, List<FieldInfo>> FieldCache = new ConcurrentDictionary<Type, List<FieldInfo>>();
 
-		public static string ToJson(object obj) { return ToJson(obj, false); }
-
-		public static string ToJson(object obj, bool prettyPrint)
+		public static string ToJson(object obj)
 		{
 			if (obj == null) return string.Empty;
 			if (!IsComposite(obj.GetType())) return "{}";
 			MemoryStream ms = new MemoryStream();
-			using (Utf8JsonWriter w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
+			using (Utf8JsonWriter w = new Utf8JsonWriter(ms, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
 				WriteObject(w, obj, 0);
 			return Encoding.UTF8.GetString(ms.ToArray());
 		}
 
 		public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
 
-		public static object FromJson(string json, Type type)
+		static object FromJson(string json, Type type)
 		{
 			if (string.IsNullOrEmpty(json)) return null;
 			object target = New(type);
@@ -41,7 +39,7 @@ namespace UnityEngine
 			return target;
 		}
 
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
+		static void FromJsonOverwrite(string json, object objectToOverwrite)
 		{
 			if (string.IsNullOrEmpty(json)) return;
 			JsonDocument doc;

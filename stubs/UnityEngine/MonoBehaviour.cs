@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.MonoBehaviour: coroutines and Invoke.
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -12,29 +11,22 @@ namespace UnityEngine
 		internal readonly List<Coroutine> routines = new List<Coroutine>();
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return PlayerHost.StartRoutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
+		public Coroutine StartCoroutine(string methodName)
 		{
-			MethodInfo m = PlayerHost.FindMethod(GetType(), methodName, value == null ? 0 : 1) ?? PlayerHost.FindMethod(GetType(), methodName, 1);
+			MethodInfo m = PlayerHost.FindMethod(GetType(), methodName, 0) ?? PlayerHost.FindMethod(GetType(), methodName, 1);
 			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[] { null });
 			return PlayerHost.StartRoutine(this, routine, methodName);
 		}
 		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in routines.ToArray()) if (c.routine == routine) c.Stop(); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.Stop(); }
 		public void StopCoroutine(string methodName) { foreach (Coroutine c in routines.ToArray()) if (c.methodName == methodName) c.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in routines.ToArray()) c.Stop(); }
 
 		public void Invoke(string methodName, float time) { PlayerHost.AddInvoke(this, methodName, time); }
-		public void CancelInvoke() { PlayerHost.CancelInvokes(this, null); }
-		public void CancelInvoke(string methodName) { PlayerHost.CancelInvokes(this, methodName); }
-		public bool IsInvoking() { return PlayerHost.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return PlayerHost.IsInvoking(this, methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
+		public void CancelInvoke() { PlayerHost.CancelInvokes(this); }
 	}
 }

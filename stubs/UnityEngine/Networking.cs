@@ -64,11 +64,11 @@ namespace UnityEngine
 		// No cache here: the bundle is downloaded every time.
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
-		public override bool keepWaiting { get { return !isDone; } }
-		public bool isDone { get { return _job.done; } }
+		internal override bool keepWaiting { get { return !isDone; } }
+		bool isDone { get { return _job.done; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return !isDone ? null : _job.error ?? (_job.code >= 400 ? _job.code + " " + _job.reason : null); } }
-		public byte[] bytes { get { return isDone && _job.data != null ? _job.data : new byte[0]; } }
+		byte[] bytes { get { return isDone && _job.data != null ? _job.data : new byte[0]; } }
 		// Images are not decoded: a blank texture stands for the downloaded picture.
 		public Texture2D texture { get { return new Texture2D(); } }
 		public AssetBundle assetBundle { get { return error == null ? AssetBundle.LoadFromMemory(bytes) : null; } }
@@ -100,7 +100,7 @@ namespace UnityEngine.Experimental.Networking
 	class UnityWebRequestAsyncOperation : AsyncOperation
 	{
 		internal UnityWebRequest webRequest;
-		public override bool isDone { get { return webRequest.isDone; } }
+		internal override bool isDone { get { return webRequest.isDone; } }
 		public override float progress { get { return webRequest.isDone ? 1f : 0f; } }
 	}
 

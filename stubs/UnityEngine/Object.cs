@@ -27,12 +27,9 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) PlayerHost.ScheduleDestroy(obj, t); }
-		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { if (!IsNull(obj)) PlayerHost.DestroyNow(obj); }
+		public static void Destroy(Object obj) { if (!IsNull(obj)) PlayerHost.ScheduleDestroy(obj); }
+		public static void DestroyObject(Object obj) { Destroy(obj); }
+		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) PlayerHost.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -40,21 +37,14 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.keepOnLoad = true;
 		}
 
-		public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, false, (position, rotation)); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, false, (position, rotation)); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null); }
-		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return (T)Clone(original, parent, instantiateInWorldSpace, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, (position, rotation)); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, false, (position, rotation)); }
+		public static Object Instantiate(Object original) { return Clone(original, null); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, (position, rotation)); }
 
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] FindObjectsOfType(Type type)
+		static Object[] FindObjectsOfType(Type type)
 		{
 			var found = new List<Object>();
 			foreach (GameObject go in PlayerHost.SceneObjects())
@@ -69,7 +59,7 @@ namespace UnityEngine
 
 		// Instantiate: copies a GameObject tree with its components (serialized fields copied, references into
 		// the copied tree remapped) or a plain asset (memberwise); the copy is part of the scene.
-		static Object Clone(Object original, Transform parent, bool worldStays, (Vector3 pos, Quaternion rot)? place)
+		static Object Clone(Object original, (Vector3 pos, Quaternion rot)? place)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -85,13 +75,8 @@ namespace UnityEngine
 			root.name = source.name + "(Clone)";
 			foreach (var pair in map)
 				if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
-			bool keepLocal = parent != null && !worldStays && !place.HasValue;
-			if (!keepLocal)
-			{
-				root.transform.localPosition = place.HasValue ? place.Value.pos : source.transform.position;
-				root.transform.localRotation = place.HasValue ? place.Value.rot : source.transform.rotation;
-			}
-			if (parent != null) root.transform.SetParentQuiet(parent, !keepLocal);
+			root.transform.localPosition = place.HasValue ? place.Value.pos : source.transform.position;
+			root.transform.localRotation = place.HasValue ? place.Value.rot : source.transform.rotation;
 			root.PlaceInScene();
 			return map[original];
 		}

@@ -35,12 +35,9 @@ namespace UnityEngine
 		}
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) { p._playing = false; p._paused = false; } }
-		public void Pause() { Pause(true); }
 		public void Pause(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) if (p._playing && !p._paused) { p._pausedTime = p.time; p._paused = true; } }
-		public void Clear() { Clear(true); }
-		public void Clear(bool withChildren) { }
+		public void Clear() { }
 		public void Simulate(float t) { Simulate(t, true, true); }
-		public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
 		// Leaves the systems paused at the simulated time, as Unity does.
 		public void Simulate(float t, bool withChildren, bool restart)
 		{

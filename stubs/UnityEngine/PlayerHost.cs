@@ -21,7 +21,7 @@ namespace UnityEngine
 		static readonly List<GameObject> sceneObjects = new List<GameObject>();
 		static readonly List<Coroutine> routines = new List<Coroutine>();
 		static readonly List<Invocation> invokes = new List<Invocation>();
-		static readonly List<(Object obj, float at)> doomed = new List<(Object, float)>();
+		static readonly List<Object> doomed = new List<Object>();
 		static readonly List<SceneLoad> asyncLoads = new List<SceneLoad>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -30,7 +30,7 @@ namespace UnityEngine
 		internal static int loadedLevel = -1;
 		internal static float levelLoadTime;
 
-		public static bool QuitRequested { get; internal set; }
+		internal static bool QuitRequested { get; set; }
 
 		public static void AddScene(string name, Action build) { scenes.Add((name, build)); }
 		public static void LoadFirstScene() { LoadNow(0, false); lastFrameAt = Clock(); }
@@ -81,9 +81,9 @@ namespace UnityEngine
 			StepRoutines(false);
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) Send(mb, "LateUpdate");
 			StepRoutines(true);
-			var due = doomed.Where(d => d.at <= Time.time).ToList();
-			doomed.RemoveAll(d => d.at <= Time.time);
-			foreach (var d in due) if (!d.obj.destroyed) DestroyNow(d.obj);
+			Object[] due = doomed.ToArray();
+			doomed.Clear();
+			foreach (Object d in due) if (!d.destroyed) DestroyNow(d);
 			RunLoads();
 		}
 
@@ -124,8 +124,8 @@ namespace UnityEngine
 			MethodInfo m = FindMethod(mb.GetType(), name, args.Length);
 			if (m == null) return null;
 			try { return m.Invoke(mb, args); }
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException, mb); }
-			catch (ArgumentException e) { Debug.LogException(e, mb); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+			catch (ArgumentException e) { Debug.LogException(e); }
 			return null;
 		}
 
@@ -170,7 +170,7 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.children.ToArray()) SyncTree(child.gameObject);
 		}
 
-		internal static void ScheduleDestroy(Object obj, float delay) { doomed.Add((obj, Time.time + delay)); }
+		internal static void ScheduleDestroy(Object obj) { doomed.Add(obj); }
 
 		internal static void DestroyNow(Object obj)
 		{
@@ -208,7 +208,7 @@ namespace UnityEngine
 			{
 				if (mb.live) { mb.live = false; Send(mb, "OnDisable"); }
 				mb.StopAllCoroutines();
-				CancelInvokes(mb, null);
+				CancelInvokes(mb);
 				if (mb.awoken) Send(mb, "OnDestroy");
 			}
 			c.destroyed = true;
@@ -238,7 +238,7 @@ namespace UnityEngine
 			c.endOfFrame = false;
 			bool more;
 			try { more = c.routine.MoveNext(); }
-			catch (Exception e) { Debug.LogException(e, c.owner); more = false; }
+			catch (Exception e) { Debug.LogException(e); more = false; }
 			if (!more || c.done)
 			{
 				c.Stop();
@@ -266,7 +266,7 @@ namespace UnityEngine
 					default: return true;
 				}
 			}
-			catch (Exception e) { Debug.LogException(e, c.owner); return true; }
+			catch (Exception e) { Debug.LogException(e); return true; }
 		}
 
 		static void StepRoutines(bool endOfFrame)
@@ -286,13 +286,9 @@ namespace UnityEngine
 		{
 			invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + delay });
 		}
-		internal static void CancelInvokes(MonoBehaviour owner, string method)
+		internal static void CancelInvokes(MonoBehaviour owner)
 		{
-			foreach (Invocation i in invokes) if (i.owner == (object)owner && (method == null || i.method == method)) i.cancelled = true;
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Any(i => !i.cancelled && i.owner == (object)owner && (method == null || i.method == method));
+			foreach (Invocation i in invokes) if (i.owner == (object)owner) i.cancelled = true;
 		}
 
 		static void RunInvokes()

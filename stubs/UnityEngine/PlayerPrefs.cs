@@ -27,7 +27,6 @@ namespace UnityEngine
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { string v = Get(key, "int"); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
 		public static void SetInt(string key, int value) { Set(key, "int", value.ToString(CultureInfo.InvariantCulture)); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { string v = Get(key, "float"); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
 		public static void SetFloat(string key, float value) { Set(key, "float", value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static string GetString(string key) { return GetString(key, ""); }
@@ -35,6 +34,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, "string", value ?? ""); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
-		public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
+		static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
 	}
 }

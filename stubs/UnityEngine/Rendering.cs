@@ -84,7 +84,7 @@ namespace UnityEngine
 	{
 		// Unity's built-in layers, then the project's own layers that the scripts name (8 on).
 		static readonly string[] Layers = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Items", "Monster", "UltraEffectLayer", "TopUI" };
-		public int value;
+		int value;
 		public static implicit operator int(LayerMask mask) { return mask.value; }
 		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
 		public static int NameToLayer(string layerName) { return Array.IndexOf(Layers, layerName); }

@@ -14,7 +14,6 @@ namespace UnityEngine
 		static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Type type = systemTypeInstance ?? typeof(Object);
@@ -47,7 +46,7 @@ namespace UnityEngine
 
 		// A blank asset of the type asked: for GameObject (or no type) an empty "prefab" that is not part of
 		// the scene (no messages until it is instantiated); for a component type, such a prefab holding it.
-		public static Object Placeholder(Type type, string name)
+		internal static Object Placeholder(Type type, string name)
 		{
 			if (type == null || type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name, false);
 			if (typeof(Component).IsAssignableFrom(type))

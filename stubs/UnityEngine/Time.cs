@@ -6,8 +6,7 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
-		public static int frameCount { get; private set; }
+		internal static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float realtimeSinceStartup { get { return (float)PlayerHost.Clock(); } }
 		public static float timeSinceLevelLoad { get { return time - PlayerHost.levelLoadTime; } }
@@ -16,14 +15,13 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = unscaled;
-			unscaledTime += unscaled;
 			deltaTime = unscaled * timeScale;
 			time += deltaTime;
 		}
 
 		internal static void ResetClock()
 		{
-			deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
+			deltaTime = unscaledDeltaTime = time = 0f;
 			frameCount = 0;
 			timeScale = 1f;
 		}
