@@ -19,17 +19,9 @@ public class MenuMonsterTests
 		Play.Boot();
 		Global.inSelectionMonster = 0;
 		profile = Singleton<MRData>.Instance.UserProfile;
-		// The menu's manager with the camera its MRStart looks up and the coin-shortfall dialog
-		// that ConsumeCurrency opens.
-		GameObject root = new GameObject("UI Root");
-		new GameObject("Camera").transform.SetParent(root.transform);
-		MRUIBuyCoin buyCoin = new GameObject("BuyCoin").AddComponent<MRUIBuyCoin>();
-		buyCoin.transform.SetParent(root.transform);
-		buyCoin.CancleBtn = new GameObject("Cancle");
-		buyCoin.OkBtn = new GameObject("Ok");
-		ui = root.AddComponent<UIManager>();
-		ui.UIDatas = new[] { MRUIType.UIBuyCoin };
-		ui.MRStart();
+		// The menu's manager with the coin-shortfall dialog that ConsumeCurrency opens.
+		ui = Play.Menu();
+		Play.Screen<MRUIBuyCoin>(ui, MRUIType.UIBuyCoin);
 	}
 
 	static ChapterInfo Chapter(int id) { return CampaignInfoMgr.GetInstance().GetChapterById(id); }
@@ -42,15 +34,6 @@ public class MenuMonsterTests
 		return Singleton<MRData>.Instance.UserProfile;
 	}
 
-	// The monster info popup in its slot, bare: its name, story and buttons are MonsterSelection2's.
-	MRUIMonsterInfo InfoScreen()
-	{
-		MRUIMonsterInfo info = new GameObject("MonsterInfo").AddComponent<MRUIMonsterInfo>();
-		info.SetUIManager(ui);
-		info.UIType = MRUIType.UIMonsterInfo;
-		ui.UIs[(int)MRUIType.UIMonsterInfo] = info;
-		return info;
-	}
 
 	static void Seconds(float seconds)
 	{
@@ -242,7 +225,7 @@ public class MenuMonsterTests
 	[Fact]
 	public void BuyingAMonsterChargesItsPriceUnlocksItAndMakesItTheCurrentMonster()
 	{
-		MRUIMonsterInfo info = InfoScreen();
+		MRUIMonsterInfo info = Play.Screen<MRUIMonsterInfo>(ui, MRUIType.UIMonsterInfo);
 		Assert.False(info.CanBuy());
 		Global.inSelectionMonster = 3;
 		Assert.False(info.CanBuy());
@@ -351,7 +334,7 @@ public class MenuMonsterTests
 	[Fact]
 	public void UpgradingAMonsterThatCanLevelUpRaisesItsLevelAndStartsItsTraining()
 	{
-		MRUIMonsterInfo info = InfoScreen();
+		MRUIMonsterInfo info = Play.Screen<MRUIMonsterInfo>(ui, MRUIType.UIMonsterInfo);
 		MRMonsterProfile monster = profile.CharacterProfile.CurMonster;
 		Assert.False(info.CanUpgrade());
 		monster.CanLevelUp = true;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
@@ -47,5 +48,37 @@ static class Play
 	{
 		for (int i = 0; i < n; i++)
 			PlayerHost.RunFrame();
+	}
+
+	// The menu's UIManager, started with the camera its MRStart looks up and no screen of its own.
+	public static UIManager Menu()
+	{
+		GameObject root = new GameObject("UI Root");
+		new GameObject("Camera").transform.SetParent(root.transform);
+		UIManager ui = root.AddComponent<UIManager>();
+		ui.startUI = MRUIType.None;
+		ui.MRStart();
+		return ui;
+	}
+
+	// A screen component on its own object in its manager's slot, without widgets (they are the scene's).
+	public static T Screen<T>(UIManager ui, MRUIType type) where T : MRUIBase
+	{
+		T screen = new GameObject(type.ToString()).AddComponent<T>();
+		screen.SetUIManager(ui);
+		screen.UIType = type;
+		ui.UIs[(int)type] = screen;
+		return screen;
+	}
+
+	// What the action writes to the log (Debug.Log goes to standard output).
+	public static string Log(Action action)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return log.ToString();
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using CALVINEX;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -18,34 +17,12 @@ public class PurchaseTests
 	public PurchaseTests()
 	{
 		Play.Boot();
-		GameObject root = new GameObject("UI Root");
-		new GameObject("Camera").transform.SetParent(root.transform);
-		ui = root.AddComponent<UIManager>();
-		ui.startUI = MRUIType.None;
-		ui.MRStart();
-		Screen<MRCrystalShop>(MRUIType.UICrystalShop);
-		Screen<MRUIBuyCoin>(MRUIType.UIBuyCoin);
+		ui = Play.Menu();
+		Play.Screen<MRCrystalShop>(ui, MRUIType.UICrystalShop);
+		Play.Screen<MRUIBuyCoin>(ui, MRUIType.UIBuyCoin);
 	}
 
-	// A screen component on its own object in its manager's slot, without widgets.
-	void Screen<T>(MRUIType type) where T : MRUIBase
-	{
-		T screen = new GameObject(type.ToString()).AddComponent<T>();
-		screen.SetUIManager(ui);
-		screen.UIType = type;
-		ui.UIs[(int)type] = screen;
-	}
 
-	// What the action writes to the log (Debug.Log goes to standard output).
-	static string Log(Action action)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return log.ToString();
-	}
 
 	// MRCrystalShop.OnBuyClick for the first pack (30 crystals): the table's row goes to MRUITransaction and
 	// PurchaserManager gets the registered shop's own callbacks.
@@ -55,7 +32,7 @@ public class PurchaseTests
 		Func<string, Action> own = name => (Action)Delegate.CreateDelegate(typeof(Action), shop, name);
 		CurrencyInfo info = CurrencyInfoMgr.GetInstance().GetGoodsBytype(CommoidtyTypeEnum.Crystal).GetInfoByRank(0);
 		MRUITransaction.gProductInfo = info;
-		return Log(() => Singleton<PurchaserManager>.Instance.Purchase(own("OnCrystalPurchasedRequest"), own("OnCrystalPurchasedSuccess"), own("OnCrystalPurchasedFailed"), info));
+		return Play.Log(() => Singleton<PurchaserManager>.Instance.Purchase(own("OnCrystalPurchasedRequest"), own("OnCrystalPurchasedSuccess"), own("OnCrystalPurchasedFailed"), info));
 	}
 
 	[Fact]
@@ -137,7 +114,7 @@ public class PurchaseTests
 		Singleton<MRKTPlay>.Instance.Init();
 		PlayerHost.RunFrame();
 		GetAuthorizeUserInfoArg arg = new GetAuthorizeUserInfoArg { userid = "udid_UC1", nickname = "Tester" };
-		string log = Log(() =>
+		string log = Play.Log(() =>
 		{
 			Singleton<MREventSystem>.Instance.FireGetAuthorizeUserInfoEvent(this, arg);
 			PlayerHost.RunFrame(0.5f);

@@ -26,14 +26,10 @@ public class ShopTests
 	public ShopTests()
 	{
 		Play.Boot();
-		GameObject root = new GameObject("UI Root");
-		Child(root, "Camera");
-		ui = root.AddComponent<UIManager>();
-		ui.startUI = MRUIType.None;
-		ui.MRStart();
-		Screen<MRCrystalShop>(MRUIType.UICrystalShop);
-		Screen<MRCoinShop>(MRUIType.UICoinShop);
-		offer = Screen<MRUISaleOffer>(MRUIType.UISaleOffer);
+		ui = Play.Menu();
+		Play.Screen<MRCrystalShop>(ui, MRUIType.UICrystalShop);
+		Play.Screen<MRCoinShop>(ui, MRUIType.UICoinShop);
+		offer = Play.Screen<MRUISaleOffer>(ui, MRUIType.UISaleOffer);
 	}
 
 	static GameObject Child(GameObject parent, string name)
@@ -43,15 +39,6 @@ public class ShopTests
 		return go;
 	}
 
-	// A screen component on its own object in its manager's slot, without widgets.
-	T Screen<T>(MRUIType type) where T : MRUIBase
-	{
-		T screen = new GameObject(type.ToString()).AddComponent<T>();
-		screen.SetUIManager(ui);
-		screen.UIType = type;
-		ui.UIs[(int)type] = screen;
-		return screen;
-	}
 
 	// A tile's item without the tile (its constructor looks up the prefab's widgets): only the offer it sells.
 	static MRUISaleOffer.MRUILimitItem Limited(int index)
@@ -80,15 +67,6 @@ public class ShopTests
 		P.saveOfferGot(info.ID);
 	}
 
-	static string Log(Action action)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return log.ToString();
-	}
 
 	// The request lines the game sends to the game server while frames run, until one names the route. They
 	// reach a listener on Play.ServerPort (the http_proxy port), which answers nothing.
@@ -122,7 +100,7 @@ public class ShopTests
 	[Fact]
 	public void AnUnpaidLimitedOfferGrantsNothingAndRunsTheFailurePath()
 	{
-		string log = Log(() => offer.HandlerClick(Limited(0)));
+		string log = Play.Log(() => offer.HandlerClick(Limited(0)));
 
 		Assert.Contains("(buy_crystals_failed)", log);
 		Assert.Equal(0, P.SpecialCurrency);
