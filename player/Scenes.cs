@@ -15,11 +15,12 @@ public static class Scenes
 			new GameObject("UIManager").AddComponent<UIManager>();
 			new GameObject("MRUIManager").AddComponent<MRUIManager>();
 		});
-		PlayerHost.AddScene("MonsterSelection2", () => new GameObject("MonsterSelection").AddComponent<MRMonsterSelection>());
+		PlayerHost.AddScene("MonsterSelection2", () => new GameObject("backgroundCamera").AddComponent<MRMonsterSelection>());
 		PlayerHost.AddScene("LoadingMachine", () => new GameObject("LoadingScene3D").AddComponent<LoadingScene3D>());
-		// Track scenes from Global.LevelSceneStart (the names of the track table).
-		PlayerHost.AddScene("Track_01", Track);
-		PlayerHost.AddScene("Track_02", Track);
+		// Track scenes from Global.LevelSceneStart (the names of the track table): art only; the race,
+		// its MRScene among it, is built from the tables by MRData on loading.
+		PlayerHost.AddScene("Track_01", () => { });
+		PlayerHost.AddScene("Track_02", () => { });
 		PlayerHost.AddScene("LoadingScene", () => new GameObject("LoaddingScene").AddComponent<LoaddingScene>());
 	}
 
@@ -30,10 +31,5 @@ public static class Scenes
 		GameManager gameManager = go.AddComponent<GameManager>();
 		go.AddComponent<MRData>();
 		gameManager.router = new GameObject("MRRouter").AddComponent<MRRouter>();
-	}
-
-	static void Track()
-	{
-		new GameObject("MRScene").AddComponent<MRScene>();
 	}
 }

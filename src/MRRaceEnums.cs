@@ -28,12 +28,15 @@ public enum MRRunnerState
 public enum MRRaceState { Pending, Foreplay1, Foreplay2, Starting, Start, BeginGame, EffectModeCD, InRace, SkyMode, Ending, Ended }
 
 /// <summary>
-/// A level's mode. The first seven index the per-mode profile arrays and EventName.levelMode,
-/// Idle closes them, and Count means "no mode".
+/// A level's mode. The first seven index the per-mode profile arrays and EventName.levelMode in
+/// its order (normal, timed, pickup, boss, tutorial, endless, hard); Fight is the normal mode and
+/// TutorialCutscene the tutorial's under their other names. Idle closes them, and Count means
+/// "no mode".
 /// </summary>
-public enum MRMode { Normal, TimeAttack, Collect, Boss, Fight, Special, Challenge, Idle, Tutorial, TutorialCutscene, NPC, AllInOne, OriginNormal, Campaign, Scenario, Count }
+public enum MRMode { Normal, Fight = Normal, TimeAttack, Collect, Boss, Tutorial, TutorialCutscene = Tutorial, Special, Challenge, Idle, NPC, AllInOne, Campaign, Scenario, Count }
 
-public enum MRGamePlayType { Race, NormalRace, BossBattle, Tutorial, Infinity }
+/// <summary>Race and NormalRace are one value: a normal campaign race.</summary>
+public enum MRGamePlayType { Race, NormalRace = Race, BossBattle, Tutorial, Infinity }
 
 public enum PrepareState { Prepare_Nothing, Prepare_NoAffect, Prepare_Stagger, Prepare_DashSmall, Prepare_DashMedium, Prepare_DashHeavery }
 

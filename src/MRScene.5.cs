@@ -294,6 +294,7 @@ public partial class MRScene : MonoBehaviour
 			}
 			_runners.Add(_controllers[i].GetComponent<MRRunner>());
 		}
+		AddRelayBatonModels();
 		InitRelayBaton();
 		if (_currentLevel.Mode == MRMode.Special)
 		{
@@ -306,7 +307,8 @@ public partial class MRScene : MonoBehaviour
 			_specialData.NpcLevel = 4;
 		}
 
-		foreach (MRRunner runner in _runners)
+		// Every runner of the game play, the NPCs' too, gets its move utility.
+		foreach (MRRunner runner in gameplay.GetComponentsInChildren<MRRunner>(true))
 		{
 			runner.MRStart(this);
 		}
@@ -324,6 +326,15 @@ public partial class MRScene : MonoBehaviour
 			_crossFadePro.MRStart();
 		}
 		initPickupZone();
+		// The fly pickups come before the game play objects: the fly birds pair with them there.
+		if (FlyTrggiersObj != null)
+		{
+			_pickupFlys.AddRange(FlyTrggiersObj.GetComponentsInChildren<MRPickupFly>(true));
+			foreach (MRPickupFly p in _pickupFlys)
+			{
+				p.MRStart();
+			}
+		}
 		AddGameplayObjects(gameplay.transform);
 		AddSourceTrigger();
 		foreach (MRRunner runner in _runners)
@@ -344,6 +355,33 @@ public partial class MRScene : MonoBehaviour
 	{
 		T found = GetComponentInChildren<T>();
 		return found != null ? found : FindObjectOfType<T>();
+	}
+
+	/// <summary>
+	/// The current monster's model and each relay monster's, loaded by its model name, go under the
+	/// main runner under that name, equipped and started, and are recorded for the relay.
+	/// </summary>
+	private void AddRelayBatonModels()
+	{
+		MRCharacterProfile profile = MRData.Instance.UserProfile.CharacterProfile;
+		List<MRMonsterProfile> monsters = new List<MRMonsterProfile> { profile.CurMonster };
+		foreach (MRRelayBatonMonster m in profile.RelayBatonMonsters)
+		{
+			if (m.MonsterProfile.MonsterID != profile.CurMonster.MonsterID)
+			{
+				monsters.Add(m.MonsterProfile);
+			}
+		}
+		foreach (MRMonsterProfile monster in monsters)
+		{
+			string model = monster.GetCurMonsterModel();
+			GameObject obj = Instantiate(CALVINEX.MRAssetManager.Instance.Load(model)) as GameObject;
+			obj.name = model;
+			obj.transform.parent = mainRunner.transform;
+			AddMonsterEquipment(obj, monster);
+			obj.GetComponent<MRRunnerModelInfo>().MRStart(monster);
+			profile.SetRelayBatonMonsterObj(monster, model);
+		}
 	}
 
 	/// <summary>
@@ -389,6 +427,10 @@ public partial class MRScene : MonoBehaviour
 			if (p.CheckCollision() || p.CheckCoinCatcherCollision() || p.CheckCoinAutoPickCollision())
 			{
 				p.controller.OnPickup(p.pickup);
+				if (p.controller == _mainRunnerController && p.pickup.PickupGold > 0)
+				{
+					_counter.AddGold(p.pickup.transform.position, p.pickup.PickupGold);
+				}
 				p.pickup.Picked(p.controller);
 			}
 		}
@@ -396,6 +438,10 @@ public partial class MRScene : MonoBehaviour
 		{
 			if (p.CheckCollision())
 			{
+				if (p.pickup.PickupGold > 0)
+				{
+					_counter.AddGold(p.pickup.transform.position, p.pickup.PickupGold);
+				}
 				p.pickup.Picked(_mainRunnerController);
 			}
 		}

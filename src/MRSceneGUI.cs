@@ -70,7 +70,9 @@ public class MRSceneGUI : MonoBehaviour
 	{
 	}
 
+	/// <summary>A score won at a place in the race: the flying label is drawing; the counter takes the score.</summary>
 	public void ShowRewardScore(Vector3 position, int score, bool positive)
 	{
+		MRScene.Instance.Counter.Score += score;
 	}
 }

@@ -58,11 +58,12 @@ namespace UnityEngine
 			}
 		}
 
-		// For tests: destroys every object at once and clears scenes, coroutines, invokes, the quit flag and Time.
+		// For tests: destroys every object at once and clears scenes, loaded assets, coroutines, invokes, the quit flag and Time.
 		public static void Reset()
 		{
 			foreach (GameObject go in sceneObjects.Where(g => g.transform.parent == null).ToArray()) DestroyNow(go);
 			sceneObjects.Clear(); scenes.Clear(); routines.Clear(); invokes.Clear(); doomed.Clear(); asyncLoads.Clear();
+			Resources.Clear();
 			pendingLoad = loadedLevel = -1;
 			QuitRequested = false;
 			skew = 0; clock.Restart(); lastFrameAt = 0; levelLoadTime = 0;

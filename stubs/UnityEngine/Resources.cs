@@ -60,6 +60,8 @@ namespace UnityEngine
 			return asset;
 		}
 
+		internal static void Clear() { loaded.Clear(); }
+
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true, progressValue = 1f }; }
 		public static void UnloadAsset(Object assetToUnload)
 		{

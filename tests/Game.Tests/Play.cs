@@ -71,14 +71,46 @@ static class Play
 		return screen;
 	}
 
-	// What the action writes to the log (Debug.Log goes to standard output).
-	public static string Log(Action action)
+	// Scene or prefab content that the repository does not hold, built bare under root: each entry is a path of
+	// names, then after ':' the components of its last object (game or engine types). What is there is kept.
+	public static GameObject Content(GameObject root, params string[] entries)
 	{
-		TextWriter console = Console.Out;
+		foreach (string entry in entries)
+		{
+			string[] parts = entry.Split(':');
+			GameObject go = root;
+			foreach (string name in parts[0].Split('/', StringSplitOptions.RemoveEmptyEntries))
+			{
+				Transform child = go.transform.Find(name);
+				if (child == null)
+				{
+					child = new GameObject(name).transform;
+					child.SetParent(go.transform);
+				}
+				go = child.gameObject;
+			}
+			foreach (string typeName in parts.Length > 1 ? parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0])
+			{
+				Type type = typeof(MRScene).Assembly.GetType(typeName) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + typeName);
+				if (go.GetComponent(type) == null)
+					typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(go, null);
+			}
+		}
+		return root;
+	}
+
+	// A prefab as the asset manager loads it (a blank placeholder until a test gives it content).
+	public static GameObject Prefab(string name) { return (GameObject)CALVINEX.MRAssetManager.Instance.Load(name); }
+
+	// What the action writes to the log: Debug.Log goes to standard output, warnings, errors and exceptions to
+	// standard error.
+	public static string Log(Action action, bool errors = false)
+	{
+		TextWriter console = errors ? Console.Error : Console.Out;
 		StringWriter log = new StringWriter();
-		Console.SetOut(log);
+		if (errors) Console.SetError(log); else Console.SetOut(log);
 		try { action(); }
-		finally { Console.SetOut(console); }
+		finally { if (errors) Console.SetError(console); else Console.SetOut(console); }
 		return log.ToString();
 	}
 }

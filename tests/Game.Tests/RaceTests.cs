@@ -1,40 +1,157 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The race (track scenes). MRScene.Start stops at MRCameraManager.Instance (the camera rig is scene content), after
-// it has taken the selected level and its profile: the tests go through the rules beneath it.
+// The race (track scenes). A track scene holds art only: MRData builds the level's race from the tables on
+// loading, and the race's prefabs (the race scene with its MRScene and camera rig, the runner and its effects,
+// the monster's model, the in-game GUI) are content the repository does not hold. The tests give those
+// prefabs the bare objects that the race's code looks up, and stand in for the player's touches by calling
+// the handlers that the touches call.
 public class RaceTests
 {
+	static MRUserProfile Profile { get { return Singleton<MRData>.Instance.UserProfile; } }
+
 	// As the level screen does: the level first, then the track scene (index >= Global.LevelSceneStart).
-	static MRScene LoadTrack(string levelKey)
+	static MRScene LoadTrack(string levelKey, int frames = 2)
 	{
+		RaceContent(LevelInfo.GetLevelByKey(levelKey));
 		Global.selectedLevel = LevelInfo.GetLevelByKey(levelKey);
 		Application.LoadLevel("Track_01");
-		Play.Frames(2);
+		Play.Frames(frames);
 		Assert.Equal("Track_01", Application.loadedLevelName);
 		return MRScene.Instance;
 	}
 
-	static MRUserProfile Profile { get { return Singleton<MRData>.Instance.UserProfile; } }
+	static MRScene StartRace(string levelKey) { return StartRace(LoadTrack(levelKey, 1)); }
+
+	// The loaded race started (MRScene.Start), then under way: the runner's fade-out ends (Restart), the perk
+	// popup is closed (the cover lifted), and the start is held, then released.
+	static MRScene StartRace(MRScene scene)
+	{
+		Frames(1);
+		scene.GetMainRunnerController().Restart();
+		Frames(20);
+		scene.PrepareGame.SetCover(false);
+		scene.PrepareGame.ApplyPrepareStageBar(0.1f, true);
+		Frames(5);
+		scene.PrepareGame.ApplyPrepareStageBar(0.1f, false);
+		Frames(3);
+		Assert.Equal(MRRaceState.InRace, scene.State);
+		return scene;
+	}
+
+	// Race time passes a tenth of a second a frame.
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+			PlayerHost.RunFrame(0.1f);
+	}
+
+	// A press and release on a screen's button, as NGUI sends them; the next press waits out the screens' throttle.
+	static void Press(GameObject button)
+	{
+		UIEventListener.Get(button).onPress(button, true);
+		UIEventListener.Get(button).onPress(button, false);
+		Frames(3);
+	}
+
+	// The prefab content that the race's start looks up, bare: no art, no layout.
+	static void RaceContent(LevelInfo level)
+	{
+		// The track: a straight 300-unit spline (mesh x is the route's -z).
+		GamePlayInfo info = GamePlayInfoMgr.GetInstance().getInfoByName(level.Gameplay, false);
+		GameObject track = Play.Content(Play.Prefab(info.trackMeshName), ":MeshFilter MRTrackSpline");
+		track.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = Enumerable.Range(0, 31).Select(i => new Vector3(-10f * i, 0, 0)).ToArray() };
+		// The race scene: the scene, its counter, runner infos, end stage, and the camera rig with the HUD panels.
+		GameObject race = Play.Content(Play.Prefab("MRRaceScene_new"), ":MRScene MRPrepareGame MRCounter MRCharacterMaterial MRRunnerInfos MREndStage",
+			"Podium/Blue", "Podium/Gold", "Rig:MRSceneGUI MRCameraManager", "Rig/TutorialRelease", "Rig/ScoreGold/Trk_Com_Coin:Animation", "Rig/ScoreGold/Score:Animation",
+			"Rig/CrossFade:MRCrossFadePro", "Rig/CrossFade/Camera1:Camera", "Rig/CrossFade/Camera3:Camera Animation", "Rig/CameraTrad/Camerapos_01", "Rig/CameraTrad/Camerapos_02");
+		foreach (string camera in new[] { "CameraTrad:MRCameraTradittional", "CameraHigh:MRCameraHigh", "CameraLaser:MRCameraLaser" })
+		{
+			string rig = "Rig/" + camera.Split(':')[0];
+			Play.Content(race, rig + "/Camera:Camera Animation", rig + "/CameraMoveUtility/CameraRotateUtility", rig + "/CameraParent", "Rig/" + camera);
+		}
+		for (int i = 0; i < 5; i++)
+			Play.Content(race, "Rig/CameraTrad/Line" + i + ":MRTrackLine").GetComponentsInChildren<MRTrackLine>(true)[i].trackId = i;
+		MRCameraTradittional cameraTrad = race.GetComponentInChildren<MRCameraTradittional>(true);
+		cameraTrad.CameraPos.AddRange(new Vector3[3]);
+		cameraTrad.CameraRot.AddRange(new Vector3[3]);
+		Material hold = new Material();
+		hold.SetColor("_OutlineColour", Color.white);
+		race.GetComponent<MRCharacterMaterial>()._holdAttackMaterial = hold;
+		race.GetComponent<MRRunnerInfos>().info_runner0._isMainRunner = true;
+		race.GetComponent<MRRunnerInfos>().info_runner0._trackId = 2;
+		race.GetComponent<MREndStage>().FireworkTransforms = new[] { race.transform.Find("Podium/Blue"), race.transform.Find("Podium/Gold") };
+		MRSceneGUI gui = race.GetComponentInChildren<MRSceneGUI>(true);
+		gui.TutorialRelease = race.transform.Find("Rig/TutorialRelease").gameObject;
+		gui.ScoreGoldPanel = race.transform.Find("Rig/ScoreGold").gameObject;
+		MRCrossFadePro crossFade = race.GetComponentInChildren<MRCrossFadePro>(true);
+		crossFade.camera1 = race.transform.Find("Rig/CrossFade/Camera1").GetComponent<Camera>();
+		crossFade.camera3 = race.transform.Find("Rig/CrossFade/Camera3").GetComponent<Camera>();
+
+		// The main runner and its effects.
+		GameObject runner = Play.Content(Play.Prefab("MRRunnerMain"), ":MRRunner MRRunnerController SkillManager MRPowerController", "Camera:Camera", "Dash:MRDashController",
+			"PFX_CoinPickup", "PFX_CoinPickupBird", "FX:MRRunnerFX", "FX/MainRunnerFX(Clone)/GO_VFX_Dash3_CameraBlur:MeshRenderer",
+			"FX/MainRunnerFX(Clone)/GO_VFX_SkillReady_CameraBlur/FX_SkillReady_CameraBlur:MeshRenderer", "FX/UI_SkillRing/SkillRing_MESH:MeshRenderer", "FX/UI_SkillRing/UI_SkillRing_Casting:MeshRenderer");
+		foreach (string effect in new[] { "Control_4Way", "GO_VFX_DashSmoke_01", "GO_VFX_DashSmoke_02", "GO_VFX_DashSmoke_03", "GO_VFX_AttackTarget", "GO_VFX_UltraAttack_BG",
+			"MainRunnerFX(Clone)/GO_VFX_DashCharge00", "MainRunnerFX(Clone)/GO_VFX_DashCharge01", "MainRunnerFX(Clone)/GO_VFX_DashCharge02", "MainRunnerFX(Clone)/GO_VFX_DashCharge03",
+			"MainRunnerFX(Clone)/GO_VFX_DashChargeRelease01", "MainRunnerFX(Clone)/GO_VFX_DashChargeRelease02", "MainRunnerFX(Clone)/GO_VFX_DashChargeRelease03",
+			"MainRunnerFX(Clone)/GO_VFX_DashChargeRelease04", "MainRunnerFX(Clone)/GO_FinishFireWorks/GO_Finish_FW_Right", "MainRunnerFX(Clone)/GO_FinishFireWorks/GO_Finish_FW_Left",
+			"MainRunnerFX(Clone)/GO_FireWork_Blue", "MainRunnerFX(Clone)/GO_FireWork_Gold", "MainRunnerFX(Clone)/GO_Swipe/GO_SwipeRight", "MainRunnerFX(Clone)/GO_Swipe/GO_SwipeLeft",
+			"MainRunnerFX(Clone)/GO_Swipe/GO_SwipeUp", "GO_VFX_DashChargeSmoke01", "GO_VFX_AttackSparks_01_Forward", "GO_VFX_AttackSparks_01_Backward", "Powerup00_ReverseShot",
+			"Powerup02_AutoDash", "PFX_BladeStorm_Large", "PFX_BladeStorm_Pro", "Ability00_CoinCatcher_CrankHead", "GO_VFX_SkillCast", "GO_VFX_SkillReady/BodyGlow",
+			"PFX_DashNotifier/PFX_DashRings", "PFX_DashNotifier/PFX_DashRings/PFX_LaneGuide", "PFX_JumpNotifier/PFX_JumpRings", "UI_SkillRing/PFX_SkillRingFull", "UI_SkillRing/PFX_SkillRingUse",
+			"GO_VFX_ChrCollision_01_Sml", "GO_VFX_ChrCollision_02_Med", "GO_VFX_ChrCollision_03_Lrg", "GO_VFX_ChrCollision_04_Utr", "GO_VFX_ChrCollision_05_AttackBehind",
+			"GO_VFX_AttackSparks_01_Sml", "GO_VFX_AttackSparks_02_Med", "GO_VFX_AttackSparks_03_Lrg", "GO_VFX_AttackSparks_04_Ult", "GO_VFX_JumpAttack", "GO_VFX_ChangeLaneDust",
+			"GO_VFX_SlowZone_Mud", "GO_VFX_SlowZone_Vines", "GO_VFX_Damage_Med_SmokeSplash", "GO_VFX_Damage_Lrg_SmokeSplash", "GO_VFX_Damage_Lrg_SmokeTrail", "GO_VFX_Fireball_Explosion_Big" })
+			Play.Content(runner, "FX/" + effect + ":ParticleSystem");
+		// The current monster's model; the level's objects; the fade; the movers' lanes.
+		string model = Profile.CharacterProfile.CurMonster.GetCurMonsterModel();
+		Play.Content(Play.Prefab(model), ":MRRunnerModelInfo", "WarningTip:MRWarningTip", model + ":Animator", model + "/hips/head", model + "/all_crl",
+			"Skill_MagicMask:SkinnedMeshRenderer", "Skill_Charge:SkinnedMeshRenderer", "Pickup:SkinnedMeshRenderer");
+		Play.Content(Play.Prefab("A_SPEED_PAD"), "Affector:MRSpeedAffector");
+		Play.Content(Play.Prefab("A_ObstacleBarrel"), "Affector:MRSpeedAffector");
+		Play.Content(Play.Prefab("GO_FadeInOut"), ":MRFadeInOut");
+		Play.Content(Play.Prefab("MoveLogicObj"), "MoveInTrack_0", "MoveInTrack_1", "MoveInTrack_2", "MoveInTrack_3", "MoveInTrack_4");
+
+		// The in-game GUI: the HUD (score, coins, energy, runner and NPC bars) and the pause popup.
+		GameObject ui = Play.Content(Play.Prefab(MRHelper.getInGameGUI()), ":UIRoot UIManager", "Camera:Camera UICamera", "tutorialPanel",
+			"starScorePanel/StarRequirements", "starScorePanel/Achievement/Label_Discription:UILabel", "starScorePanel/Tween:TweenPosition", "starScorePanel/NPC00:UISprite",
+			"starScorePanel/NPC01:UISprite", "starScorePanel/NPC02:UISprite", "challengeCompletePanel/Tween:TweenPosition",
+			"HUD:MRUICommonInGame", "HUD/scoreLabel:UILabel", "HUD/Gui_EnergyBar:TweenPosition MRButtonTween", "HUD/Gui_EnergyBar/ButtonEffect_Static", "HUD/Gui_EnergyBar/ButtonEffect",
+			"HUD/Gui_EnergyBar/gui_EnergyBarTop:MeshRenderer", "HUD/Gui_EnergyBar/gui_EnergyBarBottom:MeshRenderer", "HUD/Gui_EnergyBar/PFX_EnergyBar_Lightning:MeshRenderer",
+			"HUD/Gui_EnergyBar/PFX_EnergyBar_Glow:ParticleSystem", "HUD/Gui_Timepoint/Label_ScoreBonus:UILabel", "HUD/Gui_Timepoint/gui_TimeCircle:MeshRenderer",
+			"HUD/Gui_Bosscount/gui_Heart00", "HUD/Gui_Bosscount/gui_Heart01", "HUD/Gui_Bosscount/gui_Heart02", "HUD/Gui_Bosscount/PFX_HeartBreak00:ParticleSystem",
+			"HUD/Gui_Bosscount/PFX_HeartBreak01:ParticleSystem", "HUD/Gui_Bosscount/PFX_HeartBreak02:ParticleSystem", "HUD/Gui_Bosscount/Label_Lose:UILabel",
+			"HUD/Score_BarEndless/Label_Score:UILabel", "HUD/Score_BarEndless/Label_Level:UILabel", "HUD/Score_Bar:TweenScale UISlider", "HUD/Score_Bar/Label_Score:UILabel",
+			"HUD/Score_Bar/Label_StarRequirement03:UILabel", "HUD/Score_Bar/Label_Score_Test:UILabel", "HUD/Score_Bar/Star1:UISprite", "HUD/Score_Bar/Star2:UISprite",
+			"HUD/Score_Bar/Star3:UISprite", "HUD/StarLevel", "HUD/GUI_CoinCounter/ScaleLabel:TweenScale", "HUD/GUI_CoinCounter/ScaleLabel/label_CoinCounter:UILabel",
+			"HUD/Label_condition:UILabel", "HUD/GUI_ButtonPause/Icon:UISprite", "HUD/Skill_DoubleTap:TweenPosition", "HUD/GUI_Complete", "HUD/GUI_Failed",
+			"HUD/unlockskillLabel:UILabel TweenPosition", "HUD/showGetCoin:TweenPosition", "HUD/showGetCoin/GetCoin:UILabel",
+			"onScreenDisplay/Info/npc00/HP_Bar:UISlider TweenScale", "onScreenDisplay/Info/npc00/HP_Bar/Health:UILabel", "onScreenDisplay/Info/npc00/HP_Bar/HP_Foreground:TweenColor",
+			"onScreenDisplay/Info/npc00/labelDamage:UILabel TweenAlpha TweenPosition", "onScreenDisplay/Info/npc00/labelCombo", "onScreenDisplay/Info/Tap/label_Tap:TweenAlpha",
+			"onScreenDisplay/Info/Tap/Control_4Way", "onScreenDisplay/Info/Player/HP_Bar:UISlider TweenScale", "onScreenDisplay/Info/Player/HP_Bar/Health:UILabel",
+			"onScreenDisplay/Info/Player/HP_Bar/HP_Foreground:TweenColor", "onScreenDisplay/Info/Player/labelDamage:UILabel TweenAlpha TweenPosition",
+			"onScreenDisplay/Info/Player/labelHeal:UILabel TweenAlpha TweenPosition", "onScreenDisplay/Info/Player/labelPoints:UILabel TweenAlpha TweenPosition",
+			"Pause:MRUIGameStop", "Pause/Menu", "Pause/Mute", "Pause/Continue", "Pause/Again");
+		ui.GetComponent<UIManager>().UIDatas = new[] { MRUIType.UICommonInGame, MRUIType.UIPause };
+		ui.GetComponent<UIManager>().startUI = MRUIType.None;
+		MRUIGameStop pause = ui.GetComponentInChildren<MRUIGameStop>(true);
+		pause.ButtonMenu = ui.transform.Find("Pause/Menu").gameObject;
+		pause.ButtonMute = ui.transform.Find("Pause/Mute").gameObject;
+		pause.ButtonContinue = ui.transform.Find("Pause/Continue").gameObject;
+		pause.ButtonAgain = ui.transform.Find("Pause/Again").gameObject;
+	}
 
 	[Fact]
 	public void LoadingATrackBuildsTheLevelsGameplayFromTheTables()
 	{
 		Play.Boot();
-		Global.selectedLevel = LevelInfo.GetLevelByKey("cs.1.3");
-		// The track's spline is scene content: a straight 300-unit one (mesh x is the route's -z).
-		GameObject track = new GameObject("TrackMesh");
-		Vector3[] points = new Vector3[31];
-		for (int i = 0; i < points.Length; i++)
-			points[i] = new Vector3(-10f * i, 0, 0);
-		track.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = points };
-		track.AddComponent<MRTrackSpline>();
-		UnityEngine.Object.DontDestroyOnLoad(track);
-
-		LoadTrack("cs.1.3");
+		// The frame that loads the track builds the race; the race starts in the next.
+		LoadTrack("cs.1.3", 1);
 
 		// G_Race: five lanes two units apart, each trigger group at its table length, its objects in their lanes.
 		Assert.Equal(new[] { -4f, -2f, 0f, 2f, 4f }, Array.ConvertAll(Global.TrackLines, l => l.GetComponent<MRTrackLine>().StartTrack.x));
@@ -59,12 +176,7 @@ public class RaceTests
 		Assert.Equal("Obstacle", triggers.Find("barrel/barrel0").tag);
 
 		// Leaving for the menu destroys the race after its scene; the pickups still reach the scene's lists.
-		TextWriter console = Console.Error;
-		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		try { Application.LoadLevel("TitleScreen_00"); Play.Frames(1); }
-		finally { Console.SetError(console); }
-		Assert.DoesNotContain("MRPickup.OnDestroy", log.ToString());
+		Assert.DoesNotContain("MRPickup.OnDestroy", Play.Log(() => { Application.LoadLevel("TitleScreen_00"); Play.Frames(1); }, errors: true));
 	}
 
 	[Fact]
@@ -167,14 +279,110 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void AReviveCostsTheChaptersPriceForTheModeRisingWithEachRevive()
+	public void ARaceStartsFromTheTablesAndItsPickupsScoreAndPayForAWin()
 	{
 		Play.Boot();
-		MRScene scene = LoadTrack("cs.0.2");
-		// MRUIContinueEndless.MREnter prices the revive; OKButtonClick charges it in crystals in Special mode.
-		ChapterInfo.ReviveInfo prices = scene.CurrentLevel.ParentChapter.GetReviveInfoByMode(scene.CurrentLevel.Mode);
-		Assert.Equal(MRMode.Special, scene.CurrentLevel.Mode);
-		Assert.Equal(new[] { 10, 20, 40, 40 }, Array.ConvertAll(new[] { scene.ReviveCount, 1, 2, 5 }, prices.ReviveValue));
+		MRScene scene = LoadTrack("cs.1.3", 1);
+		int coinScore = 0, coinGold = 0;
+		// The whole race runs without an error: the runners, NPCs, pickups and fly pickups are all started.
+		Assert.Equal("", Play.Log(() =>
+		{
+			StartRace(scene);
+			// Four coins in the runner's lane at 30 to 39: their score and gold reach the counter.
+			for (int i = 0; i < 400 && scene.GetMainRunnerController().transform.position.z < 40; i++)
+				Frames(1);
+			coinScore = scene.Counter.Score;
+			coinGold = scene.Counter.Gold;
+			for (int i = 0; i < 1000 && scene.State != MRRaceState.Ended; i++)
+				Frames(1);
+		}, errors: true));
+		Assert.Equal(40, coinScore);
+		Assert.Equal(4, coinGold);
+		Assert.Equal(MRRaceState.Ended, scene.State);
+		// The current monster's model ran under the main runner, recorded for the relay.
+		MRRunnerController runner = scene.GetMainRunnerController();
+		string model = Profile.CharacterProfile.CurMonster.GetCurMonsterModel();
+		Assert.Equal(model, scene.MainRunnerCharacter);
+		Assert.Same(scene.RelayBatonRunnerGroup[model], runner.transform.Find(model).gameObject);
+
+		// What MRUIWinLose.CheckWinOrLose does with a finished normal race that earned a star.
+		MRCounter counter = scene.Counter;
+		MRLevelProfile result = scene.LevelProfile;
+		int coins = Profile.NormalCurrency;
+		counter.CheckStars();
+		Assert.True(runner.HP > 0 && counter.StarsEarned > 0 && scene.CheckIsNormalMode());
+		result.EarnScore(counter.Score);
+		result.EarnStars(counter.StarsEarned);
+		Profile.AwardCurrency(new MRCurrency { gold = counter.Gold });
+		Profile.SetLevelComplete(scene.CurrentLevel, true);
+		Profile.saveSingleLevelProfilesToStorage(result);
+
+		Play.Boot(firstRun: false);
+		MRLevelProfile saved = Profile.GetLevelProfile(LevelInfo.GetLevelByKey("cs.1.3"));
+		Assert.Equal(counter.Score, saved.bestScores[(int)MRMode.Normal].score);
+		Assert.Equal(counter.StarsEarned, saved.starNum);
+		Assert.Equal(coins + 4, Profile.NormalCurrency);
+		// Every level of the tables is played in a mode that the per-mode tables have a slot for.
+		Assert.All(LevelInfo.AllLevels.Values, level => Assert.InRange((int)level.Mode, 0, EventName.levelMode.Length - 1));
+	}
+
+	[Fact]
+	public void AKnockedOutRunnerInANormalRaceIsRevivedForTheChaptersCoinPrice()
+	{
+		Play.Boot();
+		MRScene scene = StartRace("cs.1.3");
+		MRRunnerController runner = scene.GetMainRunnerController();
+		// Out of HP at the end of a normal race: the continue popup opens instead of the ending.
+		runner.HP = 0;
+		scene.RaceEnding(1);
+		Assert.Equal(MRRaceState.InRace, scene.State);
+
+		// The popup prices the revive (MREnter) and OK charges it in coins.
+		MRUIContinueEndless popup = Play.Screen<MRUIContinueEndless>(scene.SceneGUI.uiManager, MRUIType.UIContinueEndless);
+		popup._reviveValue = scene.CurrentLevel.ParentChapter.GetReviveInfoByMode(MRMode.Normal).ReviveValue(scene.ReviveCount);
+		Profile.AwardCurrency(new MRCurrency { gold = popup._reviveValue });
+		int coins = Profile.NormalCurrency;
+		typeof(MRUIContinueEndless).GetMethod("OKButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(popup, new object[] { null, false });
+		Assert.Equal(coins - popup._reviveValue, Profile.NormalCurrency);
+		Assert.Equal(runner.HPMax, runner.HP);
+		Assert.Equal(MRRaceState.InRace, scene.State);
+	}
+
+	[Fact]
+	public void PausingStopsTheRaceUntilContinueAgainRestartsItForAnEnergyPointAndMenuQuits()
+	{
+		Play.Boot();
+		MRScene scene = StartRace("cs.1.3");
+		UIManager ui = scene.SceneGUI.uiManager;
+		MRUIGameStop pause = (MRUIGameStop)ui.getUIByType(MRUIType.UIPause);
+		GameObject pauseButton = ui.transform.Find("HUD/GUI_ButtonPause").gameObject;
+		Transform runner = scene.GetMainRunnerController().transform;
+		Frames(30);
+
+		Press(pauseButton);
+		Assert.True(scene.Paused);
+		float z = runner.position.z;
+		Frames(10);
+		Assert.Equal(z, runner.position.z);
+		Press(pause.ButtonContinue);
+		Assert.False(scene.Paused);
+		Frames(10);
+		Assert.True(runner.position.z > z);
+
+		int energy = Profile.CharacterProfile.CurMonster.currentfatigue;
+		Press(pauseButton);
+		Press(pause.ButtonAgain);
+		Assert.Equal(energy - 1, Profile.CharacterProfile.CurMonster.currentfatigue);
+		Assert.Equal(MRRaceState.Starting, scene.State);
+		Assert.False(scene.Paused);
+
+		// Quitting before the restarted race is under way gives the point back and fades out to the title.
+		Press(pauseButton);
+		Press(pause.ButtonMenu);
+		for (int i = 0; i < 50 && Application.loadedLevelName != "TitleScreen_00"; i++)
+			Frames(1);
+		Assert.Equal("TitleScreen_00", Application.loadedLevelName);
+		Assert.Equal(energy, Profile.CharacterProfile.CurMonster.currentfatigue);
 	}
 
 	[Fact]
