@@ -166,7 +166,7 @@ public class MREndlessSelectionButton
 			var currentLevelProfile = Singleton<MRData>.Instance.UserProfile.GetLevelProfile(_levelinfo);
 
 			// High score is read per game mode, indexed by the level's Mode.
-			_highscoreLabel.text = currentLevelProfile.bestScores[(int)_levelinfo.Mode].ToString();
+			_highscoreLabel.text = currentLevelProfile.bestScores[(int)_levelinfo.Mode].score.ToString();
 			_levelWindow.color = Color.white;
             _titleTabel.color = Color.white;
 		}

@@ -171,6 +171,8 @@ public class MRUIPowerUpList:MRUIPopBase
             mPowerUpItem.SkillLevel.gameObject.SetActive(false);
 
             UIEventListener.Get(item).onClick = onPowerUpAbilitySelect;
+            UIEventListener.Get(mPowerUpItem.Button).onPress = OnBuyBtnPress;
+            UIEventListener.Get(mPowerUpItem.Upgrade).onPress = OnLevelUpBtnPress;
  
             // Every tile collider and its two buttons go into boxGroup, so SetUILevel(false)
             // blocks all taps on the list while a dialog is open.
@@ -308,23 +310,28 @@ public class MRUIPowerUpList:MRUIPopBase
         MRShopAbilityProfile profile = Singleton<MRData>.Instance.UserProfile.GetAbilityProfileByID(_curBuyItem.skillID);
         SkillBaseInfo nextSkillLevelInfo = SkillLevelInfoMgr.Instance.GetSkillLevelInfo(_curBuyItem.skillID, profile.level + 1);
         AbilityInfo CurrentSkillInfo = AbilityInfoMgr.Instance.GetByInfoById(_curBuyItem.skillID);
-        // The user info is refreshed before the currency is spent here, so the shown balance may
-        // lag one step behind.
+
+        switch (profile.Info.CostType)
+        {
+            case COSTTYPE.Coin:
+                if (!Singleton<MRData>.Instance.UserProfile.ConsumeCurrency(MRCurrencyType.Coin, profile.Info.Price, profile.Info.Name))
+                {
+                    return;
+                }
+                break;
+            case COSTTYPE.Crystal:
+                if (!Singleton<MRData>.Instance.UserProfile.ConsumeCurrency(MRCurrencyType.Crystal, profile.Info.Price, profile.Info.Name))
+                {
+                    return;
+                }
+                break;
+        }
+
         mMRUICommon.RefreshUserInfo();
 
         _curBuyItem.IsLocked.enabled = false;
         _curBuyItem.State = AbilityState.assign;
         _curBuyItem.Icon.color = Color.white;
-
-        switch (profile.Info.CostType)
-        {
-            case COSTTYPE.Coin:
-                Singleton<MRData>.Instance.UserProfile.ConsumeCurrency(MRCurrencyType.Coin, profile.Info.Price, profile.Info.Name);
-                break;
-            case COSTTYPE.Crystal:
-                Singleton<MRData>.Instance.UserProfile.ConsumeCurrency(MRCurrencyType.Crystal, profile.Info.Price, profile.Info.Name);
-                break;
-        }
 
         //重設升級技能按鈕狀態並重設技能等級
         switch (nextSkillLevelInfo.CostType)

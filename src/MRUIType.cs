@@ -1,6 +1,7 @@
 /// <summary>
 /// Every screen UIManager keeps, by slot (UIManager.UIs[(int)type]); Total sizes that array and
-/// stays last. None is the "no screen" value (Global.startType on a fresh entry).
+/// stays last. None is the "no screen" value (Global.startType on a fresh entry). UIManager starts
+/// the screens in this order, so a screen stands after those its MRStart calls into.
 /// </summary>
 public enum MRUIType
 {
@@ -11,8 +12,8 @@ public enum MRUIType
     UIEndlessSelection,
     UIModeSelection,
     UIMonsterShow,
-    UIMonsterBuy,
     UICommon,
+    UIMonsterBuy,
     UICommonMenu,
     UICommonInGame,
     UIWinLose,

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using CALVINEX;
 using UnityEngine;
 using Xunit;
@@ -39,6 +41,22 @@ public class MenuMonsterTests
 	{
 		for (float t = 0; t < seconds; t += 0.25f)
 			PlayerHost.RunFrame(0.25f);
+	}
+
+	// A widget's object under its parent, named as the prefab names it.
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform);
+		return child;
+	}
+
+	// A tap as NGUI sends it (press, release), then the 0.2 s the manager waits before the next one.
+	static void Tap(GameObject button)
+	{
+		UIEventListener.Get(button).onPress(button, true);
+		UIEventListener.Get(button).onPress(button, false);
+		Seconds(0.25f);
 	}
 
 	// MRUIStageSelection.UseEnergy's calls, in its order, without its energy pips (the scene's EnergyBar,
@@ -92,19 +110,38 @@ public class MenuMonsterTests
 		Assert.Equal(2, second.UnlockChapterByStar(Chapter(1), 0));
 	}
 
-	// C2: MRChapterSelectButton.okConfirmClick charges the tile's price (the chapter's), then
-	// UnlockChapter redraws the tile from its scene widgets before it flags the chapter's first level
-	// as bought and saves it: here that flag and its profile calls, without the in-memory clearing of
-	// the level's Requirement, so the chapter opens only through the saved flag.
+	// C2: MRChapterSelectButton.UnlockChapterPress (from the world origin: the device is neither handheld
+	// nor desktop) opens the crystal shop while crystals are short, then, with the price at hand, the
+	// MRUIConfirmDialog, whose OK (released, then clicked) runs okConfirmClick once: it charges the tile's
+	// price (the chapter's), then UnlockChapter stops at the tile's scene widgets before it flags the
+	// chapter's first level as bought and saves it: here that flag and its profile calls. A restart reads
+	// the level's Requirement again, so the chapter then opens only through the saved flag.
 	[Fact]
 	public void UnlockingAChapterWithCurrencySpendsItsPriceAndKeepsItOpenAfterARestart()
 	{
 		ChapterInfo chapter = Chapter(2);
+		MRChapterSelectButton tile = new MRChapterSelectButton(chapter, new GameObject("UIGrid").transform);
+		tile.SetUIManager(ui);
+		typeof(MRChapterSelectButton).GetField("_curreny", BindingFlags.NonPublic | BindingFlags.Instance)
+			.SetValue(tile, new MRCurrency(chapter.UnlockCoin, chapter.UnlockCrystal, 0));
+		MethodInfo unlockPress = typeof(MRChapterSelectButton).GetMethod("UnlockChapterPress", BindingFlags.NonPublic | BindingFlags.Instance);
+		GameObject buy = new GameObject("gui_Buy");
+		buy.AddComponent<BoxCollider>();
+		((MRUIBuyCoin)ui.UIs[(int)MRUIType.UIBuyCoin]).CancleBtn = new GameObject("CancelBtn");
+		MRUIConfirmDialog confirm = Play.Screen<MRUIConfirmDialog>(ui, MRUIType.UIConfirm);
+		confirm._okButton = Child(confirm.gameObject, "okButton");
+		confirm._cancelButton = Child(confirm.gameObject, "CancelButton");
+		confirm._coinIcon = Child(confirm.gameObject, "gui_coin");
+		confirm._crystalIcon = Child(confirm.gameObject, "gui_crystal");
+		confirm._upgradeText = Child(confirm.gameObject, "Label_UpgradeCost").AddComponent<UILabel>();
+
+		unlockPress.Invoke(tile, new object[] { buy, false });
 		profile.AwardCurrency(MRCurrencyType.Coin, chapter.UnlockCoin);
 		profile.AwardCurrency(MRCurrencyType.Crystal, chapter.UnlockCrystal);
-
-		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Coin, chapter.UnlockCoin, string.Empty) &&
-			profile.ConsumeCurrency(MRCurrencyType.Crystal, chapter.UnlockCrystal, "unlock chapter"));
+		unlockPress.Invoke(tile, new object[] { buy, false });
+		UIEventListener ok = UIEventListener.Get(confirm._okButton);
+		ok.onPress?.Invoke(ok.gameObject, false);
+		Assert.Throws<NullReferenceException>(() => ok.onClick(ok.gameObject));
 		MRLevelProfile levelProfile = profile.GetLevelProfile(chapter.Levels[1]);
 		levelProfile.isCurrencyUnlock = true;
 		profile.saveSingleLevelProfilesToStorage(levelProfile);
@@ -148,6 +185,15 @@ public class MenuMonsterTests
 		profile.CharacterProfile.CurMonster.currentfatigue = 1;
 		Assert.True(profile.ConsumeFatigue());
 		Assert.Equal(1, profile.CharacterProfile.CurMonster.currentfatigue);
+	}
+
+	// C3: a tap on a locked level or mode, or on one the monster cannot take, shows the level list's tip
+	// for it (MRUIStageSelection.SetTipsInfo: the tip table's rows 10-16, by _tipIndex).
+	[Fact]
+	public void EveryTipOfTheLevelListIsInTheTipTable()
+	{
+		for (int id = 10; id <= 16; id++)
+			Assert.NotEmpty(TipInfoMgr.GetInstance().GetInfoByID(id).Info);
 	}
 
 	// C4: MRUIStageSelection.SkipExerciseTimeConfirmPress.
@@ -194,14 +240,54 @@ public class MenuMonsterTests
 
 	// C5: MRUIModeSelection.ChallengeModeClick and MRUIEndlessSelection.EnterintoEndlessMode open a
 	// chapter's endless race only once its last level is unlocked, not once the chapter is open
-	// (a completed level unlocking the next is C1's).
+	// (a completed level unlocking the next is C1's); its window (MREndlessSelectionButton) then shows
+	// the level's best score.
 	[Fact]
-	public void ChallengeModeStaysClosedInAnOpenChapterUntilItsLastLevelIsUnlocked()
+	public void ChallengeModeStaysClosedInAnOpenChapterUntilItsLastLevelIsUnlockedThenShowsItsBestScore()
 	{
 		Dictionary<int, LevelInfo> levels = CampaignInfoMgr.GetInstance().GetLevelsByChapter(1);
 		Assert.False(profile.IsChapterLocked(Chapter(1)));
 		Assert.True(profile.IsLevelLocked(levels[levels.Count]));
+
+		GameObject window = new GameObject("LevelWindow_new1");
+		UILabel highScore = Child(Child(window, "HighScore"), "Label_HighScore").AddComponent<UILabel>();
+		Child(window, "gui_lock");
+		Child(window, "LevelWindow").AddComponent<UISprite>();
+		Child(window, "Label_Title").AddComponent<UILabel>();
+		MREndlessSelectionButton endless = new MREndlessSelectionButton(window, levels[levels.Count]);
+		endless.MRStart();
+		profile.SetLevelComplete(levels[levels.Count - 1], true);
+		profile.GetLevelProfile(levels[levels.Count]).EarnScore(1200);
+
+		endless.RefreshUI();
+
+		Assert.Equal("1200", highScore.text);
 	}
+
+	// D1: MonsterSelection2's UIManager starts its screens in slot order, and MRUIMonsterBuy.MRStart
+	// refreshes MRUICommon's bar (changeBoardInfo), so the bar starts first. Here the two screens only
+	// note that they started (their own MRStart looks up the scene's widgets).
+	[Fact]
+	public void TheMonsterMenuStartsTheCurrencyBarBeforeTheMonsterBoard()
+	{
+		GameObject root = new GameObject("UI Root");
+		Child(root, "Camera");
+		Child(root, "MonsterBuy").AddComponent<MonsterBuyStart>();
+		Child(root, "Common").AddComponent<CommonStart>();
+		UIManager menu = root.AddComponent<UIManager>();
+		menu.UIDatas = new[] { MRUIType.UIMonsterBuy, MRUIType.UICommon };
+		Started.Clear();
+
+		menu.MRStart();
+
+		Assert.Equal(new[] { MRUIType.UICommon, MRUIType.UIMonsterBuy }, Started);
+	}
+
+	static readonly List<MRUIType> Started = new List<MRUIType>();
+
+	class CommonStart : MRUICommon { public override void MRStart() { Started.Add(UIType); } }
+
+	class MonsterBuyStart : MRUIMonsterBuy { public override void MRStart() { Started.Add(UIType); } }
 
 	// D1: a monster won by a level has no price; unlocking one already owned adds no copy.
 	[Fact]
@@ -280,15 +366,65 @@ public class MenuMonsterTests
 		Assert.False(Restart().FreeItemProfile.CheckFreeItem(monster, 1201));
 	}
 
-	// D3: MRUIPowerUpList.BuySkill, then MRUILevelUpSkill.OKButtonPress -> LevelUpSkill.
+	// MRUIPowerUpList started as its prefab holds it: the tile template with the widgets that
+	// PowerUpItemInit looks up by name, the tiles' row, the description and the close button.
+	MRUIPowerUpList PowerUpList()
+	{
+		MRUIPowerUpList list = Play.Screen<MRUIPowerUpList>(ui, MRUIType.UIPowerUpList);
+		Child(list.gameObject, "ItemTemp");
+		Child(list.gameObject, "Label_Decription").AddComponent<UILabel>();
+		list.CloseBtn = Child(list.gameObject, "CloseBtn");
+		list.CloseBtn.AddComponent<BoxCollider>();
+		MRPowerUpItem tile = Child(list.gameObject, "PowerUpItem").AddComponent<MRPowerUpItem>();
+		tile.gameObject.AddComponent<BoxCollider>();
+		tile.Self = tile.gameObject;
+		tile.SelfTrans = tile.transform;
+		tile.Name = Child(tile.gameObject, "Label_Name").AddComponent<UILabel>();
+		tile.Icon = Child(tile.gameObject, "Icon").AddComponent<UISprite>();
+		tile.IsLocked = Child(tile.gameObject, "Lock").AddComponent<UISprite>();
+		tile.IsSelected = Child(tile.gameObject, "Selected");
+		foreach (string name in new[] { "BuyButton", "UpgradeButton" })
+		{
+			GameObject button = Child(tile.gameObject, name);
+			button.AddComponent<BoxCollider>();
+			Child(button, "CostType").AddComponent<UISprite>();
+			Child(button, "Label_Cost").AddComponent<UILabel>();
+		}
+		Child(tile.gameObject, "Level_Requirement").AddComponent<UILabel>();
+		Child(tile.gameObject, "SkillLevel").AddComponent<UILabel>();
+		list.PowerUpItem = tile;
+		list.MRStart();
+		return list;
+	}
+
+	// D3: a skill tile's buy button (MRUIPowerUpList.OnBuyBtnPress) and upgrade button
+	// (OnLevelUpBtnPress) open MRUILevelUpSkill for BuySkill and LevelUpSkill; short of coins, its OK
+	// charges nothing and changes nothing. Paid, both refresh MRUICommon's bar (scene widgets): here
+	// their profile calls, in their order.
 	[Fact]
 	public void BuyingASkillUnlocksItAndAnUpgradeRaisesItsSavedLevel()
 	{
+		MRUIPowerUpList list = PowerUpList();
+		MRUILevelUpSkill dialog = Play.Screen<MRUILevelUpSkill>(ui, MRUIType.UILevelUpSkill);
+		dialog._okButton = Child(dialog.gameObject, "okButton");
+		dialog._coinIcon = Child(dialog.gameObject, "gui_coin");
+		dialog._crystalIcon = Child(dialog.gameObject, "gui_crystal");
+		dialog._dialogText = Child(dialog.gameObject, "dialogText").AddComponent<UILabel>();
+		dialog._upgradeText = Child(dialog.gameObject, "Label_UpgradeCost").AddComponent<UILabel>();
 		MRShopAbilityProfile skill = profile.GetAbilityProfileByID(2);
 		SkillBaseInfo next = SkillLevelInfoMgr.Instance.GetSkillLevelInfo(skill.info, skill.level + 1);
-		profile.AwardCurrency(MRCurrencyType.Coin, skill.Info.Price + next.Price);
 
-		profile.ConsumeCurrency(MRCurrencyType.Coin, skill.Info.Price, skill.Info.Name);
+		Tap(MRHelper.FindInChildren(list.gameObject, "BuyButton2"));
+		Assert.Equal(SkillLevelInfoMgr.Instance.GetSkillLevelInfo(skill.info, skill.level).Description, dialog._dialogText.text);
+		Tap(dialog._okButton);
+		Tap(MRHelper.FindInChildren(list.gameObject, "UpgradeButton2"));
+		Assert.Equal(next.Description, dialog._dialogText.text);
+		Tap(dialog._okButton);
+		Assert.Equal(AbilityState.locked, profile.GetAbilityProfileByID(2).state);
+		Assert.Equal(1, profile.GetAbilityProfileByID(2).level);
+
+		profile.AwardCurrency(MRCurrencyType.Coin, skill.Info.Price + next.Price);
+		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Coin, skill.Info.Price, skill.Info.Name));
 		profile.UnLockAbility(skill.info - 1);
 		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Coin, next.Price, next.Info.Name));
 		skill.level++;
