@@ -247,6 +247,7 @@ public class MRUIFriendList : MRUIPopBase
 		private void buttonClosePress (GameObject obj, bool pressed)
 		{
 				if (pressCheck (obj, pressed)) {
+						ClearLeaderboard ();
 						_uiManager.hidePopUI (MRUIType.UIFriendList, 0.0f,_isNeedBackToPopUI);
 						if (_uiManager.UIs [(int)(MRUIType.UIWinLose)] != null) {
 								((MRUIWinLose)_uiManager.UIs [(int)(MRUIType.UIWinLose)]).OpenWinLose ();
@@ -254,8 +255,6 @@ public class MRUIFriendList : MRUIPopBase
 								_uiManager.UIs [(int)(MRUIType.UICommonMenu)].gameObject.SetActive (true);
 						}
 						MRAudioManager.Instance.playSound (SoundType.Sound_UI_Title, _uiManager.menuCamera);
-
-						ClearLeaderboard ();
 				}
 		}
 

@@ -94,7 +94,7 @@ public class MRUIMailBox : MRUIPopBase
             GiftAcceptObj.SetActive(false);
             GiftPointObj = MRHelper.FindInChildren(GiftBagObj, "Sprite_FriendPoint");
             // Every gift row shows 10, matching the points awarded per gift.
-            GiftPointObj.GetComponentInChildren<UILabel>().text = 10.ToString();
+            GiftPointObj.GetComponentInChildren<UILabel>(true).text = 10.ToString();
             GiftPointObj.SetActive(false);
             GiftBagObj.SetActive(false);
         }

@@ -375,7 +375,7 @@ public class MRUIUserInfo : MRUIPopBase
 				if(Singleton<MRData>.Instance.UserProfile.MrID != 0)
 				{
 					SetProcessState(true);
-					Singleton<CALVINEX.NetRequestManager>.Instance.UpdateUserData();
+					Singleton<CALVINEX.NetRequestManager>.Instance.UpdateAllUserData();
 					// Shows the raw tick value, not the formatted time used in MREnter; the label
 					// is set before the server replies.
 					ServerInfo.text = Singleton<MRData>.Instance.UserProfile.Date.ToString();

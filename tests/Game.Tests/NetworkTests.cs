@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using CALVINEX;
 using SimpleJson;
@@ -92,6 +93,32 @@ public class NetworkTests : IClassFixture<GameServer>
 		return arg.data;
 	}
 
+	// A press and its release on a screen's button, as NGUI calls the screen's onPress handler.
+	static void Press(MRUIBase screen, string handler)
+	{
+		MethodInfo press = screen.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance);
+		press.Invoke(screen, new object[] { screen.gameObject, true });
+		press.Invoke(screen, new object[] { screen.gameObject, false });
+	}
+
+	// Bare objects at the paths under root, as the scene's hierarchy names them (without its art);
+	// returns the last.
+	static GameObject Bare(GameObject root, params string[] paths)
+	{
+		Transform at = null;
+		foreach (string path in paths)
+		{
+			at = root.transform;
+			foreach (string name in path.Split('/'))
+			{
+				if (at.Find(name) == null)
+					new GameObject(name).transform.SetParent(at);
+				at = at.Find(name);
+			}
+		}
+		return at.gameObject;
+	}
+
 	static MRUserProfile Fetch()
 	{
 		GetUserDataArg arg = Reply<GetUserDataArg>(h => Events.GetUserDataHandler += h, Net.GetUserData);
@@ -119,7 +146,7 @@ public class NetworkTests : IClassFixture<GameServer>
 		return Reply<NetEventArgs>(h => Events.UpdateScoreInfoHandler += h, () => Net.MarkScore(info)).code;
 	}
 
-	[Fact] // B3 and issue 11: user/create binds the device id once; the uploaded profile comes back.
+	[Fact] // B3: user/create binds the device id once; the uploaded profile comes back.
 	public void SignInCreatesTheAccountOnceAndFetchesItsProfile()
 	{
 		Play.Boot();
@@ -185,19 +212,19 @@ public class NetworkTests : IClassFixture<GameServer>
 		Assert.Equal(4321, Profile.NormalCurrency);
 	}
 
-	[Fact] // B5: the user-info upload sends the pending changes; the download's date is the last sync's.
+	[Fact] // B5: the user-info "Local" upload sends the local profile; the download's date is the last sync's.
 	public void UserInfoSyncUploadsAndShowsTheSyncDate()
 	{
 		Play.Boot();
 		SignIn("Fay");
-		UpdateProfileArg up = Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () =>
-		{
-			NetRequestManager.Mark(new JsonObject { { "friendship", 33 } });
-			Net.UpdateUserData();
-		});
+		MRUIUserInfo info = Play.Screen<MRUIUserInfo>(Play.Menu(), MRUIType.UIUserInfo);
+		info.InProcess = info.ProcessSuccess = info.ProcessFail = new GameObject("Process");
+		info.ServerInfo = new GameObject("ServerInfo").AddComponent<UILabel>();
+		Profile.NickName = "Fay Lee"; // kept on this device only
+		UpdateProfileArg up = Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Press(info, "ButtonLocalPress"));
 		Assert.Equal(up.data.time, Profile.Date);
 		MRUserProfile net = Fetch();
-		Assert.Equal(new long[] { Profile.Date, 33 }, new long[] { net.Date, net.FriendshipCurrency });
+		Assert.Equal(new object[] { Profile.Date, "Fay Lee" }, new object[] { net.Date, net.NickName });
 	}
 
 	[Fact] // C6: scores queued through MarkScore reach the server, and the per-level board's reply reaches
@@ -214,6 +241,15 @@ public class NetworkTests : IClassFixture<GameServer>
 		FetchLeadboardInfoArg arg = Reply<FetchLeadboardInfoArg>(h => Events.FetchLeadboardInfoHandler += h, () => Net.FetchLeadboard(req));
 		Assert.Equal(NetCode.RespondSuccess, arg.code);
 		Assert.Equal(new[] { "Gil:500", "Hal:800" }, arg.info.rank.Select(r => r.nickname + ":" + r.score).OrderBy(r => r));
+
+		// Its Close clears the rows and hides the popup.
+		MRUIFriendList board = Play.Screen<MRUIFriendList>(Play.Menu(), MRUIType.UIFriendList);
+		GameObject scroll = Bare(board.gameObject, "Label_Title", "Scroll View_Ranking");
+		scroll.AddComponent<UIScrollView>();
+		scroll.AddComponent<UIGrid>();
+		board.MRStart();
+		Press(board, "buttonClosePress");
+		Assert.False(board.gameObject.activeSelf);
 	}
 
 	[Fact] // G1: the friends list is fetched, a gift sent (with its record), a friend removed.
@@ -268,6 +304,15 @@ public class NetworkTests : IClassFixture<GameServer>
 		Assert.Equal(new[] { ned }, net.FriendList);
 		Assert.Empty(net.FriendsRequest);
 		Assert.Empty(net.FriendGifts);
+
+		// The mailbox starts: its 150 rows are cloned from the scene's row, whose gift points are hidden.
+		MRUIMailBox mailbox = Play.Screen<MRUIMailBox>(Play.Menu(), MRUIType.UIMailBox);
+		mailbox.gameObject.AddComponent<UIGrid>();
+		mailbox.FriendItem = Bare(mailbox.gameObject, "Friend");
+		Bare(mailbox.FriendItem, "Label_FriendName", "Sprite_ProfileWindow", "Sprite_Profile", "Sprite_Select", "Label_PlayerLevel", "Label_ActiveLast",
+			"FriendRequest/ButtonAccept", "FriendRequest/ButtonDecline", "GiftBag/ButtonAccept", "GiftBag/Sprite_FriendPoint").AddComponent<UILabel>();
+		mailbox.MRStart();
+		Assert.Equal(150, mailbox.gameObject.GetComponentsInChildren<UILabel>(true).Count(l => l.text == "10"));
 	}
 
 	[Fact] // Error paths: non-200 → RequestError, no answer in time → TimeOut, no server → RespondError;
