@@ -78,6 +78,8 @@ public class MRFadeInOut : MonoBehaviour
         if (_alphaFadeValue > 0f && _alphaFadeValue < 1f)
             return;
         FadeCallback done = _direction > 0 ? onFadeIn : onFadeOut;
+        if (_direction < 0 && UIManager.Instance != null)
+            UIManager.Instance.UIEventListenerCheck = false;
         _direction = 0;
         if (_notify && done != null)
             done();

@@ -146,15 +146,24 @@ public class NetworkTests : IClassFixture<GameServer>
 		return Reply<NetEventArgs>(h => Events.UpdateScoreInfoHandler += h, () => Net.MarkScore(info)).code;
 	}
 
-	[Fact] // B3: user/create binds the device id once; the uploaded profile comes back.
+	[Fact] // B3: once the title screen has faded in, Start authorizes the device; user/create binds its
+	       // id once; the uploaded profile comes back.
 	public void SignInCreatesTheAccountOnceAndFetchesItsProfile()
 	{
 		Play.Boot();
-		NetResCreateUser created = SignIn("Ann");
+		UIManager ui = Play.Menu();
+		MRUILogo logo = Play.Screen<MRUILogo>(ui, MRUIType.UILogo);
+		logo.enabled = false;
+		// MRUILogo.MRStart begins so: input is blocked while the screen fades in.
+		MRFadeInOut.Instance.FadeOut();
+		ui.UIEventListenerCheck = true;
+		PlayerHost.RunFrame(1f);
+		GetAuthorizeUserInfoArg device = Reply<GetAuthorizeUserInfoArg>(h => Events.GetAuthorizeUserInfoHandler += h, () => Press(logo, "ButtonStartPress"));
+		NetResCreateUser created = SignIn(device.nickname, device.userid);
 		Assert.True(created.isbind);
 		Assert.True(Singleton<GameManager>.Instance.SocialManager.IsSocialFirstBind);
 		MRUserProfile net = Fetch();
-		Assert.Equal(new object[] { created.mrid, "Ann" }, new object[] { net.MrID, net.NickName });
+		Assert.Equal(new object[] { created.mrid, device.nickname }, new object[] { net.MrID, net.NickName });
 		Assert.Equal(JsonUtility.ToJson(Profile.CharacterProfile), JsonUtility.ToJson(net.CharacterProfile));
 
 		Play.Boot(firstRun: false);
