@@ -53,7 +53,7 @@ public class MRAudioManager : Singleton<MRAudioManager>
     /// <summary>
     /// The track started by playMusic and not stopped since; null when none plays.
     /// </summary>
-    public MusicType? CurrentMusic;
+    private MusicType? CurrentMusic;
 
     /// <summary>
     /// The object the music plays at (a camera of the current scene).

@@ -1,7 +1,7 @@
 using System;
+using System.Reflection;
 using CALVINEX;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Xunit;
 
 // The crystal shop (F1) through PurchaserManager, MRUC and the UC SDK stand-in; the currency rules
@@ -97,17 +97,19 @@ public class PurchaseTests
 		Assert.Equal(50, P.NormalCurrency);
 	}
 
+	// G3: MRUIHighScoreList.ShowHighScore asks Game Center for the level's board with the list's own
+	// OnReadGameCenterScores (the rest of the handler is the scene's widgets): not signed in, the list keeps none.
 	[Fact]
-	public void GameCenterLeaderboardAnswersNotAuthenticated()
+	public void TheHighScoreListKeepsNoGameCenterBoardWhenNotSignedIn()
 	{
-		bool answered = false;
-		ILeaderboard board = null;
-		Singleton<MRGameCenter>.Instance.GetGlobalLeaderboard("1", MRMode.Normal, b => { answered = true; board = b; });
+		MRUIHighScoreList list = Play.Screen<MRUIHighScoreList>(ui, MRUIType.UIHighScoreList);
+		Singleton<MRGameCenter>.Instance.GetGlobalLeaderboard("1", MRMode.Normal, (MRGameCenter.OnLeaderboardLoaded)Delegate.CreateDelegate(typeof(MRGameCenter.OnLeaderboardLoaded), list, "OnReadGameCenterScores"));
 
-		Assert.True(answered);
-		Assert.Null(board);
+		Assert.Null(typeof(MRUIHighScoreList).GetField("_gameCenterLeaderboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list));
 	}
 
+	// B3: MRKTPlay.HandlerGetAuthorizeInfo signs the game's account in to KTPlay 0.3 s later; refused, it logs
+	// the error and no KTPlay user.
 	[Fact]
 	public void KTPlaySignInIsRefused()
 	{
@@ -120,6 +122,8 @@ public class PurchaseTests
 			PlayerHost.RunFrame(0.5f);
 		});
 
-		Assert.Contains("LoginWithGameUser, error.code = -1", log);
+		Assert.Contains("LoginWithGameUser----udid_UC1--Tester", log);
+		Assert.Contains("LoginWithGameUser, error.code", log);
+		Assert.DoesNotContain("LoginWithGameUser, user.userId", log);
 	}
 }

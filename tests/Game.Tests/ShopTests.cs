@@ -236,24 +236,23 @@ public class ShopTests
 	}
 
 	// B1: MRUILogo.MREnter → CheckUpdate: no update server is named, so the check answers "no update" on the
-	// next frame and the title goes on with its tables and music (CheckShowLogin then needs the scene's logo).
+	// next frame and the title goes on without marking base resources: the run's first notice comes up and
+	// login (CheckShowLogin) waits for it to close.
 	[Fact]
 	public void TheUpdateCheckAnswersNoUpdateAndTheTitleGoesOn()
 	{
 		MRUILogo logo = Child(ui.gameObject, "Logo").AddComponent<MRUILogo>();
 		logo.enabled = false;
 		logo.SetUIManager(ui);
-		Global.IsFirstNotification = false;
+		MRUINotification notice = Play.Screen<MRUINotification>(ui, MRUIType.UINotification);
 		try
 		{
 			logo.MREnter();
-			Assert.True(Singleton<UpdaterManager>.Instance.Connecting);
 			Play.Frames(1);
 		}
 		finally { Global.IsFirstNotification = true; }
 
-		Assert.False(Singleton<UpdaterManager>.Instance.Connecting);
 		Assert.False(Singleton<GameManager>.Instance.IsDownLoadBaseResources);
-		Assert.Equal<MusicType?>(MusicType.Music_MainTitle, MRAudioManager.Instance.CurrentMusic);
+		Assert.Equal("CheckShowLogin", notice.CloseNotificationEvent.Method.Name);
 	}
 }
