@@ -1,7 +1,7 @@
 // Stand-in for the game server that CALVINEX.NetworkManager posts to (http://game-server.example/<route>).
 // Start: dotnet run --project stubs/GameServer -- --urls http://127.0.0.1:PORT [--notice "text"]
 // The game runs with http_proxy=http://127.0.0.1:PORT: Kestrel answers the absolute-form requests a
-// proxy receives, routed by their path. Users, friends, requests, gifts, scores, orders and notices
+// proxy receives, routed by their path. Users, friends, requests, gifts, scores and notices
 // live in memory; every reply is computed from them and the request.
 using System;
 using System.Collections.Generic;
@@ -64,7 +64,6 @@ class GameState
     static readonly string[] ServerKeys = { "uuid", "mrid", "userid", "date", "logindate", "friends", "friendsRequest", "receievefriendGifts" };
     readonly Dictionary<long, JsonObject> users = new Dictionary<long, JsonObject>();
     readonly List<JsonObject> scores = new List<JsonObject>();
-    readonly List<JsonObject> orders = new List<JsonObject>();
     readonly List<JsonObject> notices = new List<JsonObject>();
     long nextId = 10001;
 
@@ -196,7 +195,6 @@ class GameState
             case "notice/get":
                 return new JsonObject { ["notices"] = List(notices.Where(n => Num(n["starttime"]) <= now && now <= Num(n["endtime"])).Select(n => n.DeepClone())) };
             case "order/post":
-                orders.Add((JsonObject)q.DeepClone());
                 return new JsonObject();
         }
         return null;

@@ -8,12 +8,9 @@ namespace cn.sharesdk.unity3d
 
     public class ShareContent
     {
-        private string imagePath, title;
-        private int shareType;
-
-        public void SetImagePath(string path) { imagePath = path; }
-        public void SetShareType(int type) { shareType = type; }
-        public void SetTitle(string text) { title = text; }
+        public void SetImagePath(string path) { }
+        public void SetShareType(int type) { }
+        public void SetTitle(string text) { }
     }
 
     public class ShareSDK : UnityEngine.MonoBehaviour
