@@ -7,5 +7,11 @@ public class MRSkillAutoJump : MRSkillBase
 	{
 		skillType = MRSkillType.AutoJump;
 		base.MRStart();
+		InitSkillData();
+	}
+
+	public override void InitSkillData()
+	{
+		(skillUser as MRRunnerController).AutoJump = GetSkillTalent() != null;
 	}
 }

@@ -7,5 +7,15 @@ public class MRSkillAutoPick : MRSkillBase
 	{
 		skillType = MRSkillType.AutoPick;
 		base.MRStart();
+		InitSkillData();
+	}
+
+	public override void InitSkillData()
+	{
+		TalentBaseInfo talent = GetSkillTalent();
+		MRRunnerController runnerController = skillUser as MRRunnerController;
+		runnerController.AutoPick = talent != null;
+		// Count is how many pickups the talent takes by itself; any other talent leaves none.
+		runnerController.AutoPickCount = talent != null ? talent.Count : 0;
 	}
 }

@@ -7,5 +7,11 @@ public class MRSkillAutoSmash : MRSkillBase
 	{
 		skillType = MRSkillType.AutoSmash;
 		base.MRStart();
+		InitSkillData();
+	}
+
+	public override void InitSkillData()
+	{
+		(skillUser as MRRunnerController).AutoSmash = GetSkillTalent() != null;
 	}
 }

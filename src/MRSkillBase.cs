@@ -126,6 +126,15 @@ public abstract class MRSkillBase : MonoBehaviour
 		isStrengthen = profile != null && SkillLevelInfoMgr.SkillMaxLevel > 0 && profile.level >= SkillLevelInfoMgr.SkillMaxLevel;
 	}
 
+	/// <summary>
+	/// The player's talent (the current monster's) when it is of this skill, else null.
+	/// </summary>
+	protected TalentBaseInfo GetSkillTalent()
+	{
+		TalentBaseInfo talent = MRData.Instance.UserProfile.GetCurTakentInfo();
+		return talent != null && talent.Info.SType == skillType ? talent : null;
+	}
+
 	void Update()
 	{
 		if (!_started || (MRScene.Instance != null && (MRScene.Instance.GamePause || MRScene.Instance.Paused)))

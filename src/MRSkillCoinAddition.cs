@@ -7,5 +7,11 @@ public class MRSkillCoinAddition : MRSkillBase
 	{
 		skillType = MRSkillType.CoinAddition;
 		base.MRStart();
+		InitSkillData();
+	}
+
+	public override void InitSkillData()
+	{
+		(skillUser as MRRunnerController).SetExtraCoinsAttackCheck(GetSkillTalent() != null);
 	}
 }

@@ -124,6 +124,46 @@ public class RaceTests
 	}
 
 	[Fact]
+	public void ThePlayersTalentSetsItsFlagOnTheRunnerAndAnotherTalentTakesItOff()
+	{
+		Play.Boot();
+		LoadTrack("cs.1.3");
+		// The player's runner with its talent components, started as MRRunnerController.MRStart starts them.
+		GameObject runner = new GameObject("Runner");
+		MRRunnerController controller = runner.AddComponent<MRRunnerController>();
+		runner.AddComponent<MRSkillAutoSmash>();
+		runner.AddComponent<MRSkillAutoJump>();
+		runner.AddComponent<MRSkillAutoPick>();
+		runner.AddComponent<MRSkillDropItem>();
+		runner.AddComponent<MRSkillCoinAddition>();
+		SkillManager skills = runner.AddComponent<SkillManager>();
+		skills.userType = MRSkillUserType.Player;
+		skills.skillDatas = Array.ConvertAll(new[] { MRSkillType.AutoSmash, MRSkillType.AutoJump, MRSkillType.AutoPick, MRSkillType.DropItem, MRSkillType.CoinAddition },
+			t => new MRBossSkillData { skillType = t });
+		// The current monster's talent (Kuru's CoinAddition) becomes the kind under test.
+		TalentBaseInfo talent = Profile.GetCurTakentInfo();
+		talent.Info.SType = MRSkillType.AutoPick;
+		talent.Count = 3;
+		talent.Rate = 0.25f;
+		skills.MRStart();
+		Assert.True(controller.AutoPick);
+		Assert.Equal(3, controller.AutoPickCount);
+		Assert.False(controller.AutoSmash || controller.AutoJump || controller.IsCoinAttack);
+
+		// A restart sets them again from the talent now chosen (the runner's Reset calls InitSkillData).
+		int DropRate() => (int)typeof(MRRunnerController).GetField("_dropRandomItemRate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(controller);
+		foreach (MRSkillType kind in new[] { MRSkillType.AutoSmash, MRSkillType.AutoJump, MRSkillType.DropItem, MRSkillType.CoinAddition })
+		{
+			talent.Info.SType = kind;
+			skills.InitSkillData();
+			Assert.Equal(new[] { kind == MRSkillType.AutoSmash, kind == MRSkillType.AutoJump, false, kind == MRSkillType.CoinAddition },
+				new[] { controller.AutoSmash, controller.AutoJump, controller.AutoPick, controller.IsCoinAttack });
+			Assert.Equal(0, controller.AutoPickCount);
+			Assert.Equal(kind == MRSkillType.DropItem ? 25 : 0, DropRate());
+		}
+	}
+
+	[Fact]
 	public void FinishersRankByReachTimeAheadOfRunnersStillRunning()
 	{
 		Play.Boot();
