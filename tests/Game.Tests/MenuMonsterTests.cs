@@ -43,22 +43,6 @@ public class MenuMonsterTests
 			PlayerHost.RunFrame(0.25f);
 	}
 
-	// A widget's object under its parent, named as the prefab names it.
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform);
-		return child;
-	}
-
-	// A tap as NGUI sends it (press, release), then the 0.2 s the manager waits before the next one.
-	static void Tap(GameObject button)
-	{
-		UIEventListener.Get(button).onPress(button, true);
-		UIEventListener.Get(button).onPress(button, false);
-		Seconds(0.25f);
-	}
-
 	// MRUIStageSelection.UseEnergy's calls, in its order, without its energy pips (the scene's EnergyBar,
 	// which it reads right after spending): one energy, then the fade into LoadingMachine with the track
 	// of Global.selectedLevel.
@@ -129,11 +113,11 @@ public class MenuMonsterTests
 		buy.AddComponent<BoxCollider>();
 		((MRUIBuyCoin)ui.UIs[(int)MRUIType.UIBuyCoin]).CancleBtn = new GameObject("CancelBtn");
 		MRUIConfirmDialog confirm = Play.Screen<MRUIConfirmDialog>(ui, MRUIType.UIConfirm);
-		confirm._okButton = Child(confirm.gameObject, "okButton");
-		confirm._cancelButton = Child(confirm.gameObject, "CancelButton");
-		confirm._coinIcon = Child(confirm.gameObject, "gui_coin");
-		confirm._crystalIcon = Child(confirm.gameObject, "gui_crystal");
-		confirm._upgradeText = Child(confirm.gameObject, "Label_UpgradeCost").AddComponent<UILabel>();
+		confirm._okButton = Play.Content(confirm.gameObject, "okButton");
+		confirm._cancelButton = Play.Content(confirm.gameObject, "CancelButton");
+		confirm._coinIcon = Play.Content(confirm.gameObject, "gui_coin");
+		confirm._crystalIcon = Play.Content(confirm.gameObject, "gui_crystal");
+		confirm._upgradeText = Play.Content(confirm.gameObject, "Label_UpgradeCost").AddComponent<UILabel>();
 
 		unlockPress.Invoke(tile, new object[] { buy, false });
 		profile.AwardCurrency(MRCurrencyType.Coin, chapter.UnlockCoin);
@@ -250,10 +234,10 @@ public class MenuMonsterTests
 		Assert.True(profile.IsLevelLocked(levels[levels.Count]));
 
 		GameObject window = new GameObject("LevelWindow_new1");
-		UILabel highScore = Child(Child(window, "HighScore"), "Label_HighScore").AddComponent<UILabel>();
-		Child(window, "gui_lock");
-		Child(window, "LevelWindow").AddComponent<UISprite>();
-		Child(window, "Label_Title").AddComponent<UILabel>();
+		UILabel highScore = Play.Content(Play.Content(window, "HighScore"), "Label_HighScore").AddComponent<UILabel>();
+		Play.Content(window, "gui_lock");
+		Play.Content(window, "LevelWindow").AddComponent<UISprite>();
+		Play.Content(window, "Label_Title").AddComponent<UILabel>();
 		MREndlessSelectionButton endless = new MREndlessSelectionButton(window, levels[levels.Count]);
 		endless.MRStart();
 		profile.SetLevelComplete(levels[levels.Count - 1], true);
@@ -271,9 +255,9 @@ public class MenuMonsterTests
 	public void TheMonsterMenuStartsTheCurrencyBarBeforeTheMonsterBoard()
 	{
 		GameObject root = new GameObject("UI Root");
-		Child(root, "Camera");
-		Child(root, "MonsterBuy").AddComponent<MonsterBuyStart>();
-		Child(root, "Common").AddComponent<CommonStart>();
+		Play.Content(root, "Camera");
+		Play.Content(root, "MonsterBuy").AddComponent<MonsterBuyStart>();
+		Play.Content(root, "Common").AddComponent<CommonStart>();
 		UIManager menu = root.AddComponent<UIManager>();
 		menu.UIDatas = new[] { MRUIType.UIMonsterBuy, MRUIType.UICommon };
 		Started.Clear();
@@ -371,27 +355,27 @@ public class MenuMonsterTests
 	MRUIPowerUpList PowerUpList()
 	{
 		MRUIPowerUpList list = Play.Screen<MRUIPowerUpList>(ui, MRUIType.UIPowerUpList);
-		Child(list.gameObject, "ItemTemp");
-		Child(list.gameObject, "Label_Decription").AddComponent<UILabel>();
-		list.CloseBtn = Child(list.gameObject, "CloseBtn");
+		Play.Content(list.gameObject, "ItemTemp");
+		Play.Content(list.gameObject, "Label_Decription").AddComponent<UILabel>();
+		list.CloseBtn = Play.Content(list.gameObject, "CloseBtn");
 		list.CloseBtn.AddComponent<BoxCollider>();
-		MRPowerUpItem tile = Child(list.gameObject, "PowerUpItem").AddComponent<MRPowerUpItem>();
+		MRPowerUpItem tile = Play.Content(list.gameObject, "PowerUpItem").AddComponent<MRPowerUpItem>();
 		tile.gameObject.AddComponent<BoxCollider>();
 		tile.Self = tile.gameObject;
 		tile.SelfTrans = tile.transform;
-		tile.Name = Child(tile.gameObject, "Label_Name").AddComponent<UILabel>();
-		tile.Icon = Child(tile.gameObject, "Icon").AddComponent<UISprite>();
-		tile.IsLocked = Child(tile.gameObject, "Lock").AddComponent<UISprite>();
-		tile.IsSelected = Child(tile.gameObject, "Selected");
+		tile.Name = Play.Content(tile.gameObject, "Label_Name").AddComponent<UILabel>();
+		tile.Icon = Play.Content(tile.gameObject, "Icon").AddComponent<UISprite>();
+		tile.IsLocked = Play.Content(tile.gameObject, "Lock").AddComponent<UISprite>();
+		tile.IsSelected = Play.Content(tile.gameObject, "Selected");
 		foreach (string name in new[] { "BuyButton", "UpgradeButton" })
 		{
-			GameObject button = Child(tile.gameObject, name);
+			GameObject button = Play.Content(tile.gameObject, name);
 			button.AddComponent<BoxCollider>();
-			Child(button, "CostType").AddComponent<UISprite>();
-			Child(button, "Label_Cost").AddComponent<UILabel>();
+			Play.Content(button, "CostType").AddComponent<UISprite>();
+			Play.Content(button, "Label_Cost").AddComponent<UILabel>();
 		}
-		Child(tile.gameObject, "Level_Requirement").AddComponent<UILabel>();
-		Child(tile.gameObject, "SkillLevel").AddComponent<UILabel>();
+		Play.Content(tile.gameObject, "Level_Requirement").AddComponent<UILabel>();
+		Play.Content(tile.gameObject, "SkillLevel").AddComponent<UILabel>();
 		list.PowerUpItem = tile;
 		list.MRStart();
 		return list;
@@ -406,20 +390,20 @@ public class MenuMonsterTests
 	{
 		MRUIPowerUpList list = PowerUpList();
 		MRUILevelUpSkill dialog = Play.Screen<MRUILevelUpSkill>(ui, MRUIType.UILevelUpSkill);
-		dialog._okButton = Child(dialog.gameObject, "okButton");
-		dialog._coinIcon = Child(dialog.gameObject, "gui_coin");
-		dialog._crystalIcon = Child(dialog.gameObject, "gui_crystal");
-		dialog._dialogText = Child(dialog.gameObject, "dialogText").AddComponent<UILabel>();
-		dialog._upgradeText = Child(dialog.gameObject, "Label_UpgradeCost").AddComponent<UILabel>();
+		dialog._okButton = Play.Content(dialog.gameObject, "okButton");
+		dialog._coinIcon = Play.Content(dialog.gameObject, "gui_coin");
+		dialog._crystalIcon = Play.Content(dialog.gameObject, "gui_crystal");
+		dialog._dialogText = Play.Content(dialog.gameObject, "dialogText").AddComponent<UILabel>();
+		dialog._upgradeText = Play.Content(dialog.gameObject, "Label_UpgradeCost").AddComponent<UILabel>();
 		MRShopAbilityProfile skill = profile.GetAbilityProfileByID(2);
 		SkillBaseInfo next = SkillLevelInfoMgr.Instance.GetSkillLevelInfo(skill.info, skill.level + 1);
 
-		Tap(MRHelper.FindInChildren(list.gameObject, "BuyButton2"));
+		Play.Tap(MRHelper.FindInChildren(list.gameObject, "BuyButton2"));
 		Assert.Equal(SkillLevelInfoMgr.Instance.GetSkillLevelInfo(skill.info, skill.level).Description, dialog._dialogText.text);
-		Tap(dialog._okButton);
-		Tap(MRHelper.FindInChildren(list.gameObject, "UpgradeButton2"));
+		Play.Tap(dialog._okButton);
+		Play.Tap(MRHelper.FindInChildren(list.gameObject, "UpgradeButton2"));
 		Assert.Equal(next.Description, dialog._dialogText.text);
-		Tap(dialog._okButton);
+		Play.Tap(dialog._okButton);
 		Assert.Equal(AbilityState.locked, profile.GetAbilityProfileByID(2).state);
 		Assert.Equal(1, profile.GetAbilityProfileByID(2).level);
 

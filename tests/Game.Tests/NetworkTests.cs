@@ -101,24 +101,6 @@ public class NetworkTests : IClassFixture<GameServer>
 		press.Invoke(screen, new object[] { screen.gameObject, false });
 	}
 
-	// Bare objects at the paths under root, as the scene's hierarchy names them (without its art);
-	// returns the last.
-	static GameObject Bare(GameObject root, params string[] paths)
-	{
-		Transform at = null;
-		foreach (string path in paths)
-		{
-			at = root.transform;
-			foreach (string name in path.Split('/'))
-			{
-				if (at.Find(name) == null)
-					new GameObject(name).transform.SetParent(at);
-				at = at.Find(name);
-			}
-		}
-		return at.gameObject;
-	}
-
 	static MRUserProfile Fetch()
 	{
 		GetUserDataArg arg = Reply<GetUserDataArg>(h => Events.GetUserDataHandler += h, Net.GetUserData);
@@ -253,9 +235,7 @@ public class NetworkTests : IClassFixture<GameServer>
 
 		// Its Close clears the rows and hides the popup.
 		MRUIFriendList board = Play.Screen<MRUIFriendList>(Play.Menu(), MRUIType.UIFriendList);
-		GameObject scroll = Bare(board.gameObject, "Label_Title", "Scroll View_Ranking");
-		scroll.AddComponent<UIScrollView>();
-		scroll.AddComponent<UIGrid>();
+		Play.Content(board.gameObject, "Label_Title", "Scroll View_Ranking:UIScrollView UIGrid");
 		board.MRStart();
 		Press(board, "buttonClosePress");
 		Assert.False(board.gameObject.activeSelf);
@@ -317,9 +297,9 @@ public class NetworkTests : IClassFixture<GameServer>
 		// The mailbox starts: its 150 rows are cloned from the scene's row, whose gift points are hidden.
 		MRUIMailBox mailbox = Play.Screen<MRUIMailBox>(Play.Menu(), MRUIType.UIMailBox);
 		mailbox.gameObject.AddComponent<UIGrid>();
-		mailbox.FriendItem = Bare(mailbox.gameObject, "Friend");
-		Bare(mailbox.FriendItem, "Label_FriendName", "Sprite_ProfileWindow", "Sprite_Profile", "Sprite_Select", "Label_PlayerLevel", "Label_ActiveLast",
-			"FriendRequest/ButtonAccept", "FriendRequest/ButtonDecline", "GiftBag/ButtonAccept", "GiftBag/Sprite_FriendPoint").AddComponent<UILabel>();
+		mailbox.FriendItem = Play.Content(mailbox.gameObject, "Friend");
+		Play.Content(mailbox.FriendItem, "Label_FriendName", "Sprite_ProfileWindow", "Sprite_Profile", "Sprite_Select", "Label_PlayerLevel", "Label_ActiveLast",
+			"FriendRequest/ButtonAccept", "FriendRequest/ButtonDecline", "GiftBag/ButtonAccept", "GiftBag/Sprite_FriendPoint:UILabel");
 		mailbox.MRStart();
 		Assert.Equal(150, mailbox.gameObject.GetComponentsInChildren<UILabel>(true).Count(l => l.text == "10"));
 	}

@@ -72,13 +72,15 @@ static class Play
 	}
 
 	// Scene or prefab content that the repository does not hold, built bare under root: each entry is a path of
-	// names, then after ':' the components of its last object (game or engine types). What is there is kept.
+	// names, then after ':' the components of its last object (game or engine types). What is there is kept;
+	// returns the last entry's object.
 	public static GameObject Content(GameObject root, params string[] entries)
 	{
+		GameObject go = root;
 		foreach (string entry in entries)
 		{
 			string[] parts = entry.Split(':');
-			GameObject go = root;
+			go = root;
 			foreach (string name in parts[0].Split('/', StringSplitOptions.RemoveEmptyEntries))
 			{
 				Transform child = go.transform.Find(name);
@@ -96,7 +98,15 @@ static class Play
 					typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(go, null);
 			}
 		}
-		return root;
+		return go;
+	}
+
+	// A tap as NGUI sends it (press, release), then the 0.25 s that the screens wait before the next one.
+	public static void Tap(GameObject button)
+	{
+		UIEventListener.Get(button).onPress(button, true);
+		UIEventListener.Get(button).onPress(button, false);
+		PlayerHost.RunFrame(0.25f);
 	}
 
 	// A prefab as the asset manager loads it (a blank placeholder until a test gives it content).

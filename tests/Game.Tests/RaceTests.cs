@@ -50,14 +50,6 @@ public class RaceTests
 			PlayerHost.RunFrame(0.1f);
 	}
 
-	// A press and release on a screen's button, as NGUI sends them; the next press waits out the screens' throttle.
-	static void Press(GameObject button)
-	{
-		UIEventListener.Get(button).onPress(button, true);
-		UIEventListener.Get(button).onPress(button, false);
-		Frames(3);
-	}
-
 	// The prefab content that the race's start looks up, bare: no art, no layout.
 	static void RaceContent(LevelInfo level)
 	{
@@ -66,7 +58,8 @@ public class RaceTests
 		GameObject track = Play.Content(Play.Prefab(info.trackMeshName), ":MeshFilter MRTrackSpline");
 		track.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = Enumerable.Range(0, 31).Select(i => new Vector3(-10f * i, 0, 0)).ToArray() };
 		// The race scene: the scene, its counter, runner infos, end stage, and the camera rig with the HUD panels.
-		GameObject race = Play.Content(Play.Prefab("MRRaceScene_new"), ":MRScene MRPrepareGame MRCounter MRCharacterMaterial MRRunnerInfos MREndStage",
+		GameObject race = Play.Prefab("MRRaceScene_new");
+		Play.Content(race, ":MRScene MRPrepareGame MRCounter MRCharacterMaterial MRRunnerInfos MREndStage",
 			"Podium/Blue", "Podium/Gold", "Rig:MRSceneGUI MRCameraManager", "Rig/TutorialRelease", "Rig/ScoreGold/Trk_Com_Coin:Animation", "Rig/ScoreGold/Score:Animation",
 			"Rig/CrossFade:MRCrossFadePro", "Rig/CrossFade/Camera1:Camera", "Rig/CrossFade/Camera3:Camera Animation", "Rig/CameraTrad/Camerapos_01", "Rig/CameraTrad/Camerapos_02");
 		foreach (string camera in new[] { "CameraTrad:MRCameraTradittional", "CameraHigh:MRCameraHigh", "CameraLaser:MRCameraLaser" })
@@ -75,7 +68,7 @@ public class RaceTests
 			Play.Content(race, rig + "/Camera:Camera Animation", rig + "/CameraMoveUtility/CameraRotateUtility", rig + "/CameraParent", "Rig/" + camera);
 		}
 		for (int i = 0; i < 5; i++)
-			Play.Content(race, "Rig/CameraTrad/Line" + i + ":MRTrackLine").GetComponentsInChildren<MRTrackLine>(true)[i].trackId = i;
+			Play.Content(race, "Rig/CameraTrad/Line" + i + ":MRTrackLine").GetComponent<MRTrackLine>().trackId = i;
 		MRCameraTradittional cameraTrad = race.GetComponentInChildren<MRCameraTradittional>(true);
 		cameraTrad.CameraPos.AddRange(new Vector3[3]);
 		cameraTrad.CameraRot.AddRange(new Vector3[3]);
@@ -93,7 +86,8 @@ public class RaceTests
 		crossFade.camera3 = race.transform.Find("Rig/CrossFade/Camera3").GetComponent<Camera>();
 
 		// The main runner and its effects.
-		GameObject runner = Play.Content(Play.Prefab("MRRunnerMain"), ":MRRunner MRRunnerController SkillManager MRPowerController", "Camera:Camera", "Dash:MRDashController",
+		GameObject runner = Play.Prefab("MRRunnerMain");
+		Play.Content(runner, ":MRRunner MRRunnerController SkillManager MRPowerController", "Camera:Camera", "Dash:MRDashController",
 			"PFX_CoinPickup", "PFX_CoinPickupBird", "FX:MRRunnerFX", "FX/MainRunnerFX(Clone)/GO_VFX_Dash3_CameraBlur:MeshRenderer",
 			"FX/MainRunnerFX(Clone)/GO_VFX_SkillReady_CameraBlur/FX_SkillReady_CameraBlur:MeshRenderer", "FX/UI_SkillRing/SkillRing_MESH:MeshRenderer", "FX/UI_SkillRing/UI_SkillRing_Casting:MeshRenderer");
 		foreach (string effect in new[] { "Control_4Way", "GO_VFX_DashSmoke_01", "GO_VFX_DashSmoke_02", "GO_VFX_DashSmoke_03", "GO_VFX_AttackTarget", "GO_VFX_UltraAttack_BG",
@@ -118,7 +112,8 @@ public class RaceTests
 		Play.Content(Play.Prefab("MoveLogicObj"), "MoveInTrack_0", "MoveInTrack_1", "MoveInTrack_2", "MoveInTrack_3", "MoveInTrack_4");
 
 		// The in-game GUI: the HUD (score, coins, energy, runner and NPC bars) and the pause popup.
-		GameObject ui = Play.Content(Play.Prefab(MRHelper.getInGameGUI()), ":UIRoot UIManager", "Camera:Camera UICamera", "tutorialPanel",
+		GameObject ui = Play.Prefab(MRHelper.getInGameGUI());
+		Play.Content(ui, ":UIRoot UIManager", "Camera:Camera UICamera", "tutorialPanel",
 			"starScorePanel/StarRequirements", "starScorePanel/Achievement/Label_Discription:UILabel", "starScorePanel/Tween:TweenPosition", "starScorePanel/NPC00:UISprite",
 			"starScorePanel/NPC01:UISprite", "starScorePanel/NPC02:UISprite", "challengeCompletePanel/Tween:TweenPosition",
 			"HUD:MRUICommonInGame", "HUD/scoreLabel:UILabel", "HUD/Gui_EnergyBar:TweenPosition MRButtonTween", "HUD/Gui_EnergyBar/ButtonEffect_Static", "HUD/Gui_EnergyBar/ButtonEffect",
@@ -263,7 +258,7 @@ public class RaceTests
 		Assert.False(controller.AutoSmash || controller.AutoJump || controller.IsCoinAttack);
 
 		// A restart sets them again from the talent now chosen (the runner's Reset calls InitSkillData).
-		int DropRate() => (int)typeof(MRRunnerController).GetField("_dropRandomItemRate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(controller);
+		int DropRate() => (int)typeof(MRRunnerController).GetField("_dropRandomItemRate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
 		foreach (MRSkillType kind in new[] { MRSkillType.AutoSmash, MRSkillType.AutoJump, MRSkillType.DropItem, MRSkillType.CoinAddition })
 		{
 			talent.Info.SType = kind;
@@ -399,26 +394,26 @@ public class RaceTests
 		Transform runner = scene.GetMainRunnerController().transform;
 		Frames(30);
 
-		Press(pauseButton);
+		Play.Tap(pauseButton);
 		Assert.True(scene.Paused);
 		float z = runner.position.z;
 		Frames(10);
 		Assert.Equal(z, runner.position.z);
-		Press(pause.ButtonContinue);
+		Play.Tap(pause.ButtonContinue);
 		Assert.False(scene.Paused);
 		Frames(10);
 		Assert.True(runner.position.z > z);
 
 		int energy = Profile.CharacterProfile.CurMonster.currentfatigue;
-		Press(pauseButton);
-		Press(pause.ButtonAgain);
+		Play.Tap(pauseButton);
+		Play.Tap(pause.ButtonAgain);
 		Assert.Equal(energy - 1, Profile.CharacterProfile.CurMonster.currentfatigue);
 		Assert.Equal(MRRaceState.Starting, scene.State);
 		Assert.False(scene.Paused);
 
 		// Quitting before the restarted race is under way gives the point back and fades out to the title.
-		Press(pauseButton);
-		Press(pause.ButtonMenu);
+		Play.Tap(pauseButton);
+		Play.Tap(pause.ButtonMenu);
 		for (int i = 0; i < 50 && Application.loadedLevelName != "TitleScreen_00"; i++)
 			Frames(1);
 		Assert.Equal("TitleScreen_00", Application.loadedLevelName);

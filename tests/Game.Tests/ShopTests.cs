@@ -32,14 +32,6 @@ public class ShopTests
 		offer = Play.Screen<MRUISaleOffer>(ui, MRUIType.UISaleOffer);
 	}
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform);
-		return go;
-	}
-
-
 	// A tile's item without the tile (its constructor looks up the prefab's widgets): only the offer it sells.
 	static MRUISaleOffer.MRUILimitItem Limited(int index)
 	{
@@ -227,7 +219,7 @@ public class ShopTests
 		Assert.False(Singleton<MRAdFyber>.Instance.ShowVideo());
 		Assert.Equal(5, MRAdFyber.adRewardCrystal);
 
-		MRUILevelUP levelUp = Child(ui.gameObject, "LevelUp").AddComponent<MRUILevelUP>();
+		MRUILevelUP levelUp = Play.Content(ui.gameObject, "LevelUp").AddComponent<MRUILevelUP>();
 		levelUp.SetUIManager(ui);
 		levelUp.OnAdFinish(MRAdFormat.VIDEO, false, MRAdFyber.adRewardCrystal);
 		Assert.Equal(0, P.SpecialCurrency);
@@ -241,7 +233,7 @@ public class ShopTests
 	[Fact]
 	public void TheUpdateCheckAnswersNoUpdateAndTheTitleGoesOn()
 	{
-		MRUILogo logo = Child(ui.gameObject, "Logo").AddComponent<MRUILogo>();
+		MRUILogo logo = Play.Content(ui.gameObject, "Logo").AddComponent<MRUILogo>();
 		logo.enabled = false;
 		logo.SetUIManager(ui);
 		MRUINotification notice = Play.Screen<MRUINotification>(ui, MRUIType.UINotification);
