@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using CALVINEX;
 using SimpleJson;
@@ -93,14 +92,6 @@ public class NetworkTests : IClassFixture<GameServer>
 		return arg.data;
 	}
 
-	// A press and its release on a screen's button, as NGUI calls the screen's onPress handler.
-	static void Press(MRUIBase screen, string handler)
-	{
-		MethodInfo press = screen.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance);
-		press.Invoke(screen, new object[] { screen.gameObject, true });
-		press.Invoke(screen, new object[] { screen.gameObject, false });
-	}
-
 	static MRUserProfile Fetch()
 	{
 		GetUserDataArg arg = Reply<GetUserDataArg>(h => Events.GetUserDataHandler += h, Net.GetUserData);
@@ -135,12 +126,14 @@ public class NetworkTests : IClassFixture<GameServer>
 		Play.Boot();
 		UIManager ui = Play.Menu();
 		MRUILogo logo = Play.Screen<MRUILogo>(ui, MRUIType.UILogo);
-		logo.enabled = false;
-		// MRUILogo.MRStart begins so: input is blocked while the screen fades in.
-		MRFadeInOut.Instance.FadeOut();
-		ui.UIEventListenerCheck = true;
+		Play.Content(logo.gameObject, "Guest_Platform/ButtonGuest", "StartUI_OffOn:TweenScale", "ButtonStart", "buttonFriends", "connectLabel:UILabel", "LogoGlow_PFX");
+		new GameObject("Scene").AddComponent<MRSceneObj>();
+		// Input is blocked while the screen fades in.
+		logo.MRStart();
 		PlayerHost.RunFrame(1f);
-		GetAuthorizeUserInfoArg device = Reply<GetAuthorizeUserInfoArg>(h => Events.GetAuthorizeUserInfoHandler += h, () => Press(logo, "ButtonStartPress"));
+		GetAuthorizeUserInfoArg device = Reply<GetAuthorizeUserInfoArg>(h => Events.GetAuthorizeUserInfoHandler += h, () => Play.Tap(logo.ButtonStart));
+		// The rest is CreateUserCallBack's, which goes on into the stage screens: SignIn makes its calls.
+		UnityEngine.Object.Destroy(logo.gameObject);
 		NetResCreateUser created = SignIn(device.nickname, device.userid);
 		Assert.True(created.isbind);
 		Assert.True(Singleton<GameManager>.Instance.SocialManager.IsSocialFirstBind);
@@ -211,8 +204,11 @@ public class NetworkTests : IClassFixture<GameServer>
 		MRUIUserInfo info = Play.Screen<MRUIUserInfo>(Play.Menu(), MRUIType.UIUserInfo);
 		info.InProcess = info.ProcessSuccess = info.ProcessFail = new GameObject("Process");
 		info.ServerInfo = new GameObject("ServerInfo").AddComponent<UILabel>();
+		info.CloseButton = info.UpdateButton = info.LogButton = Play.Content(info.gameObject, "Buttons:BoxCollider");
+		info.LocalButton = Play.Content(info.gameObject, "UserInfo:BoxCollider", "UserInfo/Name:UILabel", "Picture:UITexture", "Local:BoxCollider");
+		info.MRStart();
 		Profile.NickName = "Fay Lee"; // kept on this device only
-		UpdateProfileArg up = Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Press(info, "ButtonLocalPress"));
+		UpdateProfileArg up = Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Play.Tap(info.LocalButton));
 		Assert.Equal(up.data.time, Profile.Date);
 		MRUserProfile net = Fetch();
 		Assert.Equal(new object[] { Profile.Date, "Fay Lee" }, new object[] { net.Date, net.NickName });
@@ -235,9 +231,9 @@ public class NetworkTests : IClassFixture<GameServer>
 
 		// Its Close clears the rows and hides the popup.
 		MRUIFriendList board = Play.Screen<MRUIFriendList>(Play.Menu(), MRUIType.UIFriendList);
-		Play.Content(board.gameObject, "Label_Title", "Scroll View_Ranking:UIScrollView UIGrid");
+		GameObject close = Play.Content(board.gameObject, "Label_Title", "Scroll View_Ranking:UIScrollView UIGrid", "GUI_X");
 		board.MRStart();
-		Press(board, "buttonClosePress");
+		Play.Tap(close);
 		Assert.False(board.gameObject.activeSelf);
 	}
 

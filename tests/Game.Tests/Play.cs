@@ -54,7 +54,7 @@ static class Play
 	public static UIManager Menu()
 	{
 		GameObject root = new GameObject("UI Root");
-		new GameObject("Camera").transform.SetParent(root.transform);
+		Content(root, "Camera:Camera UICamera");
 		UIManager ui = root.AddComponent<UIManager>();
 		ui.startUI = MRUIType.None;
 		ui.MRStart();

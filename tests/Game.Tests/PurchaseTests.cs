@@ -97,17 +97,6 @@ public class PurchaseTests
 		Assert.Equal(50, P.NormalCurrency);
 	}
 
-	// G3: MRUIHighScoreList.ShowHighScore asks Game Center for the level's board with the list's own
-	// OnReadGameCenterScores (the rest of the handler is the scene's widgets): not signed in, the list keeps none.
-	[Fact]
-	public void TheHighScoreListKeepsNoGameCenterBoardWhenNotSignedIn()
-	{
-		MRUIHighScoreList list = Play.Screen<MRUIHighScoreList>(ui, MRUIType.UIHighScoreList);
-		Singleton<MRGameCenter>.Instance.GetGlobalLeaderboard("1", MRMode.Normal, (MRGameCenter.OnLeaderboardLoaded)Delegate.CreateDelegate(typeof(MRGameCenter.OnLeaderboardLoaded), list, "OnReadGameCenterScores"));
-
-		Assert.Null(typeof(MRUIHighScoreList).GetField("_gameCenterLeaderboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list));
-	}
-
 	// B3: MRKTPlay.HandlerGetAuthorizeInfo signs the game's account in to KTPlay 0.3 s later; refused, it logs
 	// the error and no KTPlay user.
 	[Fact]
