@@ -53,7 +53,7 @@ public class MRAudioManager : Singleton<MRAudioManager>
     /// <summary>
     /// The track started by playMusic and not stopped since; null when none plays.
     /// </summary>
-    private MusicType? CurrentMusic;
+    private MusicType? _currentMusic;
 
     /// <summary>
     /// The object the music plays at (a camera of the current scene).
@@ -73,17 +73,17 @@ public class MRAudioManager : Singleton<MRAudioManager>
     /// </summary>
     public void playMusic(MusicType type, GameObject listener, bool restart = false)
     {
-        if (CurrentMusic == type && _musicListener == listener && !restart)
+        if (_currentMusic == type && _musicListener == listener && !restart)
             return;
-        CurrentMusic = type;
+        _currentMusic = type;
         _musicListener = listener;
     }
 
     public void StopMusic(MusicType type, GameObject listener)
     {
-        if (CurrentMusic == type)
+        if (_currentMusic == type)
         {
-            CurrentMusic = null;
+            _currentMusic = null;
             _musicListener = null;
         }
     }

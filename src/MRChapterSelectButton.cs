@@ -559,9 +559,8 @@ public class MRChapterSelectButton : MRButtonMoveUtility,IMRButtonContent
                        _confirmUI._coinIcon.SetActive(false);
                        _confirmUI._crystalIcon.SetActive(true);
                        _confirmUI._upgradeText.text = _curreny.crystal.ToString();
-                       UIEventListener.Get(_confirmUI._okButton).onPress -= onConfirmPress;
-                       UIEventListener.Get(_confirmUI._okButton).onClick -= okConfirmClick;
-                       UIEventListener.Get(_confirmUI._okButton).onClick += okConfirmClick;
+                       UIEventListener.Get(_confirmUI._okButton).onPress = null;
+                       UIEventListener.Get(_confirmUI._okButton).onClick = okConfirmClick;
 
                        UIEventListener.Get(_confirmUI._okButton).onClick -= _confirmUI.OnEndButton;
                        UIEventListener.Get(_confirmUI._okButton).onClick += _confirmUI.OnEndButton;

@@ -33,7 +33,7 @@ public enum MRRaceState { Pending, Foreplay1, Foreplay2, Starting, Start, BeginG
 /// TutorialCutscene the tutorial's under their other names. Idle closes them, and Count means
 /// "no mode".
 /// </summary>
-public enum MRMode { Normal, Fight = Normal, TimeAttack, Collect, Boss, Tutorial, TutorialCutscene = Tutorial, Special, Challenge, Idle, NPC, AllInOne, Campaign, Scenario, Count }
+public enum MRMode { Normal, Fight = Normal, OriginNormal = Normal, TimeAttack, Collect, Boss, Tutorial, TutorialCutscene = Tutorial, Special, Challenge, Idle, NPC, AllInOne, Campaign, Scenario, Count }
 
 /// <summary>Race and NormalRace are one value: a normal campaign race.</summary>
 public enum MRGamePlayType { Race, NormalRace = Race, BossBattle, Tutorial, Infinity }

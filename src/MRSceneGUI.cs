@@ -70,7 +70,7 @@ public class MRSceneGUI : MonoBehaviour
 	{
 	}
 
-	/// <summary>A score won at a place in the race: the flying label is drawing; the counter takes the score.</summary>
+	/// <summary>A score won at a place in the race. No flying label is drawn; the counter takes the score.</summary>
 	public void ShowRewardScore(Vector3 position, int score, bool positive)
 	{
 		MRScene.Instance.Counter.Score += score;

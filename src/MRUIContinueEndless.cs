@@ -68,7 +68,7 @@ public class MRUIContinueEndless : MRUIPopBase
             // a failed charge or any other mode the dialog stays open with the countdown stopped.
             if (((MRScene.Instance.CurrentLevel.Mode == MRMode.Boss || MRScene.Instance.CurrentLevel.Mode == MRMode.Special) &&
                 Singleton<MRData>.Instance.UserProfile.ConsumeCurrency(MRCurrencyType.Crystal, this._reviveValue, EventName.other + ":" + EventName.relive)) ||
-                ((MRScene.Instance.CurrentLevel.Mode == MRMode.Normal || MRScene.Instance.CurrentLevel.Mode == MRMode.Challenge) &&
+                ((MRScene.Instance.CurrentLevel.Mode == MRMode.OriginNormal || MRScene.Instance.CurrentLevel.Mode == MRMode.Challenge) &&
                 Singleton<MRData>.Instance.UserProfile.ConsumeCurrency(MRCurrencyType.Coin, this._reviveValue, EventName.other + ":" + EventName.relive)))
             {
                 MRScene.Instance.Relive(true);
@@ -113,7 +113,7 @@ public class MRUIContinueEndless : MRUIPopBase
 
         // Prefabs without a coin price label show the coin price in the crystal label and swap its
         // sprite to a coin.
-        if (MRScene.Instance.CurrentLevel.Mode == MRMode.Normal || MRScene.Instance.CurrentLevel.Mode == MRMode.Challenge)
+        if (MRScene.Instance.CurrentLevel.Mode == MRMode.OriginNormal || MRScene.Instance.CurrentLevel.Mode == MRMode.Challenge)
         {
             if (this._coinText != null && _coinIconObj != null)
             {

@@ -278,9 +278,9 @@ public class MRUIPowerUpList:MRUIPopBase
                                 _curAbilityProfile = profile;
                                 buySkill._dialogText.text = SkillLevelInfoMgr.Instance.GetSkillLevelInfo(PowerUpItems[i].skillID, 
                                     Singleton<MRData>.Instance.UserProfile.GetAbilityProfileByID(PowerUpItems[i].skillID).level).Description;
-                                buySkill._coinIcon.SetActive(true);
-                                buySkill._crystalIcon.SetActive(false);
-                                buySkill._upgradeText.text = nextSkillLevelInfo.Price.ToString();
+                                buySkill._coinIcon.SetActive(profile.Info.CostType == COSTTYPE.Coin);
+                                buySkill._crystalIcon.SetActive(profile.Info.CostType == COSTTYPE.Crystal);
+                                buySkill._upgradeText.text = profile.Info.Price.ToString();
 
                                 // Both handlers are removed before one is added, so the shared OK
                                 // button never fires buy and upgrade together, and repeated opens

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Input, KeyCode and Touch: no keyboard, mouse or touch screen here, so nothing is ever pressed or touched.
+// Stand-in for Unity's UnityEngine.Input, KeyCode and Touch: no keyboard, mouse or touch screen here, so nothing is ever pressed, and nothing touched but what a test's finger sets.
 namespace UnityEngine
 {
 	public enum KeyCode
@@ -21,7 +21,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return false; }
 		public static bool anyKeyDown { get { return false; } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
+		public static int touchCount { get { return touches.Length; } }
+		public static Touch[] touches = new Touch[0];
 	}
 }

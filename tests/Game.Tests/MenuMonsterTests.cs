@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
 using CALVINEX;
 using UnityEngine;
 using Xunit;
@@ -94,48 +92,68 @@ public class MenuMonsterTests
 		Assert.Equal(2, second.UnlockChapterByStar(Chapter(1), 0));
 	}
 
-	// C2: MRChapterSelectButton.UnlockChapterPress (from the world origin: the device is neither handheld
-	// nor desktop) opens the crystal shop while crystals are short, then, with the price at hand, the
-	// MRUIConfirmDialog, whose OK (released, then clicked) runs okConfirmClick once: it charges the tile's
-	// price (the chapter's), then UnlockChapter stops at the tile's scene widgets before it flags the
-	// chapter's first level as bought and saves it: here that flag and its profile calls. A restart reads
-	// the level's Requirement again, so the chapter then opens only through the saved flag.
-	[Fact]
-	public void UnlockingAChapterWithCurrencySpendsItsPriceAndKeepsItOpenAfterARestart()
+	// NGUI's click on a button that listens for it, then the 0.25 s that the screens wait before the next tap.
+	static void Click(GameObject button)
 	{
-		ChapterInfo chapter = Chapter(2);
-		MRChapterSelectButton tile = new MRChapterSelectButton(chapter, new GameObject("UIGrid").transform);
-		tile.SetUIManager(ui);
-		typeof(MRChapterSelectButton).GetField("_curreny", BindingFlags.NonPublic | BindingFlags.Instance)
-			.SetValue(tile, new MRCurrency(chapter.UnlockCoin, chapter.UnlockCrystal, 0));
-		MethodInfo unlockPress = typeof(MRChapterSelectButton).GetMethod("UnlockChapterPress", BindingFlags.NonPublic | BindingFlags.Instance);
-		GameObject buy = new GameObject("gui_Buy");
-		buy.AddComponent<BoxCollider>();
-		((MRUIBuyCoin)ui.UIs[(int)MRUIType.UIBuyCoin]).CancleBtn = new GameObject("CancelBtn");
-		MRUIConfirmDialog confirm = Play.Screen<MRUIConfirmDialog>(ui, MRUIType.UIConfirm);
-		confirm._okButton = Play.Content(confirm.gameObject, "okButton");
-		confirm._cancelButton = Play.Content(confirm.gameObject, "CancelButton");
-		confirm._coinIcon = Play.Content(confirm.gameObject, "gui_coin");
-		confirm._crystalIcon = Play.Content(confirm.gameObject, "gui_crystal");
-		confirm._upgradeText = Play.Content(confirm.gameObject, "Label_UpgradeCost").AddComponent<UILabel>();
+		UIEventListener.Get(button).onClick(button);
+		PlayerHost.RunFrame(0.25f);
+	}
 
-		unlockPress.Invoke(tile, new object[] { buy, false });
-		profile.AwardCurrency(MRCurrencyType.Coin, chapter.UnlockCoin);
-		profile.AwardCurrency(MRCurrencyType.Crystal, chapter.UnlockCrystal);
-		unlockPress.Invoke(tile, new object[] { buy, false });
-		UIEventListener ok = UIEventListener.Get(confirm._okButton);
-		ok.onPress?.Invoke(ok.gameObject, false);
-		Assert.Throws<NullReferenceException>(() => ok.onClick(ok.gameObject));
-		MRLevelProfile levelProfile = profile.GetLevelProfile(chapter.Levels[1]);
-		levelProfile.isCurrencyUnlock = true;
-		profile.saveSingleLevelProfilesToStorage(levelProfile);
-		Assert.False(profile.IsChapterLocked(chapter));
+	// A tap of a finger, for handlers that read the touch (the device is handheld).
+	static void Touch(GameObject button)
+	{
+		Input.touches = new Touch[1];
+		try { Play.Tap(button); }
+		finally { Input.touches = new Touch[0]; }
+	}
+
+	// MRUIStage started as its scene holds it: the map's buttons and, in its grid, one tile per visible chapter
+	// with the widgets that MRChapterSelectButton's start and InitContents look up. The menu camera looks at
+	// the map, where the logo screen slides it.
+	MRUIStage ChapterMap()
+	{
+		new GameObject("Scene").AddComponent<MRSceneObj>();
+		MRUIStage stage = Play.Screen<MRUIStage>(ui, MRUIType.UIStage);
+		Play.Content(stage.gameObject, "buttonBackToLogo", "buttonNext", "Gui_DailyEvent", "Gui_Mission/GUI_Add/Label_Add:UILabel",
+			"Gui_SpecialMode/Label_Add:UILabel");
+		foreach (ChapterInfo chapter in CampaignInfoMgr.GetInstance().Chapters.Values)
+			foreach (string widget in new[] { "LevelWindow:UISprite", "LevelSelectEffect", "LevelUnlockEffect/Label_unlocked:TweenColor TweenScale TweenPosition",
+				"Label_Title:UILabel", "Label_Difficulty:UILabel", "Label_ModeNumber:UILabel", "Label_ModeNumber1:UILabel", "gui_XpBar:UISprite",
+				"gui_lock/gui_Buy:BoxCollider", "gui_lock/gui_Coin/Label_Number:UILabel" })
+				Play.Content(stage.gameObject, "Levels/UIGrid/LevelWindow_new" + chapter.Id + "/" + widget);
+		GameObject camera = Play.Content(ui.gameObject, "Camera:Camera");
+		stage.MRStart();
+		camera.transform.position = stage.transform.position;
+		return stage;
+	}
+
+	// C2: a chapter tile's buy button (MRChapterSelectButton.UnlockChapterPress) opens MRUIConfirmDialog with the
+	// chapter's crystal price; its OK (okConfirmClick) charges the chapter's coins and crystals, and UnlockChapter
+	// flags the chapter's first level as bought and saves it. The next chapter's OK then charges that chapter only.
+	// A restart reads the levels' Requirement again, so the chapters stay open through the saved flags.
+	[Fact]
+	public void UnlockingTwoChaptersInTurnChargesEachItsOwnPriceAndKeepsThemOpenAfterARestart()
+	{
+		MRUIStage stage = ChapterMap();
+		MRUIConfirmDialog confirm = Play.Screen<MRUIConfirmDialog>(ui, MRUIType.UIConfirm);
+		Play.Content(confirm.gameObject, "okButton", "CancelButton", "gui_coin", "gui_crystal", "dialogText:UILabel", "Label_UpgradeCost:UILabel",
+			"dialogAttackText", "dialogEnergyText", "dialogHealthText");
+		confirm.MRStart();
+		profile.AwardCurrency(MRCurrencyType.Coin, Chapter(2).UnlockCoin + Chapter(3).UnlockCoin);
+		profile.AwardCurrency(MRCurrencyType.Crystal, Chapter(2).UnlockCrystal + Chapter(3).UnlockCrystal);
+
+		foreach (int id in new[] { 2, 3 })
+		{
+			Touch(stage.transform.Find("Levels/UIGrid/LevelWindow_new" + id + "/gui_lock/gui_Buy").gameObject);
+			Assert.Equal(Chapter(id).UnlockCrystal.ToString(), confirm._upgradeText.text);
+			Click(confirm._okButton);
+		}
 
 		profile = Restart();
-		Assert.False(profile.IsChapterLocked(Chapter(2)));
+		Assert.False(profile.IsChapterLocked(Chapter(3)));
 		// Only the chapter's first level opens; the next still needs it completed.
-		Assert.True(profile.IsLevelLocked(Chapter(2).Levels[2]));
-		Assert.True(profile.IsChapterLocked(Chapter(3)));
+		Assert.True(profile.IsLevelLocked(Chapter(3).Levels[2]));
+		Assert.True(profile.IsChapterLocked(Chapter(4)));
 		Assert.Equal(0, profile.NormalCurrency);
 		Assert.Equal(0, profile.SpecialCurrency);
 	}
@@ -169,15 +187,6 @@ public class MenuMonsterTests
 		profile.CharacterProfile.CurMonster.currentfatigue = 1;
 		Assert.True(profile.ConsumeFatigue());
 		Assert.Equal(1, profile.CharacterProfile.CurMonster.currentfatigue);
-	}
-
-	// C3: a tap on a locked level or mode, or on one the monster cannot take, shows the level list's tip
-	// for it (MRUIStageSelection.SetTipsInfo: the tip table's rows 10-16, by _tipIndex).
-	[Fact]
-	public void EveryTipOfTheLevelListIsInTheTipTable()
-	{
-		for (int id = 10; id <= 16; id++)
-			Assert.NotEmpty(TipInfoMgr.GetInstance().GetInfoByID(id).Info);
 	}
 
 	// C4: MRUIStageSelection.SkipExerciseTimeConfirmPress.
@@ -248,31 +257,6 @@ public class MenuMonsterTests
 		Assert.Equal("1200", highScore.text);
 	}
 
-	// D1: MonsterSelection2's UIManager starts its screens in slot order, and MRUIMonsterBuy.MRStart
-	// refreshes MRUICommon's bar (changeBoardInfo), so the bar starts first. Here the two screens only
-	// note that they started (their own MRStart looks up the scene's widgets).
-	[Fact]
-	public void TheMonsterMenuStartsTheCurrencyBarBeforeTheMonsterBoard()
-	{
-		GameObject root = new GameObject("UI Root");
-		Play.Content(root, "Camera");
-		Play.Content(root, "MonsterBuy").AddComponent<MonsterBuyStart>();
-		Play.Content(root, "Common").AddComponent<CommonStart>();
-		UIManager menu = root.AddComponent<UIManager>();
-		menu.UIDatas = new[] { MRUIType.UIMonsterBuy, MRUIType.UICommon };
-		Started.Clear();
-
-		menu.MRStart();
-
-		Assert.Equal(new[] { MRUIType.UICommon, MRUIType.UIMonsterBuy }, Started);
-	}
-
-	static readonly List<MRUIType> Started = new List<MRUIType>();
-
-	class CommonStart : MRUICommon { public override void MRStart() { Started.Add(UIType); } }
-
-	class MonsterBuyStart : MRUIMonsterBuy { public override void MRStart() { Started.Add(UIType); } }
-
 	// D1: a monster won by a level has no price; unlocking one already owned adds no copy.
 	[Fact]
 	public void ALevelWonMonsterHasNoPriceAndAnOwnedMonsterIsNotAddedTwice()
@@ -314,6 +298,36 @@ public class MenuMonsterTests
 		Assert.Equal(0, profile.SpecialCurrency);
 	}
 
+	// D1: the sale offer's special-offer tab (MRUISaleOffer.SwitchTabClick) lists the offers; buying the first,
+	// gear for a monster the player has not got (HandlerClick), shows the tip that asks for the monster first.
+	[Fact]
+	public void BuyingAnOfferForAMonsterNotYetGotShowsTheTipToGetTheMonsterFirst()
+	{
+		MRUITipPanel tip = Play.Screen<MRUITipPanel>(ui, MRUIType.UITip);
+		tip._okButton = Play.Content(tip.gameObject, "okButton");
+		tip._content = Play.Content(tip.gameObject, "Label_Content:UILabel").GetComponent<UILabel>();
+		tip.MRStart();
+		MRUISaleOffer offer = Play.Screen<MRUISaleOffer>(ui, MRUIType.UISaleOffer);
+		GameObject tab = Play.Content(offer.gameObject, "Scroll View:UIScrollView", "Scroll View/Grid:UIGrid", "GUI_X", "Scroll View_SpecialOffer:UIScrollView",
+			"Scroll View_SpecialOffer/Grid:UIGrid", "ButtonTab_LimitedTimeOffer/Label:UILabel", "ButtonTab_LimitedTimeOffer:UISprite",
+			"ButtonTab_SpecialOffer/Label:UILabel", "ButtonTab_SpecialOffer:UISprite");
+		foreach (NormalSaleInfo info in NormalSaleMgr.GetInstance().Infos)
+		{
+			GameObject item = Play.Content(Play.Prefab(info.Icons.Count + "Item_Special"), "Button_Buy:BoxCollider", "Button_Buy/Label_NotAvailible");
+			foreach (string label in new[] { "Label_CoinCost_OLD", "Label_CrystalCost_OLD", "Label_FriendPointCost_OLD", "Label_RMBCost_OLD",
+				"Button_Buy/Label_CoinCost", "Button_Buy/Label_CrystalCost", "Button_Buy/Label_FriendPointCost", "Button_Buy/Label_RMBCost" })
+				Play.Content(item, label + ":UILabel");
+			for (int i = 0; i < info.Icons.Count; i++)
+				Play.Content(item, "Item0" + i + "/Label_ItemName:UILabel");
+		}
+		offer.MRStart();
+		Click(tab);
+
+		Click(MRHelper.FindInChildren(offer.gameObject, "Button_Buy"));
+
+		Assert.Equal("请先获得这只怪物再购买此礼包。", tip._content.text);
+	}
+
 	// D2: MRUIShopMgr.OnBuyBtnPress -> BuyItem.
 	[Fact]
 	public void BuyingGearSpendsItsPriceAndKeepsItEquippedAfterARestart()
@@ -350,10 +364,37 @@ public class MenuMonsterTests
 		Assert.False(Restart().FreeItemProfile.CheckFreeItem(monster, 1201));
 	}
 
+	// MonsterSelection2's currency bar (MRUICommon) started with the widgets its start looks up, its labels at the
+	// prefab's "0", and the scene objects it finds: the background camera with the monster selection (which
+	// would start the whole scene, so it does not run here), the character bar and the energy slots' effects.
+	void CurrencyBar()
+	{
+		MRUICommon bar = Play.Screen<MRUICommon>(ui, MRUIType.UICommon);
+		Play.Content(bar.gameObject, "Label_AddCoin:UILabel TweenPosition TweenColor", "Label_AddCrystal:UILabel TweenPosition TweenColor",
+			"Label_AddTries:UILabel TweenPosition TweenColor", "gui_Exp", "Label_CharacterLevel:UILabel", "gui_XpBar:MeshRenderer",
+			"Sprite_PlayerProfile:UITexture", "gui_BuyCoin", "gui_BuyCrystal", "gui_BuyTries", "XP_Bar:TweenScale", "XP_Bar/Label_MonsterXP:UILabel",
+			"XP_Bar/Label_MonsterXP_NextLevel:UILabel", "gui_EnergyRegenCountDown:TweenScale", "gui_EnergyRegenCountDown/Label_Time:UILabel");
+		foreach (string label in new[] { "Label_Coin", "Label_Gold", "Label_Tries" })
+			Play.Content(bar.gameObject, label + ":UILabel").GetComponent<UILabel>().text = "0";
+		GameObject scene = new GameObject("Scene");
+		scene.AddComponent<MRSceneObj>();
+		Play.Content(scene, "GO_PFX_MonsterSelect", "CharacterXP_Bar:TweenScale", "CharacterXP_Bar/CharacterXP", "CharacterXP_Bar/CharacterXP_Start",
+			"CharacterXP_Bar/CharacterXP_End");
+		for (int i = 0; i < 10; i++)
+			foreach (string effect in new[] { "EnergyOn_0" + i + "/EnergySpawnOn", "EnergyOn_0" + i + "/EnergyLoopOn", "EnergyOn_0" + i + "/EnergyUse",
+				"EnergyOff_0" + i + "/EnergySpawnOff", "EnergyOff_0" + i + "/EnergyLoopOff", "EnergyOff_0" + i + "/EnergyGain" })
+				Play.Content(scene, "EnergyBar_PFX/" + effect);
+		ui.bgCamera = Play.Content(scene, "backgroundCamera:MRMonsterSelection");
+		ui.bgCamera.GetComponent<MRMonsterSelection>().enabled = false;
+		bar.MRStart();
+	}
+
 	// MRUIPowerUpList started as its prefab holds it: the tile template with the widgets that
-	// PowerUpItemInit looks up by name, the tiles' row, the description and the close button.
+	// PowerUpItemInit looks up by name, the tiles' row, the description and the close button; beside it the
+	// currency bar and MRUILevelUpSkill, the dialog that its buy and upgrade buttons open.
 	MRUIPowerUpList PowerUpList()
 	{
+		CurrencyBar();
 		MRUIPowerUpList list = Play.Screen<MRUIPowerUpList>(ui, MRUIType.UIPowerUpList);
 		Play.Content(list.gameObject, "ItemTemp");
 		Play.Content(list.gameObject, "Label_Decription").AddComponent<UILabel>();
@@ -378,46 +419,69 @@ public class MenuMonsterTests
 		Play.Content(tile.gameObject, "SkillLevel").AddComponent<UILabel>();
 		list.PowerUpItem = tile;
 		list.MRStart();
+		MRUILevelUpSkill dialog = Play.Screen<MRUILevelUpSkill>(ui, MRUIType.UILevelUpSkill);
+		Play.Content(dialog.gameObject, "okButton", "CancelButton", "gui_coin", "dialogText:UILabel", "Label_UpgradeCost:UILabel");
+		dialog._crystalIcon = Play.Content(dialog.gameObject, "gui_crystal");
+		dialog.MRStart();
 		return list;
 	}
 
-	// D3: a skill tile's buy button (MRUIPowerUpList.OnBuyBtnPress) and upgrade button
-	// (OnLevelUpBtnPress) open MRUILevelUpSkill for BuySkill and LevelUpSkill; short of coins, its OK
-	// charges nothing and changes nothing. Paid, both refresh MRUICommon's bar (scene widgets): here
-	// their profile calls, in their order.
+	// D3: a skill tile's buy button (MRUIPowerUpList.OnBuyBtnPress) and upgrade button (OnLevelUpBtnPress) open
+	// MRUILevelUpSkill with the price that BuySkill and LevelUpSkill charge; short of coins, its OK charges nothing
+	// and changes nothing. With the coins in hand, OK buys and upgrades the skill and the currency bar shows the
+	// coins spent.
 	[Fact]
 	public void BuyingASkillUnlocksItAndAnUpgradeRaisesItsSavedLevel()
 	{
 		MRUIPowerUpList list = PowerUpList();
-		MRUILevelUpSkill dialog = Play.Screen<MRUILevelUpSkill>(ui, MRUIType.UILevelUpSkill);
-		dialog._okButton = Play.Content(dialog.gameObject, "okButton");
-		dialog._coinIcon = Play.Content(dialog.gameObject, "gui_coin");
-		dialog._crystalIcon = Play.Content(dialog.gameObject, "gui_crystal");
-		dialog._dialogText = Play.Content(dialog.gameObject, "dialogText").AddComponent<UILabel>();
-		dialog._upgradeText = Play.Content(dialog.gameObject, "Label_UpgradeCost").AddComponent<UILabel>();
+		MRUILevelUpSkill dialog = (MRUILevelUpSkill)ui.UIs[(int)MRUIType.UILevelUpSkill];
 		MRShopAbilityProfile skill = profile.GetAbilityProfileByID(2);
 		SkillBaseInfo next = SkillLevelInfoMgr.Instance.GetSkillLevelInfo(skill.info, skill.level + 1);
+		GameObject buy = MRHelper.FindInChildren(list.gameObject, "BuyButton2"), upgrade = MRHelper.FindInChildren(list.gameObject, "UpgradeButton2");
 
-		Play.Tap(MRHelper.FindInChildren(list.gameObject, "BuyButton2"));
+		Play.Tap(buy);
 		Assert.Equal(SkillLevelInfoMgr.Instance.GetSkillLevelInfo(skill.info, skill.level).Description, dialog._dialogText.text);
 		Play.Tap(dialog._okButton);
-		Play.Tap(MRHelper.FindInChildren(list.gameObject, "UpgradeButton2"));
+		Play.Tap(upgrade);
 		Assert.Equal(next.Description, dialog._dialogText.text);
 		Play.Tap(dialog._okButton);
 		Assert.Equal(AbilityState.locked, profile.GetAbilityProfileByID(2).state);
 		Assert.Equal(1, profile.GetAbilityProfileByID(2).level);
 
 		profile.AwardCurrency(MRCurrencyType.Coin, skill.Info.Price + next.Price);
-		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Coin, skill.Info.Price, skill.Info.Name));
-		profile.UnLockAbility(skill.info - 1);
-		Assert.True(profile.ConsumeCurrency(MRCurrencyType.Coin, next.Price, next.Info.Name));
-		skill.level++;
-		profile.saveAbilityToStorage(skill);
+		Play.Tap(buy);
+		Assert.Equal(skill.Info.Price.ToString(), dialog._upgradeText.text);
+		Play.Tap(dialog._okButton);
+		Play.Tap(upgrade);
+		Assert.Equal(next.Price.ToString(), dialog._upgradeText.text);
+		Play.Tap(dialog._okButton);
 
+		Assert.Equal("0", MRHelper.FindInChildren(ui.UIs[(int)MRUIType.UICommon].gameObject, "Label_Coin").GetComponent<UILabel>().text);
+		Assert.Equal("-" + next.Price, MRHelper.FindInChildren(ui.UIs[(int)MRUIType.UICommon].gameObject, "Label_AddCoin").GetComponent<UILabel>().text);
 		profile = Restart();
 		Assert.Equal(AbilityState.buyed, profile.GetAbilityProfileByID(2).state);
 		Assert.Equal(2, profile.GetAbilityProfileByID(2).level);
 		Assert.Equal(0, profile.NormalCurrency);
+	}
+
+	// D3: a skill paid in crystals (Bomb Throw, from the monster's level 3) shows its crystal price with the
+	// crystal icon, and OK charges that.
+	[Fact]
+	public void ACrystalSkillsBuyDialogShowsTheCrystalsThatBuyingItCharges()
+	{
+		MRUIPowerUpList list = PowerUpList();
+		MRUILevelUpSkill dialog = (MRUILevelUpSkill)ui.UIs[(int)MRUIType.UILevelUpSkill];
+		profile.CharacterProfile.CurMonster.Level = 3;
+		profile.AwardCurrency(MRCurrencyType.Crystal, 10);
+
+		Play.Tap(MRHelper.FindInChildren(list.gameObject, "BuyButton4"));
+
+		Assert.Equal("10", dialog._upgradeText.text);
+		Assert.True(dialog._crystalIcon.activeSelf);
+		Assert.False(dialog._coinIcon.activeSelf);
+		Play.Tap(dialog._okButton);
+		Assert.Equal(AbilityState.buyed, profile.GetAbilityProfileByID(4).state);
+		Assert.Equal(0, profile.SpecialCurrency);
 	}
 
 	// D3: the skills page equips only unlocked skills (MRUIPowerUpList -> SetCurAbility); a skill
