@@ -963,7 +963,7 @@ public class MRPickup : MRTriggerReactor
 	public int PickupGold
 	{
 		get{
-			// Only the three coin types count as gold. Every other type gives 0.
+			// Only the four coin types count as gold. Every other type gives 0.
 			int val=0;
 			switch(pickupType){
 				case StageObjectType.PICKUP_Coin_01:
@@ -973,6 +973,7 @@ public class MRPickup : MRTriggerReactor
 					val = _info.Coin;
 					break;
 				case StageObjectType.PICKUP_Coin_Float:
+				case StageObjectType.PICKUP_Coin_Extra:
 					val = _info.Coin;
 					break;
 			}

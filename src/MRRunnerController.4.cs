@@ -447,6 +447,8 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 	public void SetSkillPickupRange(List<StageObjectType> types = null, int range = 1)
 	{
 		_pickupRange = range;
+		// The catcher's box around the runner, range units across and along the lanes (lanes are 2 apart).
+		_runner.CoinCatcherBounds = new Bounds(Vector3.zero, new Vector3(range, 2.2f, range));
 		// Null or empty types leave the filter empty, which makes every type catchable.
 		_canCatchedPickups.Clear();
 		if (types != null && types.Count > 0)

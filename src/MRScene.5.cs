@@ -424,12 +424,17 @@ public partial class MRScene : MonoBehaviour
 		}
 		foreach (MRRunnerPickupPair p in _runnerPickupPairs.ToArray())
 		{
-			if (p.CheckCollision() || p.CheckCoinCatcherCollision() || p.CheckCoinAutoPickCollision())
+			// A picked pickup is hidden and pays no more (the catcher's test reads the component's enabled, not Enabled).
+			if (p.pickup.gameObject.activeSelf && (p.CheckCollision() || p.CheckCoinCatcherCollision() || p.CheckCoinAutoPickCollision()))
 			{
 				p.controller.OnPickup(p.pickup);
 				if (p.controller == _mainRunnerController && p.pickup.PickupGold > 0)
 				{
 					_counter.AddGold(p.pickup.transform.position, p.pickup.PickupGold);
+				}
+				if (p.controller == _mainRunnerController && p.pickup.PickupCrystals > 0)
+				{
+					_counter.AddCrystals(p.pickup.transform.position, p.pickup.PickupCrystals);
 				}
 				p.pickup.Picked(p.controller);
 			}
@@ -441,6 +446,10 @@ public partial class MRScene : MonoBehaviour
 				if (p.pickup.PickupGold > 0)
 				{
 					_counter.AddGold(p.pickup.transform.position, p.pickup.PickupGold);
+				}
+				if (p.pickup.PickupCrystals > 0)
+				{
+					_counter.AddCrystals(p.pickup.transform.position, p.pickup.PickupCrystals);
 				}
 				p.pickup.Picked(_mainRunnerController);
 			}

@@ -7,11 +7,25 @@ public class MRSkillCoinAddition : MRSkillBase
 	{
 		skillType = MRSkillType.CoinAddition;
 		base.MRStart();
-		InitSkillData();
+		MRScene.Instance.RaceEventHandler += HandleSceneStateEvent;
 	}
 
-	public override void InitSkillData()
+	/// <summary>
+	/// Set when the race is under way: the runner's Reset, run at every race start, clears the coin-attack flag.
+	/// </summary>
+	public void HandleSceneStateEvent(object sender, MREventArgs evt)
 	{
-		(skillUser as MRRunnerController).SetExtraCoinsAttackCheck(GetSkillTalent() != null);
+		if ((evt as MRRaceStateEventArgs).currentState == MRRaceState.InRace)
+		{
+			TalentBaseInfo talent = GetSkillTalent();
+			(skillUser as MRRunnerController).SetExtraCoinsAttackCheck(talent != null);
+			// Addition is a fraction turned into a whole percent, e.g. 0.05 gives 5; any other talent gives 0.
+			(skillUser as MRRunnerController).CoinAdditionRate = talent != null ? (int)(talent.Addition * 100) : 0;
+		}
+	}
+
+	private void OnDestroy()
+	{
+		MRScene.Instance.RaceEventHandler -= HandleSceneStateEvent;
 	}
 }

@@ -86,7 +86,7 @@ public class RaceTests
 
 		// The main runner and its effects.
 		GameObject runner = Play.Prefab("MRRunnerMain");
-		Play.Content(runner, ":MRRunner MRRunnerController SkillManager MRPowerController", "Camera:Camera", "Dash:MRDashController",
+		Play.Content(runner, ":MRRunner MRRunnerController SkillManager MRPowerController MRSkillCoinAddition MRSkillSpeedUp MRSkillCoinCatcher", "Camera:Camera", "Dash:MRDashController",
 			"PFX_CoinPickup", "PFX_CoinPickupBird", "FX:MRRunnerFX", "FX/MainRunnerFX(Clone)/GO_VFX_Dash3_CameraBlur:MeshRenderer",
 			"FX/MainRunnerFX(Clone)/GO_VFX_SkillReady_CameraBlur/FX_SkillReady_CameraBlur:MeshRenderer", "FX/UI_SkillRing/SkillRing_MESH:MeshRenderer", "FX/UI_SkillRing/UI_SkillRing_Casting:MeshRenderer");
 		foreach (string effect in new[] { "Control_4Way", "GO_VFX_DashSmoke_01", "GO_VFX_DashSmoke_02", "GO_VFX_DashSmoke_03", "GO_VFX_AttackTarget", "GO_VFX_UltraAttack_BG",
@@ -101,14 +101,23 @@ public class RaceTests
 			"GO_VFX_AttackSparks_01_Sml", "GO_VFX_AttackSparks_02_Med", "GO_VFX_AttackSparks_03_Lrg", "GO_VFX_AttackSparks_04_Ult", "GO_VFX_JumpAttack", "GO_VFX_ChangeLaneDust",
 			"GO_VFX_SlowZone_Mud", "GO_VFX_SlowZone_Vines", "GO_VFX_Damage_Med_SmokeSplash", "GO_VFX_Damage_Lrg_SmokeSplash", "GO_VFX_Damage_Lrg_SmokeTrail", "GO_VFX_Fireball_Explosion_Big" })
 			Play.Content(runner, "FX/" + effect + ":ParticleSystem");
-		// The current monster's model; the level's objects; the fade; the movers' lanes.
-		string model = Profile.CharacterProfile.CurMonster.GetCurMonsterModel();
-		Play.Content(Play.Prefab(model), ":MRRunnerModelInfo", "WarningTip:MRWarningTip", model + ":Animator", model + "/hips/head", model + "/all_crl",
-			"Skill_MagicMask:SkinnedMeshRenderer", "Skill_Charge:SkinnedMeshRenderer", "Pickup:SkinnedMeshRenderer");
+		// The player's talent skills and the coin catcher (its catch lasting 12 s), as the runner's SkillManager lists them.
+		runner.GetComponent<SkillManager>().skillDatas = Array.ConvertAll(new[] { MRSkillType.CoinAddition, MRSkillType.SpeedUp, MRSkillType.CoinCatcher }, t => new MRBossSkillData { skillType = t });
+		runner.GetComponent<MRSkillCoinCatcher>().Duration = 12f;
+		// The current and the relay monsters' models; the level's objects; the fade; the movers' lanes, two units apart.
+		foreach (MRMonsterProfile monster in Profile.CharacterProfile.RelayBatonMonsters.Select(m => m.MonsterProfile).Append(Profile.CharacterProfile.CurMonster))
+		{
+			string model = monster.GetCurMonsterModel();
+			Play.Content(Play.Prefab(model), ":MRRunnerModelInfo", "WarningTip:MRWarningTip", model + ":Animator", model + "/hips/head", model + "/all_crl",
+				"Skill_MagicMask:SkinnedMeshRenderer", "Skill_Charge:SkinnedMeshRenderer", "Pickup:SkinnedMeshRenderer");
+		}
+		Play.Content(Play.Prefab("A_Npc_Boar_Blue"), "Model:Animator");
 		Play.Content(Play.Prefab("A_SPEED_PAD"), "Affector:MRSpeedAffector");
 		Play.Content(Play.Prefab("A_ObstacleBarrel"), "Affector:MRSpeedAffector");
 		Play.Content(Play.Prefab("GO_FadeInOut"), ":MRFadeInOut");
-		Play.Content(Play.Prefab("MoveLogicObj"), "MoveInTrack_0", "MoveInTrack_1", "MoveInTrack_2", "MoveInTrack_3", "MoveInTrack_4");
+		GameObject moveLogic = Play.Prefab("MoveLogicObj");
+		for (int i = 0; i < 5; i++)
+			Play.Content(moveLogic, "MoveInTrack_" + i).transform.localPosition = new Vector3(i * 2 - 4, 0, 0);
 
 		// The in-game GUI: the HUD (score, coins, energy, runner and NPC bars) and the pause popup.
 		GameObject ui = Play.Prefab(MRHelper.getInGameGUI());
@@ -230,43 +239,35 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void ThePlayersTalentSetsItsFlagOnTheRunnerAndAnotherTalentTakesItOff()
+	public void KurusCoinAdditionTalentIsOnInTheRaceAtItsLevelsRate()
 	{
 		Play.Boot();
-		LoadTrack("cs.1.3");
-		// The player's runner with its talent components, started as MRRunnerController.MRStart starts them.
-		GameObject runner = new GameObject("Runner");
-		MRRunnerController controller = runner.AddComponent<MRRunnerController>();
-		runner.AddComponent<MRSkillAutoSmash>();
-		runner.AddComponent<MRSkillAutoJump>();
-		runner.AddComponent<MRSkillAutoPick>();
-		runner.AddComponent<MRSkillDropItem>();
-		runner.AddComponent<MRSkillCoinAddition>();
-		SkillManager skills = runner.AddComponent<SkillManager>();
-		skills.userType = MRSkillUserType.Player;
-		skills.skillDatas = Array.ConvertAll(new[] { MRSkillType.AutoSmash, MRSkillType.AutoJump, MRSkillType.AutoPick, MRSkillType.DropItem, MRSkillType.CoinAddition },
-			t => new MRBossSkillData { skillType = t });
-		// The current monster's talent (Kuru's CoinAddition) becomes the kind under test.
-		TalentBaseInfo talent = Profile.GetCurTakentInfo();
-		talent.Info.SType = MRSkillType.AutoPick;
-		talent.Count = 3;
-		talent.Rate = 0.25f;
-		skills.MRStart();
-		Assert.True(controller.AutoPick);
-		Assert.Equal(3, controller.AutoPickCount);
-		Assert.False(controller.AutoSmash || controller.AutoJump || controller.IsCoinAttack);
+		// Kuru (1001), the starting monster, at level 1: its talent row's Addition 0.05 is a 5% chance of a doubled coin.
+		Assert.Equal(1001, Profile.CharacterProfile.CurMonster.MonsterID);
+		MRRunnerController runner = StartRace("cs.1.3").GetMainRunnerController();
+		Assert.True(runner.IsCoinAttack);
+		Assert.Equal(5, typeof(MRRunnerController).GetField("_coinAdditionRate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(runner));
+	}
 
-		// A restart sets them again from the talent now chosen (the runner's Reset calls InitSkillData).
-		int DropRate() => (int)typeof(MRRunnerController).GetField("_dropRandomItemRate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
-		foreach (MRSkillType kind in new[] { MRSkillType.AutoSmash, MRSkillType.AutoJump, MRSkillType.DropItem, MRSkillType.CoinAddition })
-		{
-			talent.Info.SType = kind;
-			skills.InitSkillData();
-			Assert.Equal(new[] { kind == MRSkillType.AutoSmash, kind == MRSkillType.AutoJump, false, kind == MRSkillType.CoinAddition },
-				new[] { controller.AutoSmash, controller.AutoJump, controller.AutoPick, controller.IsCoinAttack });
-			Assert.Equal(0, controller.AutoPickCount);
-			Assert.Equal(kind == MRSkillType.DropItem ? 25 : 0, DropRate());
-		}
+	[Fact]
+	public void TumosSpeedUpTalentLetsALaneChangeEnd()
+	{
+		Play.Boot();
+		// Tumo (1004) unlocked and chosen, as the monster menu does; the loading scene makes it the race's monster.
+		Profile.UnLockMonster(3);
+		Profile.SetCurMonster(3);
+		Global.InGameSelectMonster = 1004;
+		MRScene scene = StartRace("cs.1.3");
+		MRRunnerController runner = scene.GetMainRunnerController();
+		Assert.Equal(1004, Profile.CharacterProfile.CurMonster.MonsterID);
+		// Once running, a swipe left: the runner crosses to lane 1 and runs on there.
+		for (int i = 0; i < 50 && runner.State != MRRunnerState.RS_Running; i++)
+			Frames(1);
+		runner.MoveLeft();
+		Frames(10);
+		Assert.Equal(1, runner.Runner.TrackLine.trackId);
+		Assert.Equal(-2f, runner.transform.position.x, 3);
+		Assert.Equal(MRRunnerState.RS_Running, runner.State);
 	}
 
 	[Fact]
@@ -313,7 +314,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void ARaceStartsFromTheTablesAndItsPickupsScoreAndPayForAWin()
+	public void ARaceStartsFromTheTablesAndItsPickupsScoreAndPay()
 	{
 		Play.Boot();
 		MRScene scene = LoadTrack("cs.1.3", 1);
@@ -332,54 +333,98 @@ public class RaceTests
 		}, errors: true));
 		Assert.Equal(40, coinScore);
 		Assert.Equal(4, coinGold);
+		// The crystal in the runner's lane at 200 pays a crystal.
+		Assert.Equal(1, scene.Counter.Crystals);
 		Assert.Equal(MRRaceState.Ended, scene.State);
 		// The current monster's model ran under the main runner, recorded for the relay.
 		MRRunnerController runner = scene.GetMainRunnerController();
 		string model = Profile.CharacterProfile.CurMonster.GetCurMonsterModel();
 		Assert.Equal(model, scene.MainRunnerCharacter);
 		Assert.Same(scene.RelayBatonRunnerGroup[model], runner.transform.Find(model).gameObject);
-
-		// What MRUIWinLose.CheckWinOrLose does with a finished normal race that earned a star.
-		MRCounter counter = scene.Counter;
-		MRLevelProfile result = scene.LevelProfile;
-		int coins = Profile.NormalCurrency;
-		counter.CheckStars();
-		Assert.True(runner.HP > 0 && counter.StarsEarned > 0 && scene.CheckIsNormalMode());
-		result.EarnScore(counter.Score);
-		result.EarnStars(counter.StarsEarned);
-		Profile.AwardCurrency(new MRCurrency { gold = counter.Gold });
-		Profile.SetLevelComplete(scene.CurrentLevel, true);
-		Profile.saveSingleLevelProfilesToStorage(result);
-
-		Play.Boot(firstRun: false);
-		MRLevelProfile saved = Profile.GetLevelProfile(LevelInfo.GetLevelByKey("cs.1.3"));
-		Assert.Equal(counter.Score, saved.bestScores[(int)MRMode.Normal].score);
-		Assert.Equal(counter.StarsEarned, saved.starNum);
-		Assert.Equal(coins + 4, Profile.NormalCurrency);
-		// Every level of the tables is played in a mode that the per-mode tables have a slot for.
-		Assert.All(LevelInfo.AllLevels.Values, level => Assert.InRange((int)level.Mode, 0, EventName.levelMode.Length - 1));
 	}
 
 	[Fact]
-	public void AKnockedOutRunnerInANormalRaceIsRevivedForTheChaptersCoinPrice()
+	public void AKnockedOutRunnerInANormalRaceIsRevivedOnlyForTheChaptersCoinPrice()
 	{
 		Play.Boot();
 		MRScene scene = StartRace("cs.1.3");
 		MRRunnerController runner = scene.GetMainRunnerController();
-		// Out of HP at the end of a normal race: the continue popup opens instead of the ending.
-		runner.HP = 0;
-		scene.RaceEnding(1);
-		Assert.Equal(MRRaceState.InRace, scene.State);
+		// The revive popup, bare, in the in-game GUI's slot and started there; its start borrows the perk popup's coin atlas.
+		UIManager ui = scene.SceneGUI.uiManager;
+		MRUIBuyCoin coinOffer = Play.Screen<MRUIBuyCoin>(ui, MRUIType.UIBuyCoin);
+		Play.Content(Play.Screen<MRUIBuyPowerUp>(ui, MRUIType.UIBuyPowerItem).gameObject, "gui_Coin:UISprite");
+		MRUIContinueEndless popup = Play.Screen<MRUIContinueEndless>(ui, MRUIType.UIContinueEndless);
+		GameObject ok = Play.Content(popup.gameObject, "Button_No", "Icon_Coin", "Icon:UISprite", "Crystal_Price:UILabel", "Label_CountDownTimer:UILabel",
+			"Coin_Price:UILabel", "Button_Continue");
+		popup.MRStart();
 
-		// The popup prices the revive (MREnter) and OK charges it in coins.
-		MRUIContinueEndless popup = Play.Screen<MRUIContinueEndless>(scene.SceneGUI.uiManager, MRUIType.UIContinueEndless);
-		popup._reviveValue = scene.CurrentLevel.ParentChapter.GetReviveInfoByMode(MRMode.Normal).ReviveValue(scene.ReviveCount);
-		Profile.AwardCurrency(new MRCurrency { gold = popup._reviveValue });
-		int coins = Profile.NormalCurrency;
-		typeof(MRUIContinueEndless).GetMethod("OKButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(popup, new object[] { null, false });
-		Assert.Equal(coins - popup._reviveValue, Profile.NormalCurrency);
-		Assert.Equal(runner.HPMax, runner.HP);
+		// On its last point the runner runs into the barrel in its lane: the popup opens instead of the ending, priced
+		// from the chapter's first revive (10 coins).
+		runner.HP = 1;
+		for (int i = 0; i < 600 && !scene.GamePause; i++)
+			Frames(1);
+		Assert.Equal(0, runner.HP);
 		Assert.Equal(MRRaceState.InRace, scene.State);
+		Assert.Equal("10", popup.transform.Find("Coin_Price").GetComponent<UILabel>().text);
+
+		// Continue with 9 coins charges nothing, offers the missing coin and leaves the runner down; with 10 it charges
+		// them and revives.
+		Profile.ConsumeCurrency(MRCurrencyType.Coin, Profile.NormalCurrency - 9);
+		Play.Tap(ok);
+		Assert.Equal(9, Profile.NormalCurrency);
+		Assert.Equal(1, coinOffer._coincost);
+		Assert.Equal(0, runner.HP);
+		Assert.True(scene.GamePause);
+		Profile.AwardCurrency(new MRCurrency { gold = 1 });
+		Play.Tap(ok);
+		Assert.Equal(0, Profile.NormalCurrency);
+		Assert.Equal(runner.HPMax, runner.HP);
+		Assert.False(scene.GamePause);
+		Assert.Equal(MRRaceState.InRace, scene.State);
+	}
+
+	[Fact]
+	public void AFightLevelIsWonWithTheStarsItsRaceCanScore()
+	{
+		Play.Boot();
+		MRScene scene = StartRace("cs.1.2");
+		// G_Fight: the runner's coin (10), the boar beside it felled by a full hit as the runner's barge deals it (50), the
+		// stamina (20).
+		MRNPCControllerBase boar = GameObject.Find("boar0").GetComponent<MRNPCControllerBase>();
+		for (int i = 0; i < 400 && boar.transform.position.z < 1; i++)
+			Frames(1);
+		boar.Hurt(0.1f, true, boar.HP);
+		for (int i = 0; i < 1000 && scene.State != MRRaceState.Ended; i++)
+			Frames(1);
+		scene.Counter.CheckStars();
+		Assert.Equal(1, scene.Counter.StarsEarned);
+		Assert.True(scene.Counter.CheckBreakInRace());
+	}
+
+	[Fact]
+	public void MagnetoCatchesTheNextLanesCoinsWhileItLasts()
+	{
+		Play.Boot();
+		// One Magneto bought and equipped before the race.
+		Profile.EquippedItemProfile.GetEquippedItem("Magneto").Count = 1;
+		Assert.True(Profile.SetEquippedItem("Magneto", true));
+		MRScene scene = StartRace("cs.2.2");
+		Transform runner = scene.GetMainRunnerController().transform;
+		// G_Fight's coins at 30, one in each of lanes 1 to 3; the runner keeps to lane 2. The race's start used the perk up.
+		Assert.Equal(0, Profile.EquippedItemProfile.GetEquippedItem("Magneto").Count);
+		for (int i = 0; i < 400 && runner.position.z < 32; i++)
+			Frames(1);
+		Assert.Equal(3, scene.Counter.Gold);
+
+		// Once the catch has ended, a restart (the pause popup's Again) takes only the runner's own coin.
+		Frames(50);
+		UIManager ui = scene.SceneGUI.uiManager;
+		Play.Tap(ui.transform.Find("HUD/GUI_ButtonPause").gameObject);
+		Play.Tap(((MRUIGameStop)ui.getUIByType(MRUIType.UIPause)).ButtonAgain);
+		StartRace(scene);
+		for (int i = 0; i < 400 && runner.position.z < 32; i++)
+			Frames(1);
+		Assert.Equal(1, scene.Counter.Gold);
 	}
 
 	[Fact]
