@@ -405,6 +405,19 @@ public partial class MRScene : MonoBehaviour
 		}
 	}
 
+	/// <summary>The gold and crystals of a pickup that the main runner takes go to the counter.</summary>
+	private void PayPickup(Vector3 position, int gold, int crystals)
+	{
+		if (gold > 0)
+		{
+			_counter.AddGold(position, gold);
+		}
+		if (crystals > 0)
+		{
+			_counter.AddCrystals(position, crystals);
+		}
+	}
+
 	/// <summary>
 	/// Every pair is tested once a frame. Runner pairs raise RunnersCollided; pickups go to the
 	/// runner that touches them; affectors raise RunnerSlowZone on entering and leaving and scale
@@ -428,13 +441,9 @@ public partial class MRScene : MonoBehaviour
 			if (p.pickup.gameObject.activeSelf && (p.CheckCollision() || p.CheckCoinCatcherCollision() || p.CheckCoinAutoPickCollision()))
 			{
 				p.controller.OnPickup(p.pickup);
-				if (p.controller == _mainRunnerController && p.pickup.PickupGold > 0)
+				if (p.controller == _mainRunnerController)
 				{
-					_counter.AddGold(p.pickup.transform.position, p.pickup.PickupGold);
-				}
-				if (p.controller == _mainRunnerController && p.pickup.PickupCrystals > 0)
-				{
-					_counter.AddCrystals(p.pickup.transform.position, p.pickup.PickupCrystals);
+					PayPickup(p.pickup.transform.position, p.pickup.PickupGold, p.pickup.PickupCrystals);
 				}
 				p.pickup.Picked(p.controller);
 			}
@@ -443,14 +452,7 @@ public partial class MRScene : MonoBehaviour
 		{
 			if (p.CheckCollision())
 			{
-				if (p.pickup.PickupGold > 0)
-				{
-					_counter.AddGold(p.pickup.transform.position, p.pickup.PickupGold);
-				}
-				if (p.pickup.PickupCrystals > 0)
-				{
-					_counter.AddCrystals(p.pickup.transform.position, p.pickup.PickupCrystals);
-				}
+				PayPickup(p.pickup.transform.position, p.pickup.PickupGold, p.pickup.PickupCrystals);
 				p.pickup.Picked(_mainRunnerController);
 			}
 		}

@@ -28,9 +28,15 @@ public class MRSkillCoinCatcher : MRSkillBase
 
 	public override void doLogic()
 	{
+		// SkillValue is the catcher's range.
+		Catch(SkillValue);
+	}
+
+	// With no types given, every pickup type is caught within range, for Duration.
+	private void Catch(int range)
+	{
 		curduration = Duration;
-		// SkillValue is the catcher's range; with no types given, every pickup type is caught.
-		(skillUser as MRRunnerController).SetSkillPickupRange(null, SkillValue);
+		(skillUser as MRRunnerController).SetSkillPickupRange(null, range);
 		base.doLogic();
 	}
 
@@ -41,9 +47,7 @@ public class MRSkillCoinCatcher : MRSkillBase
 	{
 		if ((evt as MRRaceStateEventArgs).currentState == MRRaceState.InRace && MRData.Instance.UserProfile.UseEquippedItem(EquipMagnetoStr) == 2)
 		{
-			curduration = Duration;
-			(skillUser as MRRunnerController).SetSkillPickupRange(null, (int)PowerupItemMgr.GetInstance().getInfoByName(EquipMagnetoStr).EffectValue);
-			base.doLogic();
+			Catch((int)PowerupItemMgr.GetInstance().getInfoByName(EquipMagnetoStr).EffectValue);
 		}
 	}
 

@@ -48,8 +48,8 @@ public class TalentLevelInfoMgr : InfoMgrBase<TalentLevelInfoMgr>
 		case TatentType.CoinAddition: { CoinAdditionInfo i = new CoinAdditionInfo(); i.parseXML(r); info = i; break; }
 		case TatentType.AttackRangeAddition: { AttackRangeAdditionInfo i = new AttackRangeAdditionInfo(); i.parseXML(r); info = i; break; }
 		case TatentType.LongPunch: { LongPunchInfo i = new LongPunchInfo(); i.parseXML(r); info = i; break; }
-		// HitDefence's skill also reads Rate, which only the base parse reads (through a TalentBaseInfo reference).
-		case TatentType.HitDefence: { HitDefenceInfo i = new HitDefenceInfo(); i.parseXML(r); info = i; info.parseXML(r); break; }
+		// HitDefence's skill also reads Rate: the base parse (through a TalentBaseInfo reference) reads it with Addition.
+		case TatentType.HitDefence: info = new HitDefenceInfo(); info.parseXML(r); break;
 		default: info = new TalentBaseInfo(); info.parseXML(r); break;
 		}
 		info.TalentID = talent.ID;
