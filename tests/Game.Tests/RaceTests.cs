@@ -11,10 +11,10 @@ using Xunit;
 // the handlers that the touches call.
 public class RaceTests
 {
-	static MRUserProfile Profile { get { return Singleton<MRData>.Instance.UserProfile; } }
+	internal static MRUserProfile Profile { get { return Singleton<MRData>.Instance.UserProfile; } }
 
 	// As the level screen does: the level first, then the track scene (index >= Global.LevelSceneStart).
-	static MRScene LoadTrack(string levelKey, int frames = 2)
+	internal static MRScene LoadTrack(string levelKey, int frames = 2)
 	{
 		RaceContent(LevelInfo.GetLevelByKey(levelKey));
 		Global.selectedLevel = LevelInfo.GetLevelByKey(levelKey);
@@ -24,11 +24,11 @@ public class RaceTests
 		return MRScene.Instance;
 	}
 
-	static MRScene StartRace(string levelKey) { return StartRace(LoadTrack(levelKey, 1)); }
+	internal static MRScene StartRace(string levelKey) { return StartRace(LoadTrack(levelKey, 1)); }
 
 	// The loaded race started (MRScene.Start), then under way: the runner's fade-out ends (Restart), the perk
 	// popup is closed (the cover lifted), and the start is held, then released.
-	static MRScene StartRace(MRScene scene)
+	internal static MRScene StartRace(MRScene scene)
 	{
 		Frames(1);
 		scene.GetMainRunnerController().Restart();
@@ -43,14 +43,14 @@ public class RaceTests
 	}
 
 	// Race time passes a tenth of a second a frame.
-	static void Frames(int n)
+	internal static void Frames(int n)
 	{
 		for (int i = 0; i < n; i++)
 			PlayerHost.RunFrame(0.1f);
 	}
 
 	// The prefab content that the race's start looks up, bare: no art, no layout.
-	static void RaceContent(LevelInfo level)
+	internal static void RaceContent(LevelInfo level)
 	{
 		// The track: a straight 300-unit spline (mesh x is the route's -z).
 		GamePlayInfo info = GamePlayInfoMgr.GetInstance().getInfoByName(level.Gameplay, false);
