@@ -29,11 +29,11 @@ public enum MRRaceState { Pending, Foreplay1, Foreplay2, Starting, Start, BeginG
 
 /// <summary>
 /// A level's mode. The first seven index the per-mode profile arrays and EventName.levelMode in
-/// its order (normal, timed, pickup, boss, tutorial, endless, hard); Fight is the normal mode and
-/// TutorialCutscene the tutorial's under their other names. Idle closes them, and Count means
-/// "no mode".
+/// its order (normal, timed, pickup, boss, tutorial, endless, hard); Fight, OriginNormal and
+/// AllInOne are the normal mode and TutorialCutscene the tutorial's under their other names. Idle
+/// closes them, and Count means "no mode".
 /// </summary>
-public enum MRMode { Normal, Fight = Normal, OriginNormal = Normal, TimeAttack, Collect, Boss, Tutorial, TutorialCutscene = Tutorial, Special, Challenge, Idle, NPC, AllInOne, Campaign, Scenario, Count }
+public enum MRMode { Normal, Fight = Normal, OriginNormal = Normal, AllInOne = Normal, TimeAttack, Collect, Boss, Tutorial, TutorialCutscene = Tutorial, Special, Challenge, Idle, NPC, Campaign, Scenario, Count }
 
 /// <summary>Race and NormalRace are one value: a normal campaign race.</summary>
 public enum MRGamePlayType { Race, NormalRace = Race, BossBattle, Tutorial, Infinity }

@@ -64,8 +64,8 @@ public class MenuMonsterTests
 		Assert.True(profile.IsChapterLocked(Chapter(2)));
 		// The tile offers the currency unlock because the previous chapter is open.
 		Assert.False(profile.IsChapterLocked(profile.GetPreviousChapter(Chapter(2))));
-		// The tutorial's first level counts no stars; every other level three.
-		Assert.Equal(new Vector2(0, 6), profile.GetStars(Chapter(1)));
+		// The tutorial's first level counts no stars; every other level nine (three modes of three).
+		Assert.Equal(new Vector2(0, 18), profile.GetStars(Chapter(1)));
 
 		profile.SetLevelComplete(Level("cs.1.3"), true);
 

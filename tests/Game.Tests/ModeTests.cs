@@ -1,0 +1,75 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A level's modes (Rally, Time Attack, Challenge), chosen with the mode buttons of its tile on the level
+/// screen, then raced.
+/// </summary>
+public class ModeTests
+{
+	static MRUserProfile Profile { get { return RaceTests.Profile; } }
+
+	// MRUIStageSelection started as the title scene holds it when a race sends the player back to it, and entered
+	// in the next frame: the scene's island, XP bar and energy pips, the screen's widgets, and in Rally02 the tile
+	// of chapter 2's first level with the widgets that MRLevelSelectButton looks up.
+	static MRUIStageSelection LevelScreen()
+	{
+		GameObject scene = new GameObject("Scene");
+		scene.AddComponent<MRSceneObj>();
+		Play.Content(scene, "backgroundCamera:Camera", "CamPos_01", "CamPos_02", "IslandMonster/SelectedMonster_Pos",
+			"IslandMonster/PFX_Tired:ParticleSystem", "CharacterXP_Bar/CharacterXP/PFX_BarLoop", "CharacterXP_Bar/CharacterXP/PFX_BarGrow",
+			"CharacterXP_Bar/PFX_LevelUp", "CharacterXP_Bar/CharacterXP_Start", "CharacterXP_Bar/CharacterXP_End");
+		for (int i = 0; i < 10; i++)
+			foreach (string effect in new[] { "EnergyOn_0" + i + "/EnergySpawnOn", "EnergyOn_0" + i + "/EnergyLoopOn", "EnergyOn_0" + i + "/EnergyUse",
+				"EnergyOff_0" + i + "/EnergySpawnOff", "EnergyOff_0" + i + "/EnergyLoopOff", "EnergyOff_0" + i + "/EnergyGain" })
+				Play.Content(scene, "EnergyBar/EnergyBar_PFX/" + effect);
+		UIManager ui = Play.Menu();
+		MRUIStageSelection screen = Play.Screen<MRUIStageSelection>(ui, MRUIType.UIStageSlection);
+		GameObject go = screen.gameObject;
+		Play.Content(go, "Gui_Info.", "Gui_Info./NPCRequirements", "Gui_Info./BonusRequirements", "Gui_Info./BossRequirements", "Gui_Info./ScoreRequirements",
+			"PlayerTip/Tut_Peep", "PlayerTip/Label_Tip01:UILabel", "Label_MonsterLevel:UILabel", "Label_MonsterName:UILabel", "Label_MonsterXP:UILabel",
+			"Label_MonsterXP_NextLevel:UILabel", "Label_MonsterXP_Slash", "MonsterInfo/gui_UpgradeTime/Label_TimeRemaining:UILabel",
+			"MonsterInfo/gui_UpgradeTime/Button:BoxCollider", "MonsterInfo/PlayAnimation:BoxCollider", "buttonNext/Upgrade", "buttonBack", "Gui_Invite friend",
+			"Label_LevelUp:TweenScale TweenColor", "gui_EnergyRegenCountDown/Label:UILabel", "DailyBonus");
+		for (int i = 1; i <= 3; i++)
+			Play.Content(go, "Gui_Info./NPCRequirements/StarScore_" + i + ":UILabel", "Gui_Info./BonusRequirements/StarScore_" + i + ":UILabel",
+				"Gui_Info./ScoreRequirements/Label_StarLevel0" + i + ":UILabel", "MonsterTag/Monster0" + (i - 1) + ":UISprite TweenPosition");
+		// The screen's mode buttons come first, where its start finds them; then the tile's.
+		foreach (string mode in new[] { "buttonRally", "buttonTime", "buttonChallenge", "Rally02/StageWindow_00/buttonRally",
+			"Rally02/StageWindow_00/buttonTime", "Rally02/StageWindow_00/buttonChallenge" })
+			Play.Content(go, mode + "/Label:UILabel", mode + "/Sprite:UISprite");
+		Play.Content(go, "Rally02:UIScrollView", "Rally02/StageWindow_00/LevelWindow:UISprite", "Rally02/StageWindow_00/CurrentLevel/Play");
+		Global.startType = MRUIType.UIStageSlection;
+		screen.MRStart();
+		Play.Frames(1);
+		return screen;
+	}
+
+	// Chapter 2 open and its level 2-1 three-starred in its normal race, as MRUIWinLose records it (isRallyFinish).
+	[Fact]
+	public void TheTimeButtonOfAThreeStarredLevelMakesItsRaceATimeAttackRatedByTheTimeLeft()
+	{
+		Play.Boot();
+		LevelInfo level = LevelInfo.GetLevelByKey("cs.2.1");
+		Profile.TutorialProfile.progress = MRTutorialProgress.Finished;
+		Profile.SetLevelComplete(LevelInfo.GetLevelByKey("cs.1.3"), true);
+		MRLevelProfile won = Profile.GetLevelProfile(level);
+		won.isFirstUnlcok = false;
+		won.EarnStars(3);
+		won.isRallyFinish = true;
+		Global.selectedChapter = level.ParentChapter;
+		MRUIStageSelection screen = LevelScreen();
+
+		Play.Tap(MRHelper.FindInChildren(screen.gameObject, "StageWindow_00").transform.Find("buttonTime").gameObject);
+
+		Assert.Equal(MRMode.TimeAttack, level.Mode);
+		// The level's 100 s count down while the race is on; at the line the share left earns the stars of its
+		// time goals (10, 30, 50 %). The run takes about 60 s, or 5 s less when the runner meets the time pickup.
+		MRScene scene = RaceTests.StartRace(level.Key);
+		for (int i = 0; i < 2000 && scene.State != MRRaceState.Ended; i++)
+			RaceTests.Frames(1);
+		scene.Counter.CheckStars();
+		Assert.InRange(scene.Counter.LeftTimeAttack, 30f, 50f);
+		Assert.Equal(2, scene.Counter.StarsEarned);
+	}
+}
