@@ -1973,8 +1973,9 @@ public static class MRHelper
     {
         GamePlayInfo gamePlayInfo = GamePlayInfoMgr.GetInstance().getInfoByName(gameplayName, false);
 
-        // Mode 1 gameplays add nothing here and report no length.
-        if (gamePlayInfo.gamePlayMode == 1)
+        // Mode 1 gameplays add nothing here and report no length, unless built as the special
+        // group that lays out its members.
+        if (gamePlayInfo.gamePlayMode == 1 && !isSpecial)
         {
             return 0;
         }

@@ -456,6 +456,8 @@ public partial class MRScene : MonoBehaviour
 				p.pickup.Picked(_mainRunnerController);
 			}
 		}
+		// A special-mode segment's objects go at its level-up, and their pairs with them.
+		_runnerAffectorPairs.RemoveAll(p => p.affector == null);
 		foreach (MRRunnerAffectorPair p in _runnerAffectorPairs.ToArray())
 		{
 			if (p.CheckCollision())
@@ -637,10 +639,10 @@ public partial class MRScene : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A special-mode lap is over: the trigger groups are recycled and the next stretch is built.
+	/// A special-mode lap is over: its trigger groups are recycled (the runner levels up next).
 	/// </summary>
 	public void ResetTriggerDataZone()
 	{
-		CheckSpecialLevelUp();
+		RecycleTriggerData();
 	}
 }

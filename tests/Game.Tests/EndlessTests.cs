@@ -1,0 +1,117 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The endless level (cs.0.2, Mode Special, G_Special): the stage screen's button loads it, its track joins pieces
+// that the Track_02 scene holds, and it runs on without a finish line until the runner is knocked out.
+public class EndlessTests
+{
+	static MRUserProfile Profile { get { return RaceTests.Profile; } }
+
+	// Track_02's content, bare: the scene directory, the holders of the joined pieces, and the track with one start
+	// piece and one loop piece, each a straight 100 units. Kept across the load, as the scene would hold it.
+	static void TrackContent()
+	{
+		GameObject scene = new GameObject("Track_02");
+		Object.DontDestroyOnLoad(scene);
+		scene.AddComponent<MRSceneObj>();
+		GameObject track = Play.Content(scene, "Combine_Track", "Loop_Connect_Track", "TrackMesh_02");
+		track.SetActive(false);
+		MRTrackSpline spline = track.AddComponent<MRTrackSpline>();
+		Mesh mesh = new Mesh { vertices = Enumerable.Range(0, 11).Select(i => new Vector3(-10f * i, 0, 0)).ToArray() };
+		MRTrackPiece[] pieces = Enumerable.Range(0, 2).Select(i => new MRTrackPiece { prefab = Play.Content(scene, "Piece" + i + "/Mesh:MeshFilter").transform.parent.gameObject, trackPiece = Play.Content(scene, "Art" + i) }).ToArray();
+		foreach (MRTrackPiece piece in pieces)
+			piece.prefab.GetComponentInChildren<MeshFilter>().sharedMesh = mesh;
+		spline.RandomTrackArray.Add(pieces[0]);
+		spline.TrackPieceRes.Add(pieces[1]);
+		spline.TrackResource.Add(new MRTrackResource { prefab = pieces[0].prefab, SkyBox = Play.Content(scene, "SkyBox") });
+		track.SetActive(true);
+	}
+
+	// The results popup in the in-game GUI and the high-score list beside it, bare, started there.
+	static MRUIWinLose Results(UIManager ui)
+	{
+		MRUIHighScoreList scores = Play.Screen<MRUIHighScoreList>(ui, MRUIType.UIHighScoreList);
+		MRUIWinLose results = Play.Screen<MRUIWinLose>(ui, MRUIType.UIWinLose);
+		scores.name = "HighScoreListPanel";
+		scores.transform.SetParent(ui.transform);
+		results.transform.SetParent(ui.transform);
+		Play.Content(scores.gameObject, ":MRUITweenController", "Scroll View_Ranking:UIScrollView", "Connecting", "User_LeaderBoard_GameUI/Label_Friend:UILabel",
+			"User_LeaderBoard_GameUI/Sprite_Profile:UITexture", "User_LeaderBoard_GameUI/Label_ScoreAmount:UILabel", "User_LeaderBoard_GameUI/Label_PlayerLevel:UILabel");
+		Play.Content(ui.gameObject, "FinishRallyPanel/ButtonNextRace", "FinishRallyPanel/Label_StarAmount:UILabel", "FinishRallyPanel/Label_StarTotal:UILabel");
+		Play.Content(results.gameObject, "Winpanel", "Winpanel_Time/Gui_Timepoint/gui_TimeCircle:MeshRenderer", "Winpanel_Time/Gui_Timepoint/Label_ScoreBonus:UILabel",
+			"Winpanel_Time/Gui_Timepoint/PFX_StarEarned", "LosePanel", "PlayerTip", "CommonPanel/gui_BuyCoin:BoxCollider", "CommonPanel/gui_BuyCrystal:BoxCollider",
+			"CommonPanel/gui_BuyTries:BoxCollider", "CommonPanel/Label_Coin:UILabel", "CommonPanel/Label_Gold:UILabel", "CommonPanel/Label_Tries:UILabel", "gui_Exp",
+			"Label_CharacterLevel:UILabel", "gui_XpBar:MeshRenderer", "Sprite_PlayerProfile:UITexture");
+		// The endless level's panel: its labels, the monster's experience, its buttons and the three perk offers.
+		string[] panel = { "Label_LevelCleared:UILabel", "Label_Score:UILabel", "Label_Coins:UILabel", "Label_Coins/TransferCoins:Animation", "Label_Crystal:UILabel",
+			"Label_Crystal/TransferCrystals:Animation", "ExpMonsterBar:UISlider", "ExpMonsterBar/Label_Exp", "ExpMonsterBar/Label_Upgrade", "ExpMonsterBar/Label_ExpAmount:UILabel",
+			"ExpMonsterBar/Label_ExpNextLvl:UILabel", "ButtonAgain", "ButtonUpgrade" };
+		Play.Content(results.gameObject, panel.Concat(Enumerable.Range(0, 3).SelectMany(i => new[] { "Item0" + i, "Label_Item0" + i + ":UILabel", "Label_ItemStats0" + i + ":UILabel" }
+			.Select(e => "AdvertiseItems/Item0" + i + "_BG/" + e))).Select(e => "Winpanel_Common/" + e).ToArray());
+		results.coinsParticle = results.crystalsParticle = results.scoreParticle = Play.Content(results.gameObject, "Particles:ParticleSystem").GetComponent<ParticleSystem>();
+		scores.MRStart();
+		results.MRStart();
+		return results;
+	}
+
+	[Fact]
+	public void TheEndlessLevelLevelsUpOnceThenEndsOnAKnockOutWithItsScoreSaved()
+	{
+		Play.Boot();
+		LevelInfo level = LevelInfo.GetLevelByKey("cs.0.2");
+		RaceTests.RaceContent(level);
+		// The main runner's prefab carries the tag by which the runner counts its laps.
+		Play.Prefab("MRRunnerMain").tag = "MainRunner";
+		// The stage screen's button: the fade, then LoadingMachine with the level's track.
+		MRUIStage stage = new GameObject("Stage").AddComponent<MRUIStage>();
+		stage.enabled = false;
+		stage.EnterSpecialMode();
+		TrackContent();
+		for (int i = 0; i < 100 && Application.loadedLevelName != "LoadingMachine"; i++)
+			RaceTests.Frames(1);
+		MRScene scene = null;
+		MRUIWinLose results = null;
+		Assert.Equal("", Play.Log(() =>
+		{
+			// LoadingMachine's content, bare: the monster's stand, the teleport and gate effects, the door, the fade.
+			Play.Content(new GameObject("LoadingMachine"), "MonsterPosition", "PFX_Teleport", "FX_LoadingGate_Blue", "Loading_Main", "GO_FadeInOut:MRFadeInOut", "backgroundCamera");
+			for (int i = 0; i < 100 && Application.loadedLevelName != "Track_02"; i++)
+				RaceTests.Frames(1);
+			// The race restarts itself after the loading fade (MRScene.FadeReset), then is started as any race.
+			RaceTests.Frames(6);
+			scene = RaceTests.StartRace(MRScene.Instance);
+			UIManager ui = scene.SceneGUI.uiManager;
+			Play.Content(Play.Screen<MRUIBuyPowerUp>(ui, MRUIType.UIBuyPowerItem).gameObject, "gui_Coin:UISprite");
+			MRUIContinueEndless popup = Play.Screen<MRUIContinueEndless>(ui, MRUIType.UIContinueEndless);
+			GameObject no = Play.Content(popup.gameObject, "Button_Continue", "Icon:UISprite", "Crystal_Price:UILabel", "Label_CountDownTimer:UILabel", "Button_No");
+			popup.MRStart();
+			results = Results(ui);
+
+			// No finish line: at the segment's end the NPC level rises and the next segment's NPCs are built at it.
+			for (int i = 0; i < 1000 && scene.SpecialData.RoundLevel < 2; i++)
+				RaceTests.Frames(1);
+			Assert.Equal(5, scene.SpecialNpcLevel);
+			Assert.Equal(5, GameObject.Find("boar0").GetComponent<MRNPCControllerBase>()._npcLevel);
+
+			// On its last point the runner is knocked out: the revive is offered for crystals; refused, the race ends.
+			MRRunnerController runner = scene.GetMainRunnerController();
+			runner.HP = 1;
+			for (int i = 0; i < 600 && !scene.GamePause; i++)
+				RaceTests.Frames(1);
+			Assert.Equal(MRRaceState.InRace, scene.State);
+			Assert.Equal("10", popup.transform.Find("Crystal_Price").GetComponent<UILabel>().text);
+			Play.Tap(no);
+			for (int i = 0; i < 600 && scene.State != MRRaceState.Ended; i++)
+				RaceTests.Frames(1);
+		}, errors: true));
+
+		// The results' endless panel shows the level reached; the score is kept with the level.
+		Assert.Equal("5级", results.transform.Find("Winpanel_Common/Label_LevelCleared").GetComponent<UILabel>().text);
+		int score = scene.Counter.Score;
+		Play.Boot(firstRun: false);
+		MRLevelProfile saved = Profile.GetLevelProfile(level);
+		Assert.Equal(1, saved.playCount);
+		Assert.Equal(score, saved.bestScores[(int)MRMode.Special].score);
+	}
+}
