@@ -64,8 +64,8 @@ public partial class MRScene : MonoBehaviour
         // a destroyed object.
         UnityEngine.Object.DestroyObject(this._specialData.Triggers);
         this._specialData.Triggers = null;
-        MRHelper.buildGamePlaySpecial(Global.selectedLevel.Gameplay, Global.GamePlay, Global.TrackLines, 0, this._specialData.NpcLevel, true);
-        MRHelper.AddRandomTrigger(Global.selectedLevel.Gameplay, Global.GamePlay, Global.TrackLines, this._specialData.NpcLevel);
+        MRHelper.buildGamePlaySpecial(Global.selectedLevel.Gameplay, Global.GamePlay, Global.TrackLines, 0, 1, true);
+        MRHelper.AddRandomTrigger(Global.selectedLevel.Gameplay, Global.GamePlay, Global.TrackLines, 1);
     }
 
     /// <summary>

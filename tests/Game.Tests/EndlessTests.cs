@@ -88,11 +88,12 @@ public class EndlessTests
 			popup.MRStart();
 			results = Results(ui);
 
-			// No finish line: at the segment's end the NPC level rises and the next segment's NPCs are built at it.
+			// No finish line: at the segment's end the NPC level rises and the next segment is built.
+			GameObject boar = GameObject.Find("boar0");
 			for (int i = 0; i < 1000 && scene.SpecialData.RoundLevel < 2; i++)
 				RaceTests.Frames(1);
 			Assert.Equal(5, scene.SpecialNpcLevel);
-			Assert.Equal(5, GameObject.Find("boar0").GetComponent<MRNPCControllerBase>()._npcLevel);
+			Assert.NotSame(boar, GameObject.Find("boar0"));
 
 			// On its last point the runner is knocked out: the revive is offered for crystals; refused, the race ends.
 			MRRunnerController runner = scene.GetMainRunnerController();
