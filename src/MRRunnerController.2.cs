@@ -677,8 +677,8 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
             }
 
             // The start boost times out here, unless the runner is mid-barge. The runner then
-            // decelerates from its current speed to normal speed over one second. For example,
-            // going from 15 to 10 gives an acceleration of -5.
+            // goes from its current speed to normal speed over one second, between the two. For
+            // example, going from 15 to 10 gives an acceleration of -5, from 0 to 10 one of 10.
             if (_startAffectTime > 0.0f)
             {
                 _startAffectTime -= Time.deltaTime;
@@ -687,8 +687,8 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
                   _state != MRRunnerState.RS_BargeLeft_Normal)
                 {
                     _startAffect = false;
-                    _runner.MinSpeed = _normalSpeed;
-                    _runner.MaxSpeed = _runner.Speed;
+                    _runner.MinSpeed = Mathf.Min(_normalSpeed, _runner.Speed);
+                    _runner.MaxSpeed = Mathf.Max(_normalSpeed, _runner.Speed);
                     _runner.Acceleration = (_normalSpeed - _runner.Speed) / 1.0f;
                     ChangeState(MRRunnerState.RS_Running);
                 }

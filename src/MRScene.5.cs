@@ -344,6 +344,10 @@ public partial class MRScene : MonoBehaviour
 		foreach (MRNPCControllerBase npc in _npcControllers)
 		{
 			AddRunnerPairCollisionCheck(npc.Runner);
+			foreach (MRChangeLaneTrigger t in _laneTriggers)
+			{
+				_npcTriggerPairs.Add(new MRNPCTriggerPair(npc, t));
+			}
 		}
 		if (_counter != null)
 		{
@@ -545,8 +549,8 @@ public partial class MRScene : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sky mode: the sky camera takes over, the in-race UI hides, and the race state becomes
-	/// SkyMode until FinishSkyMode puts it back in race.
+	/// Sky mode: the sky camera takes over, the in-race UI hides, the fly pickups start, and the race
+	/// state becomes SkyMode until FinishSkyMode puts it back in race.
 	/// </summary>
 	public void StartSkyMode()
 	{
@@ -557,6 +561,10 @@ public partial class MRScene : MonoBehaviour
 		SetHideUIInSkyMode(false);
 		ChangeSceneToExtraMode(MRRaceState.SkyMode);
 		_skyModeStart = true;
+		foreach (MRPickupFly p in _pickupFlys)
+		{
+			p.StartPickupFly();
+		}
 	}
 
 	public void FinishSkyMode()
