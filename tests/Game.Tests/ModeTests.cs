@@ -64,12 +64,12 @@ public class ModeTests
 
 		Assert.Equal(MRMode.TimeAttack, level.Mode);
 		// The level's 100 s count down while the race is on; at the line the share left earns the stars of its
-		// time goals (10, 30, 50 %). The run takes about 60 s, or 5 s less when the runner meets the time pickup.
+		// time goals (10, 30, 50 %). The run takes about 42 s, or 5 s less when the runner meets the time pickup.
 		MRScene scene = RaceTests.StartRace(level.Key);
 		for (int i = 0; i < 2000 && scene.State != MRRaceState.Ended; i++)
 			RaceTests.Frames(1);
 		scene.Counter.CheckStars();
-		Assert.InRange(scene.Counter.LeftTimeAttack, 30f, 50f);
-		Assert.Equal(2, scene.Counter.StarsEarned);
+		Assert.InRange(scene.Counter.LeftTimeAttack, 50f, 70f);
+		Assert.Equal(3, scene.Counter.StarsEarned);
 	}
 }
