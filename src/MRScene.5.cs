@@ -334,6 +334,11 @@ public partial class MRScene : MonoBehaviour
 			{
 				p.MRStart();
 			}
+			_ariBalloonFlys.AddRange(FlyTrggiersObj.GetComponentsInChildren<MRNPCController_AirBalloon>(true));
+			foreach (MRNPCController_AirBalloon b in _ariBalloonFlys)
+			{
+				b.MRStart();
+			}
 		}
 		AddGameplayObjects(gameplay.transform);
 		AddSourceTrigger();
@@ -551,7 +556,7 @@ public partial class MRScene : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sky mode: the sky camera takes over, the in-race UI hides, the fly pickups start, and the race
+	/// Sky mode: the sky camera takes over, the in-race UI hides, the fly pickups and balloons start, and the race
 	/// state becomes SkyMode until FinishSkyMode puts it back in race.
 	/// </summary>
 	public void StartSkyMode()
@@ -566,6 +571,10 @@ public partial class MRScene : MonoBehaviour
 		foreach (MRPickupFly p in _pickupFlys)
 		{
 			p.StartPickupFly();
+		}
+		foreach (MRNPCController_AirBalloon b in _ariBalloonFlys)
+		{
+			b.StartSpawn();
 		}
 	}
 

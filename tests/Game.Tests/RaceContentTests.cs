@@ -32,6 +32,7 @@ public class RaceContentTests
 		Play.Prefab("A_Npc_Rugg").GetComponentInChildren<AnimationEventManager>().animationDatas = Enumerable.Range(0, 5).Select(i => new AnimationEventData()).ToArray();
 		Play.Content(Play.Prefab("GO_SKill_Hammer_Rock"), ":MRSkillTentacle BoxCollider", "GO_PFX_CharacterFall", "Rock_Break", "Boss03_GroundSlam:ParticleSystem",
 			"A_Skill_Tentacle:Animator Animation AnimationEventManager MRAnimationEffect").GetComponent<AnimationEventManager>().animationDatas = new[] { new AnimationEventData() };
+		Play.Content(Play.Prefab("A_Npc_AirBalloon"), ":TweenScale");
 		Play.Content(Play.Prefab("A_Npc_FlyBird"), "BirdRun:Animator MRPlayEvent", "Bird:Animator MRPlayEvent", "Bird/spine");
 		Global.selectedLevel = level;
 		Application.LoadLevel("Track_01");
@@ -76,6 +77,8 @@ public class RaceContentTests
 			RaceTests.Frames(3);
 			MRPickupFly pickups = scene.FlyTrggiersObj.GetComponentInChildren<MRPickupFly>();
 			Assert.InRange(pickups.PickupInfos.Count(p => p.Enabled), 15, 18);
+			// The balloons scroll past, six at a time.
+			Assert.Equal(6, scene.FlyTrggiersObj.GetComponentInChildren<MRNPCController_AirBalloon>()._allAir.Count(b => b.activeSelf));
 
 			// The ride lasts the bird's 30 s; the runner jumps off and, under the fade, the race goes on with the runner
 			// a ghost and the bird parked again.
