@@ -76,7 +76,7 @@ public class MRFireWallController : MRSkillController
 		{
 			
 			GameObject goPrefab;
-		    if (objectRes != null)
+		    if (!string.IsNullOrEmpty(objectRes))
 		    {
 		        goPrefab = Singleton<MRAssetManager>.Instance.Load(objectRes) as GameObject;
 		    }
@@ -86,7 +86,7 @@ public class MRFireWallController : MRSkillController
 		    }
             if (goPrefab == null)
             {
-                if (objectRes != null)
+                if (!string.IsNullOrEmpty(objectRes))
 		        {
 		            goPrefab = Singleton<MRAssetManager>.Instance.Load(objectRes) as GameObject;
 		        }

@@ -859,7 +859,7 @@ public class MRRunner : MonoBehaviour
 
 			// The last step is clamped to the remaining length, so the runner never overshoots the
 			// target lane. The lateral speed is then zeroed, which ends applyMove calls.
-			if(_moveLengthLeft < length)
+			if(_moveLengthLeft <= length)
 			{
 				length = _moveLengthLeft;
 				_moveLengthLeft = 0;

@@ -294,7 +294,7 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
                 if (_endRunTime < 0.0f)
                 {
                     _endRunTime = 0.0f;
-                    if (Global.selectedLevel.Rank != Global.selectedLevel.ParentChapter.Levels.Count - 1)
+                    if (Global.selectedLevel.Rank != Global.selectedLevel.ParentChapter.Levels.Count)
                     {
                         _runner.Reset(_scene.GetTrackLine(_runnerInfo._trackId));
                     }

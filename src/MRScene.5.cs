@@ -422,8 +422,8 @@ public partial class MRScene : MonoBehaviour
 	/// Every pair is tested once a frame. Runner pairs raise RunnersCollided; pickups go to the
 	/// runner that touches them; affectors raise RunnerSlowZone on entering and leaving and scale
 	/// the runner's speed meanwhile (hurdles and obstacles act through their controllers); the
-	/// skill projectiles and lane triggers are told of their hits; reactors start and stop with the
-	/// main runner's distance.
+	/// skill projectiles and lane triggers are told of their hits (a fire ball or wall also hurts the
+	/// runner it reaches); reactors start and stop with the main runner's distance.
 	/// </summary>
 	private void CheckPairs()
 	{
@@ -466,11 +466,11 @@ public partial class MRScene : MonoBehaviour
 		CheckShowWarning(_runnerAffectorPairs.Exists(p => p.runner == _mainRunnerController.Runner && !p.moveIn && p.CheckFrontCollision()));
 		foreach (MRFireBallTriggerPair p in _fireballTriggerPairs.ToArray())
 		{
-			if (p.enabled && p.CheckCollision()) { p.enabled = false; p.fireballController.CollidedWithTrigger(p); }
+			if (p.enabled && p.CheckCollision()) { p.enabled = false; p.fireballController.CollidedWithTrigger(p); p.runner.GetController().MainHurtEvent(p.fireballController.Runner); }
 		}
 		foreach (MRFireWallTriggerPair p in _firewallTriggerPairs.ToArray())
 		{
-			if (p.enabled && p.CheckCollision()) { p.enabled = false; p.fireballController.CollidedWithTrigger(p); }
+			if (p.enabled && p.CheckCollision()) { p.enabled = false; p.fireballController.CollidedWithTrigger(p); p.runner.GetController().MainHurtEvent(p.fireballController.Runner); }
 		}
 		foreach (MRTsunamiTriggerPair p in _tsunamiTriggerPairs.ToArray())
 		{

@@ -1,10 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of every skill component. A cast goes excute (only when the last one has finished and
-/// the cooldown is over) then doLogic; skillFnish ends it, tells the user (the ISkillUser beside
-/// the SkillManager, handed to it at MRStart) and starts the cooldown: _cdInTime counts up to
-/// CDTime. The component updates itself once started, except while the scene is paused.
+/// Base of every skill component. A cast goes excute (only when the cooldown is over; a skill that
+/// must not be cast again while it runs says so in its own excute) then doLogic; skillFnish ends
+/// it, tells the user (the ISkillUser beside the SkillManager, handed to it at MRStart) and starts
+/// the cooldown: _cdInTime counts up to CDTime. A boss's skill (its SkillManager's user type
+/// Normal) then hands the sequence on to the next, as FireRain, FireStorm and Thorn do in their
+/// own skillFnish. The component updates itself once started, except while the scene is paused.
 /// </summary>
 public abstract class MRSkillBase : MonoBehaviour
 {
@@ -79,7 +81,7 @@ public abstract class MRSkillBase : MonoBehaviour
 
 	public virtual void excute()
 	{
-		if (isSkillFinished && !canCD)
+		if (!canCD)
 		{
 			doLogic();
 		}
@@ -99,6 +101,11 @@ public abstract class MRSkillBase : MonoBehaviour
 		if (skillUser != null)
 		{
 			skillUser.doSkillFinish(skillType);
+		}
+		if (skillMgr != null && skillMgr.userType == MRSkillUserType.Normal)
+		{
+			canNextSkill = true;
+			skillMgr.nextSkill();
 		}
 	}
 

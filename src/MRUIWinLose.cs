@@ -280,7 +280,7 @@ public class MRUIWinLose : MRUIPopBase
         // The last level of a chapter always uses the finish-rally panel, whatever its mode; every
         // other level picks its panel by mode, and modes other than Normal and TimeAttack share
         // the common panel.
-        if (Global.selectedLevel.Rank == Global.selectedLevel.ParentChapter.Levels.Count - 1)
+        if (Global.selectedLevel.Rank == Global.selectedLevel.ParentChapter.Levels.Count)
         {
             _winPanel = _finishRallyPanel;
         }
@@ -696,7 +696,7 @@ public class MRUIWinLose : MRUIPopBase
             
         // Advertise items are not built for the last level of a chapter; that screen shows the
         // finish-rally panel instead.
-        if (Global.selectedLevel.Rank != Global.selectedLevel.ParentChapter.Levels.Count - 1)
+        if (Global.selectedLevel.Rank != Global.selectedLevel.ParentChapter.Levels.Count)
         {
             InitAdvertiseItems();
         }
@@ -724,7 +724,7 @@ public class MRUIWinLose : MRUIPopBase
 
         // The podium prefab is created only for a chapter's last level and parked far off-screen
         // at (1000, 1000, 1000) until a win moves it to the origin. MRReset parks it there again.
-        if (Global.selectedLevel.Rank == Global.selectedLevel.ParentChapter.Levels.Count - 1)
+        if (Global.selectedLevel.Rank == Global.selectedLevel.ParentChapter.Levels.Count)
         {
             GameObject monsterPoleObj = Singleton<MRAssetManager>.Instance.Load("RallyComplete") as GameObject;
             
@@ -1212,7 +1212,7 @@ public class MRUIWinLose : MRUIPopBase
                 // The last level of a chapter moves the runner onto the podium and hides every
                 // panel. After 2 s, it shows the rally summary if a next chapter exists, or the
                 // normal win panel if not.
-                if (Global.selectedLevel.Rank == Global.selectedLevel.ParentChapter.Levels.Count - 1)
+                if (Global.selectedLevel.Rank == Global.selectedLevel.ParentChapter.Levels.Count)
                 {
                     // get itween to show finish animation and monster stand show
 

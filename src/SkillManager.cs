@@ -204,6 +204,11 @@ public class SkillManager : MonoBehaviour {
                 skills[System.Convert.ToInt32(data.skillType)] = skill;
                 skill = null;
                 break;
+            case MRSkillType.Vacuum:
+                skill = transform.GetComponent<MRSkillVacuum>();
+                skills[System.Convert.ToInt32(data.skillType)] = skill;
+                skill = null;
+                break;
                 // initial player Skill below.
             case MRSkillType.CoinCatcher:
                 skill = transform.GetComponent<MRSkillCoinCatcher>();

@@ -50,14 +50,14 @@ public class RaceTests
 	}
 
 	// The prefab content that the race's start looks up, bare: no art, no layout.
-	internal static void RaceContent(LevelInfo level)
+	internal static void RaceContent(LevelInfo level, string raceScene = "MRRaceScene_new")
 	{
 		// The track: a straight 300-unit spline (mesh x is the route's -z).
 		GamePlayInfo info = GamePlayInfoMgr.GetInstance().getInfoByName(level.Gameplay, false);
 		GameObject track = Play.Content(Play.Prefab(info.trackMeshName), ":MeshFilter MRTrackSpline");
 		track.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = Enumerable.Range(0, 31).Select(i => new Vector3(-10f * i, 0, 0)).ToArray() };
 		// The race scene: the scene, its counter, runner infos, end stage, and the camera rig with the HUD panels.
-		GameObject race = Play.Prefab("MRRaceScene_new");
+		GameObject race = Play.Prefab(raceScene);
 		Play.Content(race, ":MRScene MRPrepareGame MRCounter MRCharacterMaterial MRRunnerInfos MREndStage",
 			"Podium/Blue", "Podium/Gold", "Rig:MRSceneGUI MRCameraManager", "Rig/TutorialRelease", "Rig/ScoreGold/Trk_Com_Coin:Animation", "Rig/ScoreGold/Score:Animation",
 			"Rig/CrossFade:MRCrossFadePro", "Rig/CrossFade/Camera1:Camera", "Rig/CrossFade/Camera3:Camera Animation", "Rig/CameraTrad/Camerapos_01", "Rig/CameraTrad/Camerapos_02");
@@ -211,11 +211,11 @@ public class RaceTests
 		MRScene scene = LoadTrack("cs.1.3");
 		GameObject boss = new GameObject("Boss");
 		MRNPCController user = boss.AddComponent<MRNPCController>();
-		MRSkillFireBall skill = boss.AddComponent<MRSkillFireBall>();
+		MRSkillBalloon skill = boss.AddComponent<MRSkillBalloon>();
 		skill.CDTime = 1f;
 		SkillManager skills = boss.AddComponent<SkillManager>();
 		skills.userType = MRSkillUserType.Npc;
-		skills.skillDatas = new[] { new MRBossSkillData { skillType = MRSkillType.FireBall } };
+		skills.skillDatas = new[] { new MRBossSkillData { skillType = MRSkillType.Balloon } };
 		skills.TotalSkillCount = 1;
 		skills.MRStart();
 		Assert.Same(user, skills.SkillUser);
