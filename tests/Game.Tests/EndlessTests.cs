@@ -43,12 +43,12 @@ public class EndlessTests
 			"Winpanel_Time/Gui_Timepoint/PFX_StarEarned", "LosePanel", "PlayerTip", "CommonPanel/gui_BuyCoin:BoxCollider", "CommonPanel/gui_BuyCrystal:BoxCollider",
 			"CommonPanel/gui_BuyTries:BoxCollider", "CommonPanel/Label_Coin:UILabel", "CommonPanel/Label_Gold:UILabel", "CommonPanel/Label_Tries:UILabel", "gui_Exp",
 			"Label_CharacterLevel:UILabel", "gui_XpBar:MeshRenderer", "Sprite_PlayerProfile:UITexture");
-		// The endless level's panel: its labels, the monster's experience, its buttons and the three perk offers.
+		// The endless level is its chapter's last: its panel is the finish-rally panel, with its labels, the monster's
+		// experience and its buttons.
 		string[] panel = { "Label_LevelCleared:UILabel", "Label_Score:UILabel", "Label_Coins:UILabel", "Label_Coins/TransferCoins:Animation", "Label_Crystal:UILabel",
 			"Label_Crystal/TransferCrystals:Animation", "ExpMonsterBar:UISlider", "ExpMonsterBar/Label_Exp", "ExpMonsterBar/Label_Upgrade", "ExpMonsterBar/Label_ExpAmount:UILabel",
 			"ExpMonsterBar/Label_ExpNextLvl:UILabel", "ButtonAgain", "ButtonUpgrade" };
-		Play.Content(results.gameObject, panel.Concat(Enumerable.Range(0, 3).SelectMany(i => new[] { "Item0" + i, "Label_Item0" + i + ":UILabel", "Label_ItemStats0" + i + ":UILabel" }
-			.Select(e => "AdvertiseItems/Item0" + i + "_BG/" + e))).Select(e => "Winpanel_Common/" + e).ToArray());
+		Play.Content(ui.gameObject, panel.Select(e => "FinishRallyPanel/" + e).ToArray());
 		results.coinsParticle = results.crystalsParticle = results.scoreParticle = Play.Content(results.gameObject, "Particles:ParticleSystem").GetComponent<ParticleSystem>();
 		scores.MRStart();
 		results.MRStart();
@@ -108,7 +108,7 @@ public class EndlessTests
 		}, errors: true));
 
 		// The results' endless panel shows the level reached; the score is kept with the level.
-		Assert.Equal("5级", results.transform.Find("Winpanel_Common/Label_LevelCleared").GetComponent<UILabel>().text);
+		Assert.Equal("5级", results.transform.parent.Find("FinishRallyPanel/Label_LevelCleared").GetComponent<UILabel>().text);
 		int score = scene.Counter.Score;
 		Play.Boot(firstRun: false);
 		MRLevelProfile saved = Profile.GetLevelProfile(level);
