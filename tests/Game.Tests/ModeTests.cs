@@ -10,9 +10,9 @@ public class ModeTests
 	static MRUserProfile Profile { get { return RaceTests.Profile; } }
 
 	// MRUIStageSelection started as the title scene holds it when a race sends the player back to it, and entered
-	// in the next frame: the scene's island, XP bar and energy pips, the screen's widgets, and in Rally02 the tile
-	// of chapter 2's first level with the widgets that MRLevelSelectButton looks up.
-	static MRUIStageSelection LevelScreen()
+	// in the next frame: the scene's island, XP bar and energy pips, the screen's widgets, and in Rally0<chapter> the
+	// tile of the chapter's first level with the widgets that MRLevelSelectButton looks up.
+	static MRUIStageSelection LevelScreen(int chapter)
 	{
 		GameObject scene = new GameObject("Scene");
 		scene.AddComponent<MRSceneObj>();
@@ -35,10 +35,10 @@ public class ModeTests
 			Play.Content(go, "Gui_Info./NPCRequirements/StarScore_" + i + ":UILabel", "Gui_Info./BonusRequirements/StarScore_" + i + ":UILabel",
 				"Gui_Info./ScoreRequirements/Label_StarLevel0" + i + ":UILabel", "MonsterTag/Monster0" + (i - 1) + ":UISprite TweenPosition");
 		// The screen's mode buttons come first, where its start finds them; then the tile's.
-		foreach (string mode in new[] { "buttonRally", "buttonTime", "buttonChallenge", "Rally02/StageWindow_00/buttonRally",
-			"Rally02/StageWindow_00/buttonTime", "Rally02/StageWindow_00/buttonChallenge" })
+		string tile = "Rally0" + chapter + "/StageWindow_00";
+		foreach (string mode in new[] { "buttonRally", "buttonTime", "buttonChallenge", tile + "/buttonRally", tile + "/buttonTime", tile + "/buttonChallenge" })
 			Play.Content(go, mode + "/Label:UILabel", mode + "/Sprite:UISprite");
-		Play.Content(go, "Rally02:UIScrollView", "Rally02/StageWindow_00/LevelWindow:UISprite", "Rally02/StageWindow_00/CurrentLevel/Play");
+		Play.Content(go, "Rally0" + chapter + ":UIScrollView", tile + "/LevelWindow:UISprite", tile + "/CurrentLevel/Play");
 		Global.startType = MRUIType.UIStageSlection;
 		screen.MRStart();
 		Play.Frames(1);
@@ -58,7 +58,7 @@ public class ModeTests
 		won.EarnStars(3);
 		won.isRallyFinish = true;
 		Global.selectedChapter = level.ParentChapter;
-		MRUIStageSelection screen = LevelScreen();
+		MRUIStageSelection screen = LevelScreen(2);
 
 		Play.Tap(MRHelper.FindInChildren(screen.gameObject, "StageWindow_00").transform.Find("buttonTime").gameObject);
 
@@ -71,5 +71,42 @@ public class ModeTests
 		scene.Counter.CheckStars();
 		Assert.InRange(scene.Counter.LeftTimeAttack, 50f, 70f);
 		Assert.Equal(3, scene.Counter.StarsEarned);
+	}
+
+	// Chapter 4 open and its level 4-1 three-starred in its time race too (isTimeFinish): the Challenge button makes it a
+	// challenge, raced with G_Race_Npcs' rivals a level up and rated by the share of the four that count (the Ginos, the
+	// Rugg, the boar king) felled.
+	[Fact]
+	public void TheChallengeButtonOfATimedLevelMakesItsRaceAChallengeRatedByTheRivalsFelled()
+	{
+		Play.Boot();
+		LevelInfo level = LevelInfo.GetLevelByKey("cs.4.1");
+		Profile.TutorialProfile.progress = MRTutorialProgress.Finished;
+		Profile.SetLevelComplete(LevelInfo.GetLevelByKey("cs.3.3"), true);
+		MRLevelProfile won = Profile.GetLevelProfile(level);
+		won.isFirstUnlcok = false;
+		won.EarnStars(3);
+		won.isRallyFinish = won.isTimeFinish = true;
+		Global.selectedChapter = level.ParentChapter;
+		MRUIStageSelection screen = LevelScreen(4);
+
+		Play.Tap(MRHelper.FindInChildren(screen.gameObject, "StageWindow_00").transform.Find("buttonChallenge").gameObject);
+
+		Assert.Equal(MRMode.Challenge, level.Mode);
+		MRScene scene = RaceContentTests.Race(level);
+		MRNPCControllerBase shoes = GameObject.Find("shoes0").GetComponent<MRNPCControllerBase>();
+		Assert.Equal(30, shoes.HPMax);
+		Assert.Equal(4, scene.Counter.TotalNpcCount);
+		// Two of the four felled by a full hit: half, which meets 0.6 of four rounded (two), not all four.
+		foreach (string name in new[] { "shoes0", "king0" })
+		{
+			MRNPCControllerBase npc = GameObject.Find(name).GetComponent<MRNPCControllerBase>();
+			npc.Hurt(0.1f, true, npc.HP);
+		}
+		for (int i = 0; i < 1500 && scene.State != MRRaceState.Ended; i++)
+			RaceTests.Frames(1);
+		scene.Counter.CheckStars();
+		Assert.Equal(2, scene.Counter.NpcCount);
+		Assert.Equal(2, scene.Counter.StarsEarned);
 	}
 }

@@ -15,7 +15,11 @@ public class RaceContentTests
 	static MRScene Race(string levelKey)
 	{
 		Play.Boot();
-		LevelInfo level = LevelInfo.GetLevelByKey(levelKey);
+		return Race(LevelInfo.GetLevelByKey(levelKey));
+	}
+
+	internal static MRScene Race(LevelInfo level)
+	{
 		GameObject runner = Play.Content(Play.Prefab("MRRunnerMain"), ":MRRunnerController_MultiTouch MRDashController MRSkillBladeStorm MRSkillGhost");
 		RaceTests.RaceContent(level);
 		SkillManager skills = runner.GetComponent<SkillManager>();
