@@ -7,7 +7,7 @@ public class CollectTests
 {
 	// The results popup and the high-score list it shows, bare, in the in-game GUI's slots and started as the GUI starts
 	// them; its win panel is the common one, or the finish-rally panel on a chapter's last level.
-	static void Results(MRScene scene)
+	internal static MRUIWinLose Results(MRScene scene)
 	{
 		UIManager ui = scene.SceneGUI.uiManager;
 		MRUIHighScoreList scores = Play.Screen<MRUIHighScoreList>(ui, MRUIType.UIHighScoreList);
@@ -28,11 +28,12 @@ public class CollectTests
 		foreach (GameObject panel in new[] { results.transform.Find("Winpanel_Common").gameObject, ui.transform.Find("FinishRallyPanel").gameObject })
 			Play.Content(panel, "Label_LevelCleared:UILabel", "Label_Coins:UILabel", "Label_Coins/TransferCoins:Animation", "Label_Crystal:UILabel",
 				"Label_Crystal/TransferCrystals:Animation", "ExpMonsterBar:UISlider", "ExpMonsterBar/Label_Exp", "ExpMonsterBar/Label_Upgrade",
-				"ExpMonsterBar/Label_ExpAmount:UILabel", "ExpMonsterBar/Label_ExpNextLvl:UILabel", "ButtonNextRace", "ButtonAgain");
+				"ExpMonsterBar/Label_ExpAmount:UILabel", "ExpMonsterBar/Label_ExpNextLvl:UILabel", "ButtonNextRace", "ButtonAgain", "ButtonUpgrade");
 		Play.Content(Play.Prefab("RallyComplete"), "MonPos_01");
 		results.coinsParticle = results.crystalsParticle = results.scoreParticle = Play.Content(results.gameObject, "PFX_Count:ParticleSystem").GetComponent<ParticleSystem>();
 		scores.MRStart();
 		results.MRStart();
+		return results;
 	}
 
 	[Fact]

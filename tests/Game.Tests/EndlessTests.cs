@@ -28,33 +28,6 @@ public class EndlessTests
 		track.SetActive(true);
 	}
 
-	// The results popup in the in-game GUI and the high-score list beside it, bare, started there.
-	static MRUIWinLose Results(UIManager ui)
-	{
-		MRUIHighScoreList scores = Play.Screen<MRUIHighScoreList>(ui, MRUIType.UIHighScoreList);
-		MRUIWinLose results = Play.Screen<MRUIWinLose>(ui, MRUIType.UIWinLose);
-		scores.name = "HighScoreListPanel";
-		scores.transform.SetParent(ui.transform);
-		results.transform.SetParent(ui.transform);
-		Play.Content(scores.gameObject, ":MRUITweenController", "Scroll View_Ranking:UIScrollView", "Connecting", "User_LeaderBoard_GameUI/Label_Friend:UILabel",
-			"User_LeaderBoard_GameUI/Sprite_Profile:UITexture", "User_LeaderBoard_GameUI/Label_ScoreAmount:UILabel", "User_LeaderBoard_GameUI/Label_PlayerLevel:UILabel");
-		Play.Content(ui.gameObject, "FinishRallyPanel/ButtonNextRace", "FinishRallyPanel/Label_StarAmount:UILabel", "FinishRallyPanel/Label_StarTotal:UILabel");
-		Play.Content(results.gameObject, "Winpanel", "Winpanel_Time/Gui_Timepoint/gui_TimeCircle:MeshRenderer", "Winpanel_Time/Gui_Timepoint/Label_ScoreBonus:UILabel",
-			"Winpanel_Time/Gui_Timepoint/PFX_StarEarned", "LosePanel", "PlayerTip", "CommonPanel/gui_BuyCoin:BoxCollider", "CommonPanel/gui_BuyCrystal:BoxCollider",
-			"CommonPanel/gui_BuyTries:BoxCollider", "CommonPanel/Label_Coin:UILabel", "CommonPanel/Label_Gold:UILabel", "CommonPanel/Label_Tries:UILabel", "gui_Exp",
-			"Label_CharacterLevel:UILabel", "gui_XpBar:MeshRenderer", "Sprite_PlayerProfile:UITexture");
-		// The endless level is its chapter's last: its panel is the finish-rally panel, with its labels, the monster's
-		// experience and its buttons.
-		string[] panel = { "Label_LevelCleared:UILabel", "Label_Score:UILabel", "Label_Coins:UILabel", "Label_Coins/TransferCoins:Animation", "Label_Crystal:UILabel",
-			"Label_Crystal/TransferCrystals:Animation", "ExpMonsterBar:UISlider", "ExpMonsterBar/Label_Exp", "ExpMonsterBar/Label_Upgrade", "ExpMonsterBar/Label_ExpAmount:UILabel",
-			"ExpMonsterBar/Label_ExpNextLvl:UILabel", "ButtonAgain", "ButtonUpgrade" };
-		Play.Content(ui.gameObject, panel.Select(e => "FinishRallyPanel/" + e).ToArray());
-		results.coinsParticle = results.crystalsParticle = results.scoreParticle = Play.Content(results.gameObject, "Particles:ParticleSystem").GetComponent<ParticleSystem>();
-		scores.MRStart();
-		results.MRStart();
-		return results;
-	}
-
 	[Fact]
 	public void TheEndlessLevelLevelsUpOnceThenEndsOnAKnockOutWithItsScoreSaved()
 	{
@@ -86,7 +59,7 @@ public class EndlessTests
 			MRUIContinueEndless popup = Play.Screen<MRUIContinueEndless>(ui, MRUIType.UIContinueEndless);
 			GameObject no = Play.Content(popup.gameObject, "Button_Continue", "Icon:UISprite", "Crystal_Price:UILabel", "Label_CountDownTimer:UILabel", "Button_No");
 			popup.MRStart();
-			results = Results(ui);
+			results = CollectTests.Results(scene);
 
 			// No finish line: at the segment's end the NPC level rises and the next segment is built.
 			GameObject boar = GameObject.Find("boar0");

@@ -45,23 +45,30 @@ public class ModeTests
 		return screen;
 	}
 
-	// Chapter 2 open and its level 2-1 three-starred in its normal race, as MRUIWinLose records it (isRallyFinish).
-	[Fact]
-	public void TheTimeButtonOfAThreeStarredLevelMakesItsRaceATimeAttackRatedByTheTimeLeft()
+	// The level's chapter opened by the level before it, the level three-starred in its normal race as MRUIWinLose
+	// records it (isRallyFinish) and, for the Challenge button, in its time race (isTimeFinish); then the mode button
+	// of the level's tile on the level screen tapped.
+	static LevelInfo TapModeButton(string levelKey, string opener, string button)
 	{
 		Play.Boot();
-		LevelInfo level = LevelInfo.GetLevelByKey("cs.2.1");
+		LevelInfo level = LevelInfo.GetLevelByKey(levelKey);
 		Profile.TutorialProfile.progress = MRTutorialProgress.Finished;
-		Profile.SetLevelComplete(LevelInfo.GetLevelByKey("cs.1.3"), true);
+		Profile.SetLevelComplete(LevelInfo.GetLevelByKey(opener), true);
 		MRLevelProfile won = Profile.GetLevelProfile(level);
 		won.isFirstUnlcok = false;
 		won.EarnStars(3);
 		won.isRallyFinish = true;
+		won.isTimeFinish = button == "buttonChallenge";
 		Global.selectedChapter = level.ParentChapter;
-		MRUIStageSelection screen = LevelScreen(2);
+		MRUIStageSelection screen = LevelScreen(level.ParentChapter.Id);
+		Play.Tap(MRHelper.FindInChildren(screen.gameObject, "StageWindow_00").transform.Find(button).gameObject);
+		return level;
+	}
 
-		Play.Tap(MRHelper.FindInChildren(screen.gameObject, "StageWindow_00").transform.Find("buttonTime").gameObject);
-
+	[Fact]
+	public void TheTimeButtonOfAThreeStarredLevelMakesItsRaceATimeAttackRatedByTheTimeLeft()
+	{
+		LevelInfo level = TapModeButton("cs.2.1", "cs.1.3", "buttonTime");
 		Assert.Equal(MRMode.TimeAttack, level.Mode);
 		// The level's 100 s count down while the race is on; at the line the share left earns the stars of its
 		// time goals (10, 30, 50 %). The run takes about 42 s, or 5 s less when the runner meets the time pickup.
@@ -73,25 +80,12 @@ public class ModeTests
 		Assert.Equal(3, scene.Counter.StarsEarned);
 	}
 
-	// Chapter 4 open and its level 4-1 three-starred in its time race too (isTimeFinish): the Challenge button makes it a
-	// challenge, raced with G_Race_Npcs' rivals a level up and rated by the share of the four that count (the Ginos, the
-	// Rugg, the boar king) felled.
+	// The Challenge button makes 4-1 a challenge, raced with G_Race_Npcs' rivals a level up and rated by the share of
+	// the four that count (the Ginos, the Rugg, the boar king) felled.
 	[Fact]
 	public void TheChallengeButtonOfATimedLevelMakesItsRaceAChallengeRatedByTheRivalsFelled()
 	{
-		Play.Boot();
-		LevelInfo level = LevelInfo.GetLevelByKey("cs.4.1");
-		Profile.TutorialProfile.progress = MRTutorialProgress.Finished;
-		Profile.SetLevelComplete(LevelInfo.GetLevelByKey("cs.3.3"), true);
-		MRLevelProfile won = Profile.GetLevelProfile(level);
-		won.isFirstUnlcok = false;
-		won.EarnStars(3);
-		won.isRallyFinish = won.isTimeFinish = true;
-		Global.selectedChapter = level.ParentChapter;
-		MRUIStageSelection screen = LevelScreen(4);
-
-		Play.Tap(MRHelper.FindInChildren(screen.gameObject, "StageWindow_00").transform.Find("buttonChallenge").gameObject);
-
+		LevelInfo level = TapModeButton("cs.4.1", "cs.3.3", "buttonChallenge");
 		Assert.Equal(MRMode.Challenge, level.Mode);
 		MRScene scene = RaceContentTests.Race(level);
 		MRNPCControllerBase shoes = GameObject.Find("shoes0").GetComponent<MRNPCControllerBase>();
