@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -6,7 +7,7 @@ using Xunit;
 public class CollectTests
 {
 	// The results popup and the high-score list it shows, bare, in the in-game GUI's slots and started as the GUI starts
-	// them; its win panel is the common one, or the finish-rally panel on a chapter's last level.
+	// them. The pickup and endless levels are their chapters' last levels: their win panel is the finish-rally panel.
 	internal static MRUIWinLose Results(MRScene scene)
 	{
 		UIManager ui = scene.SceneGUI.uiManager;
@@ -22,13 +23,10 @@ public class CollectTests
 			"CommonPanel/Label_Coin:UILabel", "CommonPanel/Label_Gold:UILabel", "CommonPanel/Label_Tries:UILabel", "gui_Exp", "Label_CharacterLevel:UILabel",
 			"gui_XpBar:MeshRenderer", "Sprite_PlayerProfile:UITexture", "Winpanel_Time/Gui_Timepoint/gui_TimeCircle:MeshRenderer",
 			"Winpanel_Time/Gui_Timepoint/Label_ScoreBonus:UILabel", "Winpanel_Time/Gui_Timepoint/PFX_StarEarned", "LosePanel/ButtonAgain");
-		for (int i = 0; i < 3; i++)
-			Play.Content(results.gameObject, "Winpanel_Common/AdvertiseItems/Item0" + i + "_BG/Item0" + i, "Winpanel_Common/AdvertiseItems/Item0" + i + "_BG/Label_Item0" + i + ":UILabel",
-				"Winpanel_Common/AdvertiseItems/Item0" + i + "_BG/Label_ItemStats0" + i + ":UILabel");
-		foreach (GameObject panel in new[] { results.transform.Find("Winpanel_Common").gameObject, ui.transform.Find("FinishRallyPanel").gameObject })
-			Play.Content(panel, "Label_LevelCleared:UILabel", "Label_Coins:UILabel", "Label_Coins/TransferCoins:Animation", "Label_Crystal:UILabel",
-				"Label_Crystal/TransferCrystals:Animation", "ExpMonsterBar:UISlider", "ExpMonsterBar/Label_Exp", "ExpMonsterBar/Label_Upgrade",
-				"ExpMonsterBar/Label_ExpAmount:UILabel", "ExpMonsterBar/Label_ExpNextLvl:UILabel", "ButtonNextRace", "ButtonAgain", "ButtonUpgrade");
+		Play.Content(ui.gameObject, new[] { "Label_LevelCleared:UILabel", "Label_Coins:UILabel", "Label_Coins/TransferCoins:Animation", "Label_Crystal:UILabel",
+			"Label_Crystal/TransferCrystals:Animation", "ExpMonsterBar:UISlider", "ExpMonsterBar/Label_Exp", "ExpMonsterBar/Label_Upgrade",
+			"ExpMonsterBar/Label_ExpAmount:UILabel", "ExpMonsterBar/Label_ExpNextLvl:UILabel", "ButtonNextRace", "ButtonAgain", "ButtonUpgrade" }
+			.Select(e => "FinishRallyPanel/" + e).ToArray());
 		Play.Content(Play.Prefab("RallyComplete"), "MonPos_01");
 		results.coinsParticle = results.crystalsParticle = results.scoreParticle = Play.Content(results.gameObject, "PFX_Count:ParticleSystem").GetComponent<ParticleSystem>();
 		scores.MRStart();
