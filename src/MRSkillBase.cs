@@ -1,12 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of every skill component. A cast goes excute (only when the cooldown is over; a skill that
-/// must not be cast again while it runs says so in its own excute) then doLogic; skillFnish ends
-/// it, tells the user (the ISkillUser beside the SkillManager, handed to it at MRStart) and starts
-/// the cooldown: _cdInTime counts up to CDTime. A boss's skill (its SkillManager's user type
-/// Normal) then hands the sequence on to the next, as FireRain, FireStorm and Thorn do in their
-/// own skillFnish. The component updates itself once started, except while the scene is paused.
+/// Base of every skill component. A cast goes excute (only when the cooldown is over, a boss's cast
+/// otherwise waiting for it; a skill that must not be cast again while it runs says so in its own
+/// excute) then doLogic; skillFnish ends it, tells the user (the ISkillUser beside the SkillManager,
+/// handed to it at MRStart) and starts the cooldown: _cdInTime counts up to CDTime. A boss's skill
+/// (its SkillManager's user type Normal) then hands the sequence on to the next, as FireRain,
+/// FireStorm and Thorn do in their own skillFnish. The component updates itself once started,
+/// except while the scene is paused.
 /// </summary>
 public abstract class MRSkillBase : MonoBehaviour
 {
@@ -30,6 +31,7 @@ public abstract class MRSkillBase : MonoBehaviour
 	protected bool _useEndConditon;
 	private SkillManager _skillMgr;
 	private bool _started;
+	private bool _castWhenCooled;
 
 	protected SkillManager skillMgr { get { return _skillMgr != null ? _skillMgr : (_skillMgr = GetComponent<SkillManager>()); } }
 	protected ISkillUser skillUser { get { return skillMgr != null ? skillMgr.SkillUser : null; } }
@@ -56,6 +58,10 @@ public abstract class MRSkillBase : MonoBehaviour
 			{
 				_cdInTime = CDTime;
 				canCD = false;
+				if (_castWhenCooled && skillMgr.currentSkill == this && MRScene.Instance.State == MRRaceState.InRace)
+				{
+					excute();
+				}
 			}
 		}
 	}
@@ -81,6 +87,8 @@ public abstract class MRSkillBase : MonoBehaviour
 
 	public virtual void excute()
 	{
+		// A boss's sequence that reaches the skill while it cools down casts it when the cooldown is over.
+		_castWhenCooled = canCD && skillMgr != null && skillMgr.userType == MRSkillUserType.Normal;
 		if (!canCD)
 		{
 			doLogic();

@@ -445,9 +445,8 @@ public class SkillManager : MonoBehaviour {
         {
             // An empty skillDatas leaves _currentSkill unchanged and starts nothing.
             MRSkillBase value = skills[System.Convert.ToInt32( skillDatas[currentSkillIndex].skillType )];
-            value.excute();
-            
             _currentSkill = value;
+            value.excute();
         }
     }
     /// <summary>

@@ -154,12 +154,32 @@ public class BossTests
 		Assert.Equal(1, runner.hurtedTime);
 		Assert.Equal(MRBossGruppy.GruppyState.Gruppy_Attack, gruppy._currentState);
 
-		// One hit of three at the finish: won, with two stars.
-		RunUntil(scene, () => scene.State == MRRaceState.Ended);
-		Assert.Equal(1, runner.hurtedTime);
+		// One hit of three (Gruppy goes on attacking): a win, with two stars.
 		scene.Counter.CheckStars();
 		Assert.Equal(2, scene.Counter.StarsEarned);
 		Assert.True(scene.Counter.CheckBreakInRace());
+	}
+
+	[Fact]
+	public void ASequenceThatStartsWithASummonGoesOnAndASkillReachedInItsCooldownIsCastWhenItEnds()
+	{
+		Play.Boot();
+		// Rugg's summon ends inside its own cast; Vacuum is reached again before its 10 s cooldown is over.
+		MRScene scene = StartBoss("cs.5.3", "MRRaceScene_Gruppy", "Boss03_Gruppy", "MRBossGruppy MRSkillVacuum MRSkillPigGroup_Rugg MRSkillFireWall",
+			MRSkillType.Summon_Rugg, MRSkillType.FireWall, MRSkillType.Vacuum);
+		Assert.True(GameObject.Find("MRNPC_Summon_Rugg").transform.position.y > -100);
+		// The runner is inhaled once a cast of Vacuum.
+		MRRunnerController runner = scene.GetMainRunnerController();
+		int inhaled = 0;
+		bool held = false;
+		string log = Play.Log(() => RunUntil(scene, () =>
+		{
+			inhaled += !held && runner.State == MRRunnerState.RS_Vacuumed ? 1 : 0;
+			held = runner.State == MRRunnerState.RS_Vacuumed;
+			return inhaled == 2 || scene.State == MRRaceState.Ended;
+		}, 2000), errors: true);
+		Assert.True(log == "", log);
+		Assert.Equal(2, inhaled);
 	}
 
 	[Fact]
