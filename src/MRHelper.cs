@@ -2513,9 +2513,10 @@ public static class MRHelper
 
                                 rhc.TrackId = ti.trackId;
                                 rhc.Length = ti.length;
-                                // Special-mode obstacles store the stretch offset as their trigger
-                                // length, and their own offset is not mirrored.
-                                rhc.TriggerLength = memberDistance;
+                                // Special-mode obstacles take their group's place in the stretch as
+                                // their trigger length, as the group trigger does; their own offset
+                                // is not mirrored.
+                                rhc.TriggerLength = !chaser ? length - tgi.length - memberDistance : tgi.length + memberDistance;
 
                                 break;
                             case TriggerType.SpeedPad:
@@ -2526,7 +2527,7 @@ public static class MRHelper
 
                                 rcn.TrackId = ti.trackId;
                                 rcn.Length = ti.length;
-                                rcn.TriggerLength = memberDistance;
+                                rcn.TriggerLength = !chaser ? length - tgi.length - memberDistance : tgi.length + memberDistance;
 
                                 break;
                             case TriggerType.Hurdle:
@@ -2536,7 +2537,7 @@ public static class MRHelper
 
                                 rhn.TrackId = ti.trackId;
                                 rhn.Length = ti.length;
-                                rhn.TriggerLength = memberDistance;
+                                rhn.TriggerLength = !chaser ? length - tgi.length - memberDistance : tgi.length + memberDistance;
                                 rhn.type = ti.objectType;
                                 break;
                             case TriggerType.Obstacle:
@@ -2546,7 +2547,7 @@ public static class MRHelper
 
                                 aaa.TrackId = ti.trackId;
                                 aaa.Length = ti.length;
-                                aaa.TriggerLength = memberDistance;
+                                aaa.TriggerLength = !chaser ? length - tgi.length - memberDistance : tgi.length + memberDistance;
                                 aaa.type = ti.objectType;
 
                                 break;
@@ -2557,7 +2558,7 @@ public static class MRHelper
 
                                 rhs.actionMode = ti.actionMode;
                                 rhs.length = ti.length;
-                                rhs.triggerLength = memberDistance;
+                                rhs.triggerLength = !chaser ? length - tgi.length - memberDistance : tgi.length + memberDistance;
 
                                 if (ti.actionMode == 0)
                                 {

@@ -65,7 +65,9 @@ public class MRUIContinueEndless : MRUIPopBase
             _isWait = false;
 
             // Boss and special modes charge crystals, normal and challenge modes charge coins; on
-            // a failed charge or any other mode the dialog stays open with the countdown stopped.
+            // a failed coin charge or any other mode the dialog stays open with the countdown
+            // stopped. Short of crystals, the crystal shop takes the screen and its close brings
+            // the dialog back, counting down again.
             if (((MRScene.Instance.CurrentLevel.Mode == MRMode.Boss || MRScene.Instance.CurrentLevel.Mode == MRMode.Special) &&
                 Singleton<MRData>.Instance.UserProfile.ConsumeCurrency(MRCurrencyType.Crystal, this._reviveValue, EventName.other + ":" + EventName.relive)) ||
                 ((MRScene.Instance.CurrentLevel.Mode == MRMode.OriginNormal || MRScene.Instance.CurrentLevel.Mode == MRMode.Challenge) &&
@@ -78,9 +80,19 @@ public class MRUIContinueEndless : MRUIPopBase
                 MRScene.Instance.GamePause = false;
                 MRScene.Instance.GetMainRunnerController().RunnerAnimator.speed = 1f;
             }
+            else if (MRScene.Instance.CurrentLevel.Mode == MRMode.Boss || MRScene.Instance.CurrentLevel.Mode == MRMode.Special)
+            {
+                UIEventListener.Get(((MRCrystalShop)this._uiManager.UIs[Convert.ToInt32(MRUIType.UICrystalShop)]).CloseBtn).onClick = this.OnCrystalShopClose;
+            }
 
             MRAudioManager.Instance.playSound(SoundType.Sound_UI_Title, this._uiManager.menuCamera);
         }
+    }
+
+    private void OnCrystalShopClose(GameObject go)
+    {
+        this._uiManager.hidePopUI(MRUIType.UICrystalShop, 0f);
+        this._uiManager.openPopUI(MRUIType.UIContinueEndless, 0f);
     }
 
     private void CancleButtonClick(GameObject go, bool pressed)

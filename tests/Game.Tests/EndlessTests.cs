@@ -28,8 +28,18 @@ public class EndlessTests
 		track.SetActive(true);
 	}
 
+	// Level 1's two segments hold G_Race and G_Fight, in random order; G_Race's barrel stands where its group's
+	// trigger stands, its group's distance into the segment. Returns whether this segment holds it.
+	static bool BarrelAtItsGroup()
+	{
+		GameObject barrel = GameObject.Find("barrel0");
+		if (barrel != null)
+			Assert.Equal(GameObject.Find("barrel").transform.position.z, barrel.transform.position.z, 1);
+		return barrel != null;
+	}
+
 	[Fact]
-	public void TheEndlessLevelLevelsUpOnceThenEndsOnAKnockOutWithItsScoreSaved()
+	public void TheEndlessLevelLevelsUpTwiceThenEndsOnAKnockOutWithItsScoreSaved()
 	{
 		Play.Boot();
 		LevelInfo level = LevelInfo.GetLevelByKey("cs.0.2");
@@ -59,29 +69,45 @@ public class EndlessTests
 			MRUIContinueEndless popup = Play.Screen<MRUIContinueEndless>(ui, MRUIType.UIContinueEndless);
 			GameObject no = Play.Content(popup.gameObject, "Button_Continue", "Icon:UISprite", "Crystal_Price:UILabel", "Label_CountDownTimer:UILabel", "Button_No");
 			popup.MRStart();
+			MRCrystalShop shop = Play.Screen<MRCrystalShop>(ui, MRUIType.UICrystalShop);
+			shop.CloseBtn = new GameObject("Btn_Close");
+			shop.MRStart();
 			results = CollectTests.Results(scene);
 
 			// No finish line: at the segment's end the NPC level rises and the next segment is built.
+			// Each level-up makes the boars stronger.
 			GameObject boar = GameObject.Find("boar0");
+			int hp = boar.GetComponent<MRNPCControllerBase>().HP;
+			bool barrels = BarrelAtItsGroup();
 			for (int i = 0; i < 1000 && scene.SpecialData.RoundLevel < 2; i++)
 				RaceTests.Frames(1);
 			Assert.Equal(5, scene.SpecialNpcLevel);
 			Assert.NotSame(boar, GameObject.Find("boar0"));
+			Assert.True(GameObject.Find("boar0").GetComponent<MRNPCControllerBase>().HP > hp);
+			Assert.NotEqual(barrels, BarrelAtItsGroup());
+			for (int i = 0; i < 1000 && scene.SpecialData.RoundLevel < 3; i++)
+				RaceTests.Frames(1);
+			Assert.Equal(6, scene.SpecialNpcLevel);
 
-			// On its last point the runner is knocked out: the revive is offered for crystals; refused, the race ends.
+			// On its last point the runner is knocked out: the revive is offered for crystals. Short of them, Continue
+			// opens the crystal shop, whose close brings the revive back; refused, the race ends.
 			MRRunnerController runner = scene.GetMainRunnerController();
 			runner.HP = 1;
 			for (int i = 0; i < 600 && !scene.GamePause; i++)
 				RaceTests.Frames(1);
 			Assert.Equal(MRRaceState.InRace, scene.State);
 			Assert.Equal("10", popup.transform.Find("Crystal_Price").GetComponent<UILabel>().text);
+			Play.Tap(popup.transform.Find("Button_Continue").gameObject);
+			Assert.True(shop.gameObject.activeSelf && !popup.gameObject.activeSelf);
+			UIEventListener.Get(shop.CloseBtn).onClick(shop.CloseBtn);
+			Assert.True(popup.gameObject.activeSelf && !shop.gameObject.activeSelf);
 			Play.Tap(no);
 			for (int i = 0; i < 600 && scene.State != MRRaceState.Ended; i++)
 				RaceTests.Frames(1);
 		}, errors: true));
 
 		// The results' endless panel shows the level reached; the score is kept with the level.
-		Assert.Equal("5级", results.transform.parent.Find("FinishRallyPanel/Label_LevelCleared").GetComponent<UILabel>().text);
+		Assert.Equal("6级", results.transform.parent.Find("FinishRallyPanel/Label_LevelCleared").GetComponent<UILabel>().text);
 		int score = scene.Counter.Score;
 		Play.Boot(firstRun: false);
 		MRLevelProfile saved = Profile.GetLevelProfile(level);
