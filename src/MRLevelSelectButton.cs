@@ -300,22 +300,22 @@ public class MRLevelSelectButton
 
         if (_rallyButton != null)
         {
-            _rallyLabel = _rallyButton.GetComponentInChildren<UILabel>();
+            _rallyLabel = _rallyButton.GetComponentInChildren<UILabel>(true);
             // AddRange appends, so a second call would add the same sprites again. Colour updates
             // would still give the same result.
-            _rallySprite.AddRange(_rallyButton.GetComponentsInChildren<UISprite>());
+            _rallySprite.AddRange(_rallyButton.GetComponentsInChildren<UISprite>(true));
             _rallyActive = MRHelper.FindInChildren(_rallyButton, "Sprite_Active", true);
         }
         if (_timeButton != null)
         {
-            _timeLabel = _timeButton.GetComponentInChildren<UILabel>();
-            _timeSprite.AddRange(_timeButton.GetComponentsInChildren<UISprite>());
+            _timeLabel = _timeButton.GetComponentInChildren<UILabel>(true);
+            _timeSprite.AddRange(_timeButton.GetComponentsInChildren<UISprite>(true));
             _timeActive = MRHelper.FindInChildren(_timeButton, "Sprite_Active", true);
         }
         if (_challengeButton != null)
         {
-            _hardLabel = _challengeButton.GetComponentInChildren<UILabel>();
-            _hardSprite.AddRange(_challengeButton.GetComponentsInChildren<UISprite>());
+            _hardLabel = _challengeButton.GetComponentInChildren<UILabel>(true);
+            _hardSprite.AddRange(_challengeButton.GetComponentsInChildren<UISprite>(true));
             _hardActive = MRHelper.FindInChildren(_challengeButton, "Sprite_Active", true);
         }
     }

@@ -182,6 +182,7 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 			int coins = UnityEngine.Random.Range(pickup.Info.ExtraCoin, pickup.Info.Coin + 1);
 			float duration2 = pickup.Info.Duration;
 			_scene.Counter.GetJackpot(coins, duration2);
+			StartCoroutine(GenerateJackpot(coins, duration2, _runner.TrackLine));
 		}
 		else if (pickup.pickupType == StageObjectType.PICKUP_Bomb && _isRecover && _state != MRRunnerState.RS_Jump && _state != MRRunnerState.RS_Jump_High && _state != MRRunnerState.RS_Jump_Even && !_isGiant)
 		{

@@ -296,13 +296,13 @@ public partial class MRRunnerController : MonoBehaviour, System.IComparable , IS
 					}
 				}
                 // The re-check fires 0.1 s later and uses the state at that moment. It hurts the
-                // runner only if the runner is still rendered, on the NPC's attack track, not
-                // jumping, not in BladeStorm and not already in huge hurt, and if the NPC is alive
-                // and not following. This catches contacts that began during a jump that has since
-                // ended.
+                // runner only if the runner is still rendered and not a ghost (as the bird's rider
+                // is once it lands), on the NPC's attack track, not jumping, not in BladeStorm and
+                // not already in huge hurt, and if the NPC is alive and not following. This
+                // catches contacts that began during a jump that has since ended.
                 MRTimerEvent.SetTimer(this, 0.1f, () =>
                 { //等待0.1秒                  
-                    if (_isRender)
+                    if (_isRender && !_isGhost)
                     {
 					    if (other.GetNpcController () != null) {
 						    if (_state != MRRunnerState.RS_Dash3 || (_state == MRRunnerState.RS_Dash3 && _isEnergyDash)) {
@@ -476,6 +476,9 @@ public partial class MRRunnerController : MonoBehaviour, System.IComparable , IS
         ((MRNPCController_FlyBird)_birdController).FinishSkyMode();
         _scene.FadeInOut.FadeOut();
         RunnerAnimator.speed = 1;
+        // The bird lets go of the runner, which runs on.
+        _otherControlState = false;
+        ChangeState(MRRunnerState.RS_Running);
         // Leaving sky mode starts the Ghost skill. As long as `_isGhost` is set, contacts are
         // ignored in the collision handler and MainHurtEvent.
         skillMgr.startPlayerSkill(MRSkillType.Ghost);

@@ -784,7 +784,7 @@ public partial class MRRunnerController : MonoBehaviour, System.IComparable, ISk
         int count = 0;
         for (int i = 0; i < coins; i++) {
             MRPickupChaser chaser = MRPickupChaser.GeneratePrefab(transform, StageObjectType.PICKUP_Coin_Chaser);
-            chaser.Throw(_runner);
+            chaser.Throw(_runner, track);
             count++;
             float r = UnityEngine.Random.Range(0f, 1f);
             // The chance of switching lanes grows with the number of coins since the last switch.

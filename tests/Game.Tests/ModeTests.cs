@@ -34,20 +34,28 @@ public class ModeTests
 		for (int i = 1; i <= 3; i++)
 			Play.Content(go, "Gui_Info./NPCRequirements/StarScore_" + i + ":UILabel", "Gui_Info./BonusRequirements/StarScore_" + i + ":UILabel",
 				"Gui_Info./ScoreRequirements/Label_StarLevel0" + i + ":UILabel", "MonsterTag/Monster0" + (i - 1) + ":UISprite TweenPosition");
-		// The screen's mode buttons come first, where its start finds them; then the tile's.
-		string tile = "Rally0" + chapter + "/StageWindow_00";
-		foreach (string mode in new[] { "buttonRally", "buttonTime", "buttonChallenge", tile + "/buttonRally", tile + "/buttonTime", tile + "/buttonChallenge" })
+		// The screen's mode buttons come first, where its start finds them; then a tile for each of the chapter's levels.
+		foreach (string mode in new[] { "buttonRally", "buttonTime", "buttonChallenge" })
 			Play.Content(go, mode + "/Label:UILabel", mode + "/Sprite:UISprite");
-		Play.Content(go, "Rally0" + chapter + ":UIScrollView", tile + "/LevelWindow:UISprite", tile + "/CurrentLevel/Play");
+		Play.Content(go, "Rally0" + chapter + ":UIScrollView");
+		for (int i = 0; i < CampaignInfoMgr.GetInstance().GetLevelsByChapter(chapter).Count; i++)
+		{
+			string tile = "Rally0" + chapter + "/StageWindow_0" + i;
+			foreach (string mode in new[] { "buttonRally", "buttonTime", "buttonChallenge" })
+				Play.Content(go, tile + "/" + mode + "/Label:UILabel", tile + "/" + mode + "/Sprite:UISprite");
+			Play.Content(go, tile + "/LevelWindow:UISprite", tile + "/CurrentLevel/Play");
+		}
 		Global.startType = MRUIType.UIStageSlection;
+		// Started, then entered, as the menu shows it: both build the tiles.
 		screen.MRStart();
+		screen.MREnter();
 		Play.Frames(1);
 		return screen;
 	}
 
 	// The level's chapter opened by the level before it, the level three-starred in its normal race as MRUIWinLose
-	// records it (isRallyFinish) and, for the Challenge button, in its time race (isTimeFinish); then the mode button
-	// of the level's tile on the level screen tapped.
+	// records it (isRallyFinish) and, for the Challenge button, in its time race (isTimeFinish), and the level after it
+	// open and current; then, on the level screen, the level's tile tapped and its mode button.
 	static LevelInfo TapModeButton(string levelKey, string opener, string button)
 	{
 		Play.Boot();
@@ -59,9 +67,15 @@ public class ModeTests
 		won.EarnStars(3);
 		won.isRallyFinish = true;
 		won.isTimeFinish = button == "buttonChallenge";
+		Profile.SetLevelComplete(level, true);
+		Profile.GetLevelProfile(CampaignInfoMgr.GetInstance().GetLevelsByChapter(level.ParentChapter.Id)[level.Rank + 1]).isFirstUnlcok = false;
 		Global.selectedChapter = level.ParentChapter;
 		MRUIStageSelection screen = LevelScreen(level.ParentChapter.Id);
-		Play.Tap(MRHelper.FindInChildren(screen.gameObject, "StageWindow_00").transform.Find(button).gameObject);
+		// Tiles take taps once the energy pips are up, at the end of the screen's move in (a tween of the scene's).
+		screen._acceptLevel = true;
+		GameObject tile = MRHelper.FindInChildren(screen.gameObject, "StageWindow_0" + (level.Rank - 1));
+		UIEventListener.Get(tile).onClick(tile);
+		Play.Tap(tile.transform.Find(button).gameObject);
 		return level;
 	}
 

@@ -93,6 +93,10 @@ public class RaceContentTests
 			Assert.True(hud.activeSelf);
 			Assert.True(runner.IsGhost);
 			Assert.Equal(-100f, bird.transform.position.y);
+			// The bird has let the runner go: it runs, and dashes when told to.
+			Assert.Equal(MRRunnerState.RS_Running, runner.State);
+			runner.ChangeState(MRRunnerState.RS_Dash2);
+			Assert.Equal(MRRunnerState.RS_Dash2, runner.State);
 		}, errors: true));
 	}
 
@@ -157,6 +161,8 @@ public class RaceContentTests
 			// Speed dashes.
 			RunTo(runner.transform, 80);
 			Assert.Equal(MRRunnerState.RS_Dash2, runner.State);
+			// The jackpot throws its coins behind the runner, the first three in its lane; they chase it and pay when
+			// they reach it (below).
 			// The blade storm pickup spins the runner through its lane.
 			RunTo(runner.transform, 120);
 			Assert.Equal(MRRunnerState.RS_BladeStorm, runner.State);
@@ -167,6 +173,7 @@ public class RaceContentTests
 			Assert.Equal(MRRunnerState.RS_Running, runner.State);
 			RaceTests.Frames(10);
 			Assert.Equal(MRRunnerState.RS_BladeStorm, runner.State);
+			Assert.True(scene.Counter.Gold >= 3, scene.Counter.Gold.ToString());
 		}, errors: true));
 	}
 }

@@ -161,7 +161,7 @@ public class RaceTests
 		Assert.Equal(300f, Global.TrackLines[2].GetComponent<MRTrackLine>().Length);
 		GameObject gameplay = GameObject.Find("G_Race");
 		Transform triggers = gameplay.transform.Find("Triggers");
-		Assert.Equal(new[] { "coins", "boar", "pad", "barrel", "crystal" }, Enumerable.Range(0, triggers.childCount).Select(i => triggers.GetChild(i).name));
+		Assert.Equal(new[] { "coins", "boar", "pad", "barrel", "crystal", "rival" }, Enumerable.Range(0, triggers.childCount).Select(i => triggers.GetChild(i).name));
 		Transform boars = triggers.Find("boar");
 		Assert.Equal("ChaserTrigger", boars.tag);
 		Assert.Equal(80f, boars.GetComponent<MRTrigger>().triggerLength);
@@ -177,6 +177,9 @@ public class RaceTests
 		Assert.Equal(StageObjectType.PICKUP_Coin_01, coin.GetComponent<MRPickup>().pickupType);
 		Assert.Equal("SpeedPad", triggers.Find("pad/pad0").tag);
 		Assert.Equal("Obstacle", triggers.Find("barrel/barrel0").tag);
+		// The blue boar is not a rival a Challenge counts; the plain boar in the outer lane is.
+		Assert.False(npc.CanDirectAttack);
+		Assert.True(triggers.Find("rival/rival0").GetComponent<MRNPCControllerBase>().CanDirectAttack);
 
 		// Leaving for the menu destroys the race after its scene; the pickups still reach the scene's lists.
 		Assert.DoesNotContain("MRPickup.OnDestroy", Play.Log(() => { Application.LoadLevel("TitleScreen_00"); Play.Frames(1); }, errors: true));
