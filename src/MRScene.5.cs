@@ -489,7 +489,7 @@ public partial class MRScene : MonoBehaviour
 		}
 		foreach (MRRocketTriggerPair p in _rocketTriggerPairs.ToArray())
 		{
-			if (p.enabled && p.CheckCollision()) { p.enabled = false; p.rocketController.CollidedWithRocketTrigger(p); }
+			if (p.enabled && p.rocketController.HP > 0 && p.CheckCollision()) { p.enabled = false; p.rocketController.CollidedWithRocketTrigger(p); }
 		}
 		foreach (MRNPCTriggerPair p in _npcTriggerPairs.ToArray())
 		{

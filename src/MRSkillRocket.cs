@@ -143,16 +143,15 @@ public class MRSkillRocket : MRSkillBase
 		MRTrackLine trackLine = null;
 		if (isLeft)
 		{
-			// A left hand knocks the runner one lane to the right; GetRightLine can return null at
-			// the edge, and the result is passed on as is.
+			// A left hand knocks the runner one lane to the right; at the edge it stays in its lane.
 			trackLine = MRScene.Instance.GetRightLine (_mainRunnerController.Runner.TrackLine);
-			_mainRunnerController.FireToRight (trackLine);
+			if (trackLine != null) _mainRunnerController.FireToRight (trackLine);
 			_mainRunnerController.Hurt (MRRunnerState.RS_HurtFromLeft_Huge, null);
 		}
 		else
 		{
 			trackLine = MRScene.Instance.GetLeftLine (_mainRunnerController.Runner.TrackLine);
-			_mainRunnerController.FireToLeft (trackLine);
+			if (trackLine != null) _mainRunnerController.FireToLeft (trackLine);
 			_mainRunnerController.Hurt (MRRunnerState.RS_HurtFromLeft_Huge, null);
 		}
 

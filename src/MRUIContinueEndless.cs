@@ -23,6 +23,7 @@ public class MRUIContinueEndless : MRUIPopBase
     private float _duration = 5;               //续命写死每5秒出现         
     private float _currentDuration;
     private bool _isWait;
+    private UIEventListener.VoidDelegate _crystalShopClose;
 
     public override void MRStart()
     {
@@ -82,7 +83,9 @@ public class MRUIContinueEndless : MRUIPopBase
             }
             else if (MRScene.Instance.CurrentLevel.Mode == MRMode.Boss || MRScene.Instance.CurrentLevel.Mode == MRMode.Special)
             {
-                UIEventListener.Get(((MRCrystalShop)this._uiManager.UIs[Convert.ToInt32(MRUIType.UICrystalShop)]).CloseBtn).onClick = this.OnCrystalShopClose;
+                UIEventListener close = UIEventListener.Get(((MRCrystalShop)this._uiManager.UIs[Convert.ToInt32(MRUIType.UICrystalShop)]).CloseBtn);
+                this._crystalShopClose = close.onClick;
+                close.onClick = this.OnCrystalShopClose;
             }
 
             MRAudioManager.Instance.playSound(SoundType.Sound_UI_Title, this._uiManager.menuCamera);
@@ -91,6 +94,7 @@ public class MRUIContinueEndless : MRUIPopBase
 
     private void OnCrystalShopClose(GameObject go)
     {
+        UIEventListener.Get(go).onClick = this._crystalShopClose;
         this._uiManager.hidePopUI(MRUIType.UICrystalShop, 0f);
         this._uiManager.openPopUI(MRUIType.UIContinueEndless, 0f);
     }

@@ -37,6 +37,17 @@ public class BossTests
 		return RaceTests.StartRace(MRScene.Instance);
 	}
 
+	// The revive popup that a knock-out opens, bare, beside the power-up screen whose coin sprite it reads.
+	internal static MRUIContinueEndless RevivePopup(MRScene scene)
+	{
+		UIManager ui = scene.SceneGUI.uiManager;
+		Play.Content(Play.Screen<MRUIBuyPowerUp>(ui, MRUIType.UIBuyPowerItem).gameObject, "gui_Coin:UISprite");
+		MRUIContinueEndless popup = Play.Screen<MRUIContinueEndless>(ui, MRUIType.UIContinueEndless);
+		Play.Content(popup.gameObject, "Button_Continue", "Icon:UISprite", "Crystal_Price:UILabel", "Label_CountDownTimer:UILabel", "Button_No");
+		popup.MRStart();
+		return popup;
+	}
+
 	// Race frames until the condition holds; the boss's skill in each frame is recorded.
 	static List<MRSkillType> RunUntil(MRScene scene, Func<bool> done, int frames = 600)
 	{
@@ -61,11 +72,8 @@ public class BossTests
 		Assert.Equal(15, trigger.GetComponentsInChildren<MRFireBallController>().Length);
 		Assert.NotNull(trigger.GetComponentInChildren<MRFireWallController>());
 		Assert.Equal("MRRaceScene_Lacy(Clone)", scene.name);
-		UIManager ui = scene.SceneGUI.uiManager;
-		Play.Content(Play.Screen<MRUIBuyPowerUp>(ui, MRUIType.UIBuyPowerItem).gameObject, "gui_Coin:UISprite");
-		MRUIContinueEndless popup = Play.Screen<MRUIContinueEndless>(ui, MRUIType.UIContinueEndless);
-		GameObject no = Play.Content(popup.gameObject, "Button_Continue", "Icon:UISprite", "Crystal_Price:UILabel", "Label_CountDownTimer:UILabel", "Button_No");
-		popup.MRStart();
+		MRUIContinueEndless popup = RevivePopup(scene);
+		GameObject no = popup.transform.Find("Button_No").gameObject;
 
 		// The boss throws a fire ball down the runner's lane, then the wall comes up from behind it, in turn; each hit
 		// is one of the three the level allows. The third opens the revive, priced from the chapter's crystals.
@@ -119,6 +127,56 @@ public class BossTests
 		}, errors: true);
 		Assert.True(log == "", log);
 		Assert.Equal(MRSkillType.FireWall, skills.currentSkill.skillType);
+	}
+
+	[Fact]
+	public void AHandsPushOffTheEdgeLaneOnlyHurtsTheRunnerAndTheHandsThatTheRocketsEndKillsDoNotHit()
+	{
+		Play.Boot();
+		MRScene scene = StartBoss("cs.4.3", "MRRaceScene_Scropy", "Boss02_Scorpy", "MRBossBase MRSkillSideRocket MRSkillRotateRocket MRSkillPigGroup MRSkillFireWall",
+			MRSkillType.Rocket, MRSkillType.FireWall, MRSkillType.Summon, MRSkillType.RocketRotate);
+		GameObject no = RevivePopup(scene).transform.Find("Button_No").gameObject;
+		MRRunnerController runner = scene.GetMainRunnerController();
+		SkillManager skills = GameObject.FindObjectOfType<MRBossBase>().GetComponent<SkillManager>();
+		MRNPCController_BallSpike[] hands = GameObject.FindObjectsOfType<MRNPCController_BallSpike>();
+		// Each hand's hit, with the lane the runner is in and whether the hand is alive.
+		List<string> hits = new List<string>();
+		foreach (MRNPCController_BallSpike hand in hands)
+			hand.handRocketHitted += left => hits.Add((left ? "left " : "right ") + runner.Runner.TrackLine.trackId + (hand.HP > 0 ? "" : " dead"));
+		// The runner keeps to the outer lane 0.
+		Action keepToLane0 = () =>
+		{
+			if (runner.State == MRRunnerState.RS_Running && runner.Runner.TrackLine.trackId > 0)
+				runner.MoveLeft();
+		};
+		string log = Play.Log(() =>
+		{
+			// It steps out of each hand's way, so that both are still armed when the Rocket ends and kills them; the left
+			// hand falls in lane 0.
+			RunUntil(scene, () =>
+			{
+				keepToLane0();
+				if (runner.Runner.StepMode == 0 && hands.Any(h => h.HP > 0 && Mathf.Abs(h.transform.position.x - runner.transform.position.x) < 8 &&
+					Mathf.Abs(h.transform.position.z - runner.transform.position.z) < 1.5f))
+				{
+					if (runner.Runner.StepCount < 2) runner.AttackBehind(); else runner.AttackFront();
+				}
+				return skills.currentSkill.skillType == MRSkillType.FireWall;
+			});
+			// At the next Rocket it takes the hands' hits: the right hand pushes to the left, where there is no lane, so
+			// its hit there only hurts.
+			RunUntil(scene, () => { keepToLane0(); return hits.Contains("right 0"); });
+			RaceTests.Frames(20);
+			Assert.Contains("right 0", hits);
+			Assert.Equal(0, runner.Runner.TrackLine.trackId);
+			// The third hurt knocks the runner out; declined, the race ends.
+			RunUntil(scene, () => scene.GamePause);
+			Play.Tap(no);
+			RunUntil(scene, () => scene.State == MRRaceState.Ended);
+		}, errors: true);
+		Assert.True(log == "", log);
+		Assert.DoesNotContain(hits, h => h.EndsWith(" dead"));
+		Assert.Equal(MRRaceState.Ended, scene.State);
 	}
 
 	[Fact]

@@ -65,10 +65,8 @@ public class EndlessTests
 			RaceTests.Frames(6);
 			scene = RaceTests.StartRace(MRScene.Instance);
 			UIManager ui = scene.SceneGUI.uiManager;
-			Play.Content(Play.Screen<MRUIBuyPowerUp>(ui, MRUIType.UIBuyPowerItem).gameObject, "gui_Coin:UISprite");
-			MRUIContinueEndless popup = Play.Screen<MRUIContinueEndless>(ui, MRUIType.UIContinueEndless);
-			GameObject no = Play.Content(popup.gameObject, "Button_Continue", "Icon:UISprite", "Crystal_Price:UILabel", "Label_CountDownTimer:UILabel", "Button_No");
-			popup.MRStart();
+			MRUIContinueEndless popup = BossTests.RevivePopup(scene);
+			GameObject no = popup.transform.Find("Button_No").gameObject;
 			MRCrystalShop shop = Play.Screen<MRCrystalShop>(ui, MRUIType.UICrystalShop);
 			shop.CloseBtn = new GameObject("Btn_Close");
 			shop.MRStart();
@@ -104,6 +102,12 @@ public class EndlessTests
 			Play.Tap(no);
 			for (int i = 0; i < 600 && scene.State != MRRaceState.Ended; i++)
 				RaceTests.Frames(1);
+			// Once the popup is back, the shop's close only hides the shop: opened after the race, it leaves the revive.
+			ui.openPopUI(MRUIType.UICrystalShop, 0f);
+			UIEventListener.Get(shop.CloseBtn).onClick(shop.CloseBtn);
+			RaceTests.Frames(30);
+			Assert.False(shop.gameObject.activeSelf || popup.gameObject.activeSelf);
+			Assert.Equal(MRRaceState.Ended, scene.State);
 		}, errors: true));
 
 		// The results' endless panel shows the level reached; the score is kept with the level.
