@@ -474,6 +474,8 @@ public partial class MRRunnerController : MonoBehaviour, System.IComparable , IS
 
         _transformEquip.transform.localPosition = Vector3.zero;
         ((MRNPCController_FlyBird)_birdController).FinishSkyMode();
+        // The race start's showFade is still set on the fade; this fade-out only covers the landing.
+        _scene.FadeInOut.onFadeOut = null;
         _scene.FadeInOut.FadeOut();
         RunnerAnimator.speed = 1;
         // The bird lets go of the runner, which runs on.

@@ -95,7 +95,7 @@ public class ModeTests
 	}
 
 	// The Challenge button makes 4-1 a challenge, raced with G_Race_Npcs' rivals a level up and rated by the share of
-	// the four that count (the Ginos, the Rugg, the boar king) felled.
+	// the four that count (the Ginos, the Rugg, the boar king) felled; and 2-1 one with its two.
 	[Fact]
 	public void TheChallengeButtonOfATimedLevelMakesItsRaceAChallengeRatedByTheRivalsFelled()
 	{
@@ -116,5 +116,14 @@ public class ModeTests
 		scene.Counter.CheckStars();
 		Assert.Equal(2, scene.Counter.NpcCount);
 		Assert.Equal(2, scene.Counter.StarsEarned);
+
+		// 2-1's challenge counts the two boars of G_Race's "rival" group; with neither felled it is lost.
+		scene = RaceContentTests.Race(TapModeButton("cs.2.1", "cs.1.3", "buttonChallenge"));
+		Assert.Equal(2, scene.Counter.TotalNpcCount);
+		for (int i = 0; i < 1500 && scene.State != MRRaceState.Ended; i++)
+			RaceTests.Frames(1);
+		scene.Counter.CheckStars();
+		Assert.Equal(0, scene.Counter.StarsEarned);
+		Assert.False(scene.Counter.CheckBreakInRace());
 	}
 }

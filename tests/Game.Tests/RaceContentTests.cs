@@ -93,10 +93,16 @@ public class RaceContentTests
 			Assert.True(hud.activeSelf);
 			Assert.True(runner.IsGhost);
 			Assert.Equal(-100f, bird.transform.position.y);
-			// The bird has let the runner go: it runs, and dashes when told to.
+			// The bird has let the runner go: it runs, changes lane when told to, and runs on to the line, which it crosses
+			// in its finish state.
 			Assert.Equal(MRRunnerState.RS_Running, runner.State);
-			runner.ChangeState(MRRunnerState.RS_Dash2);
-			Assert.Equal(MRRunnerState.RS_Dash2, runner.State);
+			int lane = runner.Runner.TrackLine.trackId;
+			runner.MoveLeft();
+			RaceTests.Frames(10);
+			Assert.Equal(lane - 1, runner.Runner.TrackLine.trackId);
+			for (int i = 0; i < 2000 && scene.State == MRRaceState.InRace; i++)
+				RaceTests.Frames(1);
+			Assert.Contains(runner.State, new[] { MRRunnerState.RS_Finish_Win, MRRunnerState.RS_Finish_Lose });
 		}, errors: true));
 	}
 
