@@ -291,14 +291,17 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 		MRAudioManager.Instance.playSound(SoundType.Sound_Level_Move, _scene.MainCamera.gameObject);
 	}
 
+	/// <summary>
+	/// A push from the edge lane has no lane to go to (null): the runner stays in its lane.
+	/// </summary>
 	public void FireToLeft(MRTrackLine trackLine)
 	{
-		_runner.Move(trackLine, _moveSpeed, _scene.TrackWidth, true);
+		if (trackLine != null) _runner.Move(trackLine, _moveSpeed, _scene.TrackWidth, true);
 	}
 
 	public void FireToRight(MRTrackLine trackLine)
 	{
-		_runner.Move(trackLine, _moveSpeed, _scene.TrackWidth, false);
+		if (trackLine != null) _runner.Move(trackLine, _moveSpeed, _scene.TrackWidth, false);
 	}
 
 	/// <summary>

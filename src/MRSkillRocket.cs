@@ -145,13 +145,13 @@ public class MRSkillRocket : MRSkillBase
 		{
 			// A left hand knocks the runner one lane to the right; at the edge it stays in its lane.
 			trackLine = MRScene.Instance.GetRightLine (_mainRunnerController.Runner.TrackLine);
-			if (trackLine != null) _mainRunnerController.FireToRight (trackLine);
+			_mainRunnerController.FireToRight (trackLine);
 			_mainRunnerController.Hurt (MRRunnerState.RS_HurtFromLeft_Huge, null);
 		}
 		else
 		{
 			trackLine = MRScene.Instance.GetLeftLine (_mainRunnerController.Runner.TrackLine);
-			if (trackLine != null) _mainRunnerController.FireToLeft (trackLine);
+			_mainRunnerController.FireToLeft (trackLine);
 			_mainRunnerController.Hurt (MRRunnerState.RS_HurtFromLeft_Huge, null);
 		}
 

@@ -249,7 +249,7 @@ public class MRSkillSideRocket : MRSkillBase
 		if (isLeft)
 		{
 			trackLine = MRScene.Instance.GetRightLine (_mainRunnerController.Runner.TrackLine);
-			if (trackLine != null) _mainRunnerController.FireToRight (trackLine);
+			_mainRunnerController.FireToRight (trackLine);
 			// The flying hand is passed as the source of the hit; this differs from the Hurt call
 			// the forward rocket uses.
 			_mainRunnerController.MainHurtEvent (_leftBallSpike.Runner);
@@ -257,7 +257,7 @@ public class MRSkillSideRocket : MRSkillBase
 		else
 		{
 			trackLine = MRScene.Instance.GetLeftLine (_mainRunnerController.Runner.TrackLine);
-			if (trackLine != null) _mainRunnerController.FireToLeft (trackLine);
+			_mainRunnerController.FireToLeft (trackLine);
 			_mainRunnerController.MainHurtEvent (_rightBallSpike.Runner);
 		}
 
