@@ -182,7 +182,7 @@ namespace CALVINEX
 
         /// <summary>
         /// On success the confirmed head is removed and the next one can go. On failure the
-        /// in-flight flag stays set, so the same entry is not resent by the loop.
+        /// in-flight flag is cleared, so the same entry is retried by the loop.
         /// </summary>
         private void HandlerScoresUpload(object obj, NetEventArgs arg)
         {
@@ -195,6 +195,7 @@ namespace CALVINEX
             {
                 // update error , next sync ....
                 Debug.Log("Update info error !!");
+                m_updatingScore = false;
             }
         }
 

@@ -300,6 +300,26 @@ public class NetworkTests : IClassFixture<GameServer>
 		Assert.Equal(150, mailbox.gameObject.GetComponentsInChildren<UILabel>(true).Count(l => l.text == "10"));
 	}
 
+	[Fact] // A4: a score whose upload failed goes up again in the same run once the server answers.
+	public void AFailedScoreUploadIsRetriedWithoutARestart()
+	{
+		Play.Boot();
+		SignIn("Joy");
+		_server.Stop();
+		try
+		{
+			Assert.Equal(NetCode.RespondError, Score("1_3", 800));
+		}
+		finally
+		{
+			_server.Start();
+		}
+		List<NetEventArgs> sent = new List<NetEventArgs>();
+		Events.UpdateScoreInfoHandler += (s, a) => sent.Add(a);
+		Frames(() => sent.Any(a => a.code == NetCode.RespondSuccess));
+		Assert.Equal("[]", PlayerPrefs.GetString("scoreInfo"));
+	}
+
 	[Fact] // Error paths: non-200 → RequestError, no answer in time → TimeOut, no server → RespondError;
 	       // a score that failed stays queued and goes up on the next launch.
 	public void FailedRequestsReachTheHandlersAndQueuedScoresWait()
