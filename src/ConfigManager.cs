@@ -193,8 +193,8 @@ public class ConfigManager : Singleton<ConfigManager>
                 dictionary[fileName.Key] = textAsset.text;
             }
         }
-        // A table skipped above has no entry in the dictionary, so parseXmls throws
-        // KeyNotFoundException on it and stops the remaining tables from parsing.
+        // A table skipped above has no entry in the dictionary, so parseXmls leaves its manager
+        // empty and goes on with the remaining tables.
         parseXmls(dictionary);
     }
 
@@ -209,7 +209,7 @@ public class ConfigManager : Singleton<ConfigManager>
     }
 
     /// <summary>
-    /// Every registered manager must have an entry in xmlData; extra entries are ignored.
+    /// A registered manager with no entry in xmlData is left empty; extra entries are ignored.
     /// </summary>
     public void parseXmls(Dictionary<string, string> xmlData)
     {
@@ -218,7 +218,11 @@ public class ConfigManager : Singleton<ConfigManager>
             // Rest runs before parseXML so a second Init does not leave rows from the previous
             // parse alongside the new ones.
             fileName.Value.Rest();
-            fileName.Value.parseXML(xmlData[fileName.Key]);
+            if (!xmlData.TryGetValue(fileName.Key, out string xml))
+            {
+                continue;
+            }
+            fileName.Value.parseXML(xml);
         }
     }
 }

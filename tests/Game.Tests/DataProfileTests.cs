@@ -56,13 +56,13 @@ public class DataProfileTests
 	}
 
 	[Fact]
-	public void TableMissingFromTheCatalogueStopsTheParseThere()
+	public void TableMissingFromTheCatalogueIsLeftEmptyAndTheParseGoesOn()
 	{
 		Play.Boot();
 		Singleton<MRAssetManager>.Instance.GameAssetInfo.Remove("mission");
 		Assert.Null(Singleton<MRAssetManager>.Instance.Load("mission"));
 		// The reload after a hot update (MRUILogo.ExecuteAfterUpdate) goes through InitXml.
-		Assert.Throws<KeyNotFoundException>(() => Singleton<ConfigManager>.Instance.InitXml());
+		Singleton<ConfigManager>.Instance.InitXml();
 		Assert.Empty(MissionInfoMgr.GetInstance().Info);
 		Assert.NotNull(DailyEventInfoMgr.GetInstance().getInfoById(0));
 	}
