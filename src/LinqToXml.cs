@@ -264,8 +264,8 @@ public class LinqToXml
         // and CreateTrigger write the current index values.
         SortAllElement(info);
 
-        // Passing true includes inactive objects here, while SortAllElement leaves them out, so
-        // inactive groups and triggers keep their old index values.
+        // Passing true includes inactive objects here, matching SortAllElement, so inactive groups
+        // and triggers are renumbered as well.
         ETTriggerGroupInfo[] groups = info.gameObject.GetComponentsInChildren<ETTriggerGroupInfo>(true);
         // Groups are written in ascending length order; this changes only write order, not the
         // index numbers assigned just before.
@@ -295,13 +295,13 @@ public class LinqToXml
     public static void SortAllElement(ETGamePlayInfo info)
     {
 
-        ETTriggerGroupInfo[] groups = info.gameObject.GetComponentsInChildren<ETTriggerGroupInfo>();
+        ETTriggerGroupInfo[] groups = info.gameObject.GetComponentsInChildren<ETTriggerGroupInfo>(true);
         int i = 0;
         foreach (var group in groups)
         {
             group._triggergroupdata._groupindex = i;
             i++;
-            ETTriggerInfo[] triggers = group.gameObject.GetComponentsInChildren<ETTriggerInfo>();
+            ETTriggerInfo[] triggers = group.gameObject.GetComponentsInChildren<ETTriggerInfo>(true);
 
             int j = 0;
             foreach (var trigger in triggers)
@@ -367,6 +367,7 @@ public class LinqToXml
         groupElement.Attribute("length").Value = groupdata._length.ToString();
         groupElement.Attribute("triggerType").Value = ((int)groupdata._triggerType).ToString();
         groupElement.Attribute("isChaserTrigger").Value = groupdata._isChaserTrigger.ToString();
+        groupElement.Attribute("intervalTime").SetValue(groupdata._intervalTime);
 
         // Optional attributes are updated only if already present; this never adds or removes them
         // when the need flags change.
@@ -377,7 +378,7 @@ public class LinqToXml
 
         if (groupElement.Attribute("playerControl") != null)
         {
-            groupElement.Attribute("playerControl").Value = groupdata._cameraMode.ToString();
+            groupElement.Attribute("playerControl").Value = ((int)groupdata._cameraMode).ToString();
         }
  
         root.Save(xmlpath);
