@@ -24,6 +24,7 @@ public class MRAssetBundles : MonoBehaviour {
 
                 if (string.IsNullOrEmpty(assetName))
                 {
+                    bundle.Unload(false);
                     yield break;
                 }
                 else
@@ -32,6 +33,7 @@ public class MRAssetBundles : MonoBehaviour {
                     yield return request;
 
                     T result = request.asset as T;
+                    bundle.Unload(false);
                 }
                 
             }
