@@ -52,6 +52,7 @@ public class MRCameraManager : MonoBehaviour {
         if (Instance != null && Instance != this)
         {
             GameObject.DestroyObject(gameObject);
+            return;
         }
         Instance = this;
         _cameraTraditional = transform.GetComponentInChildren<MRCameraTradittional>();
