@@ -250,7 +250,7 @@ public class MRCameraTradittional : MonoBehaviour, IBaseCamera
 		
 		if(_scene.IsForward)
 			startDistance = 10f;
-		else if(_scene.IsForward)
+		else
 			startDistance = -10f;
 			
 		// There is one entry per gap between neighbouring lines, each half the x gap. Lines at x

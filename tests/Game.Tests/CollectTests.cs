@@ -64,4 +64,15 @@ public class CollectTests
 		Assert.Equal(60, saved.bestScores[(int)MRMode.Collect].score);
 		Assert.Equal(6, RaceTests.Profile.GetMissionProfile(0).completeNum);
 	}
+
+	[Fact]
+	public void APickupLevelsCameraStartsAheadOfTheRunnerAsOnAForwardTrack()
+	{
+		Play.Boot();
+		// The traditional camera starts startDistance (10) ahead of the runner in its running direction: on cs.6.3,
+		// run from the track's end, 10 short of the end where the runner stands.
+		MRScene scene = RaceTests.StartRace("cs.6.3");
+		Assert.Equal(300f, scene.GetMainRunnerController().Runner.MoveUtility.moveLength);
+		Assert.Equal(290f, scene.CameraTrad.Utility.moveLength);
+	}
 }
