@@ -247,31 +247,40 @@ public class MRFireBallController : MRSkillController
 
 	    /// <summary>
 	    /// Pushes the player one lane left or right, chosen at random, retrying while the lane is
-	    /// missing or locked. The loop stops after 21 tries, so the last choice may be a locked
-	    /// lane or null. FireToLeft and FireToRight are called on every try, not only the accepted
-	    /// one.
+	    /// missing or locked. The loop stops after 21 tries; if no free lane was found, the player
+	    /// is not pushed. FireToLeft or FireToRight is called once, for the accepted lane only.
 	    /// </summary>
 	    void toRandomTrack()
         {
             MRTrackLine toTrack = null;
             int count = 0;
+            int isLeft = 0;
             while (toTrack == null || toTrack.isLock)
             {
                 count++;
-                var isLeft = UnityEngine.Random.Range(0, 2);
+                isLeft = UnityEngine.Random.Range(0, 2);
                 if (isLeft == 0)
                 {
                     toTrack = MRScene.Instance.GetLeftLine(Runner.TrackLine);
-                    _mainRunnerController.FireToLeft(toTrack);
                 }
                 else
                 {
                     toTrack = MRScene.Instance.GetRightLine(Runner.TrackLine);
-                    _mainRunnerController.FireToRight(toTrack);
                 }
                 if (count > 20)
                 {
                     break;
+                }
+            }
+            if (toTrack != null && !toTrack.isLock)
+            {
+                if (isLeft == 0)
+                {
+                    _mainRunnerController.FireToLeft(toTrack);
+                }
+                else
+                {
+                    _mainRunnerController.FireToRight(toTrack);
                 }
             }
         }
