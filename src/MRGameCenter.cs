@@ -179,9 +179,9 @@ public class MRGameCenter : Singleton<MRGameCenter> {
 
     // Gets the last page of the leaderboard while maintaining the existing leaderboard data
     public void GetLeaderboardLastPage( ILeaderboard leaderboard, OnLeaderboardLoaded callback ) {
-        // The last page starts at maxRange - count. With maxRange 95 and count 10, it starts at
-        // 85.
-        leaderboard.range = new Range( (int)leaderboard.maxRange - leaderboard.range.count, leaderboard.range.count );
+        // The last page starts at maxRange - count + 1, but never below 1. With maxRange 95 and count 10, it starts at
+        // 86.
+        leaderboard.range = new Range( Math.Max( 1, (int)leaderboard.maxRange - leaderboard.range.count + 1 ), leaderboard.range.count );
         leaderboard.LoadScores(( result ) => {
             if( callback != null ) {
                 callback( leaderboard );
