@@ -420,9 +420,9 @@ public static class MRHelper
             subLength = spline.GetSubLength(splineIndex);
         }
 
-        // Unlike ForwardInLine, this backward walk has no index > 0 guard. A negative distance at
-        // segment 0 moves the index to -1 before GetSubLength is called.
-        while (length < 0 && splineIndex < spline.VertexCount)
+        // As in ForwardInLine, the index > 0 guard keeps this backward walk from going below
+        // segment 0.
+        while (length < 0 && splineIndex < spline.VertexCount && splineIndex > 0)
         {
             --splineIndex;
             length = spline.GetSubLength(splineIndex) + length;
@@ -679,20 +679,25 @@ public static class MRHelper
     }
 
     /// <summary>
-    /// Builds a file URL to the data folder. Handheld devices use StreamingAssets under dataPath,
-    /// desktops use Raw with a three-slash prefix, and any other device type gets null.
+    /// Builds a URL to the streaming assets folder: inside the apk on Android, Raw under dataPath
+    /// on other handheld devices, StreamingAssets with a three-slash prefix on desktops, and null
+    /// for any other device type.
     /// </summary>
     public static string GetURLPath()
     {
         string inFilePath = null;
-        if (SystemInfo.deviceType == DeviceType.Handheld)
+        if (Application.platform == RuntimePlatform.Android)
         {
-            inFilePath = "file://" + Application.dataPath + "/StreamingAssets/";
+            inFilePath = "jar:file://" + Application.dataPath + "!/assets/";
+        }
+        else if (SystemInfo.deviceType == DeviceType.Handheld)
+        {
+            inFilePath = "file://" + Application.dataPath + "/Raw/";
 
         }
         else if (SystemInfo.deviceType == DeviceType.Desktop)
         {
-            inFilePath = "file:///" + Application.dataPath + "/Raw/";
+            inFilePath = "file:///" + Application.dataPath + "/StreamingAssets/";
         }
 
         return inFilePath;
