@@ -10,14 +10,19 @@ public class MRHideHair : MonoBehaviour {
 	private GameObject _hair = null;
 
 	/// <summary>
-	/// The hair child is looked up only once in Awake, so setting this before Awake has run, or on
-	/// a model with no "Hair" child, dereferences a null _hair.
+	/// The hair child is looked up in Awake, or on the first set if Awake has not run yet; on
+	/// a model with no "Hair" child, setting this only records the value.
 	/// </summary>
 	public bool HideHair {
 		get { return _hideHair; }
 		set {
 			_hideHair = value;
-			_hair.SetActive (!_hideHair);
+			if (_hair == null) {
+				_hair = MRHelper.FindInChildren(gameObject, "Hair", false);
+			}
+			if (_hair != null) {
+				_hair.SetActive (!_hideHair);
+			}
 		}
 	}
 
