@@ -533,16 +533,8 @@ public class MRLevelSelectButton
             }
             else if (mode == MRMode.Normal)
             {
-                if (levelProfile.UnlockChallengeMode())
-                {
-                    MRHelper.MRHideController(_trophyLock);
-                    MRHelper.MRShowController(_levelPlay);
-                }
-                else
-                {
-                    MRHelper.MRHideController(_levelPlay);
-                    MRHelper.MRShowController(_trophyLock);
-                }
+                MRHelper.MRHideController(_trophyLock);
+                MRHelper.MRShowController(_levelPlay);
             }
             else if (mode == MRMode.Challenge)
             {
