@@ -477,14 +477,14 @@ public class MRMonsterSelection : MonoBehaviour
 	/// </summary>
 	public void startSelectMonster(int index, bool canMoveListInAnimation = false)
 	{
-		// _isActionSelect is never set to true in this class, so this branch depends on outside
-		// code.
+		// _isActionSelect is set while a cycle runs and cleared when the mouth opens again.
 		if (_isActionSelect)
 		{
 			_isSelectIndexChange = true;
 		}
 		else
 		{
+			_isActionSelect = true;
 			_mouthState = MouthState.Close;
 			_playLeftTime = _closeMouthTime;
 			_mouthAnimator.SetBool("Mouth_Close", true);
