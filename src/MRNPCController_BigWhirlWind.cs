@@ -49,7 +49,10 @@ public class MRNPCController_BigWhirlWind : MRNPCController
 		MRTrackLine line = null;
 		MRTrackLine newline = null;
 		int loopCount = 0;
-		while (line == null || line.isLock)
+		int tries = 0;
+		// A pick with no lane or a locked one is tried again, at most 21 picks as in the fire ball's
+		// push; the last fly called stands.
+		while ((line == null || line.isLock) && tries++ <= 20)
 		{
 			int dis = _mainRunner.TrackLine.trackId - _runner.TrackLine.trackId;
 			int ran;

@@ -305,16 +305,17 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 	}
 
 	/// <summary>
-	/// num counts lanes. A value of 2 moves two track widths in one call.
+	/// num counts lanes. A value of 2 moves two track widths in one call. As with FireToLeft, a
+	/// missing lane (null) leaves the runner in its lane.
 	/// </summary>
 	public void FlyToLeft(MRTrackLine trackLine, int num = 1)
 	{
-		_runner.Move(trackLine, _moveSpeed, _scene.TrackWidth * num, true);
+		if (trackLine != null) _runner.Move(trackLine, _moveSpeed, _scene.TrackWidth * num, true);
 	}
 
 	public void FlyToRight(MRTrackLine trackLine, int num = 1)
 	{
-		_runner.Move(trackLine, _moveSpeed, _scene.TrackWidth * num, false);
+		if (trackLine != null) _runner.Move(trackLine, _moveSpeed, _scene.TrackWidth * num, false);
 	}
 
 	private void BladeStormToLeft(MRTrackLine trackLine)
