@@ -45,6 +45,10 @@ public class MRNPCController_LittleWhirlWind : MRNPCController {
         // Set before the push so the same contact cannot throw the runner twice.
         isCollideBack = true;
         MRTrackLine lineVo = null;
+        MRTrackLine leftVo = MRScene.Instance.GetLeftLine(_scene.GetMainRunnerController().Runner.TrackLine);
+        MRTrackLine rightVo = MRScene.Instance.GetRightLine(_scene.GetMainRunnerController().Runner.TrackLine);
+        if ((leftVo == null || leftVo.isLock) && (rightVo == null || rightVo.isLock))
+            return;
         // Keeps picking a side until it gets an unlocked lane; the runner is fired even at lanes
         // that are then rejected.
         while(lineVo == null || lineVo.isLock)
