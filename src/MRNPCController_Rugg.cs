@@ -339,6 +339,7 @@ public class MRNPCController_Rugg : MRNPCControllerBase
         // Rock is reset to the hand before the tween, so the 5 unit forward target is measured
         // from the hand and not from the last throw.
         rockGOFront.transform.localPosition = new Vector3(0f, 0f, 0f);
+        rockGOFront.SetActive(true);
         // MRUpdate counts this timer down and runs the skill logic when the rock lands.
         rockFlyFrontLeft = this.rockFlyFrontTime;
         iTween.MoveTo(rockGOFront, iTween.Hash("easeType", iTween.EaseType.linear, "time", this.rockFlyFrontTime, "delay", 0,
@@ -349,6 +350,7 @@ public class MRNPCController_Rugg : MRNPCControllerBase
     {
         _animator.SetBool(_startRuggState.ToString(), false);
         rockGOHigh.transform.localPosition = new Vector3(0f, 0f, 0f);
+        rockGOHigh.SetActive(true);
         // Hammer rock flies 50 up and 5 forward over rockFlyHighTime; the skill hit runs only
         // after the timer runs out in MRUpdate.
         rockFlyHighLeft = this.rockFlyHighTime;
