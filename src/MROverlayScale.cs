@@ -50,7 +50,7 @@ public class MROverlayScale : MonoBehaviour {
 			_tweenScale.ResetToBeginning();
 			_tweenScale.PlayForward();
 		}else if (!isForward && _tweenScale != null) {
-			_tweenScale.PlayForward();
+			_tweenScale.PlayReverse();
 			_tweenScale.ResetToBeginning();
 			_tweenScale.PlayReverse();
 		}
