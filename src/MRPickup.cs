@@ -294,7 +294,8 @@ public class MRPickup : MRTriggerReactor
             MRHelper.ForwardInTrackLine(_utility, trackline, transform.position.z);
         }
 		
-		_startPosition = _utility.transform.localPosition;
+		if (_utility != null)
+			_startPosition = _utility.transform.localPosition;
 		_trackPosition = transform.position;
     }
 
@@ -580,7 +581,7 @@ public class MRPickup : MRTriggerReactor
 		    _isMove = true;
 		}
         _trackLine = MRScene.Instance.GetTrackLine(_trackid);
-		_spline = _trackLine.TrackSpline;
+		_spline = _trackLine != null ? _trackLine.TrackSpline : null;
 		if(_trackLine != null)
 		{
 		    _utility = new MRMoveUtility(this.transform,_trackLine.StartPoint,_trackid);
@@ -597,7 +598,8 @@ public class MRPickup : MRTriggerReactor
 		    }
 		}
 		
-		_startPosition = _utility.transform.localPosition;
+		if(_utility != null)
+			_startPosition = _utility.transform.localPosition;
         _trackPosition = transform.position;
 		
 		// Moving pickups always sit on the ground. A still pickup is raised to HEIGHTMAX half the
