@@ -320,6 +320,10 @@ public class MRPickupFly : MRTimeReactor
                 {
                     if (pi.Enabled == false)
                     {
+                        foreach (List<PickupInfo> group in _pickupGroup)
+                        {
+                            group.Remove(pi);
+                        }
                         pi.StartPickup(startPos, info.speed);
                         pickupInfo.Add(pi);
                         break;

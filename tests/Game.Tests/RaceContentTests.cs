@@ -81,6 +81,20 @@ public class RaceContentTests
 			RaceTests.Frames(3);
 			MRPickupFly pickups = scene.FlyTrggiersObj.GetComponentInChildren<MRPickupFly>();
 			Assert.InRange(pickups.PickupInfos.Count(p => p.Enabled), 15, 18);
+			// The first group's pickups fly 3 apart. The runner catches (a catch resets) its second pickup and all of the
+			// later groups': the next group takes the caught pickups again while the first group still flies, and each
+			// flies with that group alone, at its speed (20 a second, 2 a frame).
+			MRPickupFly.PickupInfo[] infos = pickups.PickupInfos.ToArray();
+			int first = 1;
+			while (Mathf.Abs(infos[first].PickupPrefab.transform.localPosition.z - infos[first - 1].PickupPrefab.transform.localPosition.z - 3f) < 0.01f)
+				first++;
+			foreach (MRPickupFly.PickupInfo p in infos.Skip(first).Append(infos[1]))
+				p.Reset();
+			RaceTests.Frames(1);
+			Assert.True(infos[1].Enabled);
+			float z = infos[1].PickupPrefab.transform.localPosition.z;
+			RaceTests.Frames(1);
+			Assert.Equal(z - 2f, infos[1].PickupPrefab.transform.localPosition.z, 3);
 			// The balloons scroll past, six at a time.
 			Assert.Equal(6, scene.FlyTrggiersObj.GetComponentInChildren<MRNPCController_AirBalloon>()._allAir.Count(b => b.activeSelf));
 
