@@ -87,7 +87,7 @@ public class MRPlayEvent : MonoBehaviour {
 	{
 		if(target == -1)
 		{		
-			if(_animatorName == null) {
+			if(_animationName == null) {
 				_animation.Stop();
 				_animation.Play();	
 			}else{
