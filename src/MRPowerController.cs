@@ -26,6 +26,7 @@ public class MRPowerController : MonoBehaviour
 
 	private PowerState _state;
 	private float _currentPowerValue = -0.1f;
+	private float _targetPowerValue = -0.1f;
 	private Vector2 _texOffset = Vector2.zero;
 
 	public PowerState State
@@ -41,16 +42,18 @@ public class MRPowerController : MonoBehaviour
 	public void reset()
 	{
 		_currentPowerValue = 0;
+		_targetPowerValue = 0;
 		this._state = PowerState.PowerEmpty;
 		_texOffset = Vector2.zero;
 	}
 
 	public void SetPowerValue(bool up)
 	{
-		var val = up ? this._currentPowerValue + IncreaseValue : this._currentPowerValue + DecreaseValue;
+		var val = up ? this._targetPowerValue + IncreaseValue : this._targetPowerValue + DecreaseValue;
 		// From 0, up three times gives -0.3, -0.6, then -0.9 clamped to -0.7, the only value that
 		// counts as PowerOne.
 		val = Mathf.Clamp(val, -0.7f, 0f);
+		this._targetPowerValue = val;
 		if (val == -0.7f)
 		{
 			this._state = PowerState.PowerOne;
@@ -59,8 +62,9 @@ public class MRPowerController : MonoBehaviour
 		{
 			this._state = PowerState.PowerEmpty;
 		}
-		// _currentPowerValue only changes through UpdateValue as the tween runs, so a quick second
-		// call starts from a mid-tween value.
+		// _currentPowerValue only changes through UpdateValue as the tween runs, so steps are taken
+		// from _targetPowerValue and any running tween is replaced.
+		iTween.Stop(gameObject, "value");
 		iTween.ValueTo(gameObject, iTween.Hash("from", _currentPowerValue, "to", val, "time", IncreaseTime, "onupdate", "UpdateValue"));
 	}
 

@@ -43,6 +43,13 @@ public class iTween : MonoBehaviour
         foreach (iTween t in target.GetComponents<iTween>()) t.Kill(false);
     }
 
+    // Stops the object's tweens of one type ("value", "move", ...) where they are.
+    public static void Stop(GameObject target, string type)
+    {
+        foreach (iTween t in target.GetComponents<iTween>())
+            if (t.kind.StartsWith(type, StringComparison.OrdinalIgnoreCase)) t.Kill(false);
+    }
+
     // Local patch: removes the object's tweens at once, so a tween started right after does not meet them.
     public static void DestoryDirectly(GameObject target)
     {
