@@ -45,7 +45,7 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 						}
 					}
 				}
-				else if ((mRObstacleController = CanBargeObstacle(rightLine.trackId, MRTrackDirection.TD_RIGHT)) != null && !DisableBargeLeft)
+				else if ((mRObstacleController = CanBargeObstacle(rightLine.trackId, MRTrackDirection.TD_RIGHT)) != null && !DisableBargeRight)
 				{
 					BargeToRightObstacle(mRObstacleController);
 				}
