@@ -614,11 +614,11 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 			_timeFlag = _actionInfos.bargeHugeTime;
 			if (_isForward)
 			{
-				ChangeState(MRRunnerState.RS_BargeLeft_Middle);
+				ChangeState(MRRunnerState.RS_BargeLeft_Huge);
 			}
 			else
 			{
-				ChangeState(MRRunnerState.RS_BargeRight_Middle);
+				ChangeState(MRRunnerState.RS_BargeRight_Huge);
 			}
 		}
 		else if (_powerController != null)
