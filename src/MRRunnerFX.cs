@@ -541,7 +541,10 @@ public class MRRunnerFX : MonoBehaviour
             _skillRing.Reset();
         }
         // The skill-ready blur transform exists only for the main runner.
-        ResetSkillReadyCameraBlur();
+        if (_controller.isMainRunner)
+        {
+            ResetSkillReadyCameraBlur();
+        }
     }
 
     /// <summary>
@@ -1592,8 +1595,11 @@ public class MRRunnerFX : MonoBehaviour
                 StopPS(smoke);
             }
 
-            // The runner leaves the ultra layer once the huge hit ends.
-            SetLayerRecursively(_controller.gameObject, _cameraDefaultLayer);
+            // A runner other than the main one leaves the ultra layer once the huge hit ends.
+            if (!_controller.isMainRunner)
+            {
+                SetLayerRecursively(_controller.gameObject, _cameraDefaultLayer);
+            }
             _checkDamageLrgSplash = false;
             _checkDamageLrgTrail = false;
             foreach (ParticleSystem smoke in _damageLargeSplash)
