@@ -63,8 +63,8 @@ public class MRScaler : MonoBehaviour {
 	void Update () {
 		
 		// Once the target scale is reached nothing runs, so the delay and timer pause too.
-		if((reverse && transform.localScale == originalScale) || 
-			(!reverse && transform.localScale == wantedScale))
+		if(!_scaling && ((_currentOrder && transform.localScale == originalScale) || 
+			(!_currentOrder && transform.localScale == wantedScale)))
 			return;
 		
 		if(_delayTime > 0.0f)
@@ -109,7 +109,7 @@ public class MRScaler : MonoBehaviour {
 				// with a curve value of 1 the scale sits halfway.
 				transform.localScale = (wantedScale - originalScale) * _currentPercent * curve.Evaluate(_currentPercent) + originalScale;
 			}else{
-				transform.localScale = (originalScale - wantedScale) * _currentPercent * curve.Evaluate(1.0f - _currentPercent) + wantedScale;
+				transform.localScale = (wantedScale - originalScale) * (1.0f - _currentPercent) * curve.Evaluate(1.0f - _currentPercent) + originalScale;
 			}
 		}
 	}
