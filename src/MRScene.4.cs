@@ -175,8 +175,8 @@ public partial class MRScene : MonoBehaviour
                 MRRunnerController controller = controllers[i];
                 MRRunner runner = controller.Runner;
                 // Special mode never ends by reaching the track length when forward. The !IsFinish
-                // guard binds only to the backward case.
-                if ((this._currentLevel.Mode != MRMode.Special && this._isForward && runner.TrackLine.Length <= runner.MoveUtility.moveLength) || (!this._isForward && runner.MoveUtility.moveLength <= 0f && !runner.IsFinish))
+                // guard applies to both directions.
+                if ((this._currentLevel.Mode != MRMode.Special && this._isForward && runner.TrackLine.Length <= runner.MoveUtility.moveLength && !runner.IsFinish) || (!this._isForward && runner.MoveUtility.moveLength <= 0f && !runner.IsFinish))
                 {
                     controller.ReachTime = this.GetRaceTime();
                     runner.IsFinish = true;
@@ -236,7 +236,7 @@ public partial class MRScene : MonoBehaviour
             {
                 MRRunnerController controller = controllers[i];
                 MRRunner runner = controller.Runner;
-                if (!runner.IsFinish)
+                if (!runner.IsFinish && controller.isMainRunner)
                 {
                     controller.ReachTime = this.GetRaceTime();
                     runner.IsFinish = true;
@@ -252,6 +252,7 @@ public partial class MRScene : MonoBehaviour
                             if (!otherController.Runner.IsFinish)
                             {
                                 otherController.ReachTime = this.GetRaceTime() + 1f + (float)random.NextDouble();
+                                otherController.Runner.IsFinish = true;
                             }
                             else if (otherController != this._mainRunnerController)
                             {
