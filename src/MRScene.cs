@@ -19,9 +19,9 @@ public partial class MRScene : MonoBehaviour
             // _npcControllers, depend on this order.
             AddGameplayObjects(tr.transform);
 
-            // GetComponentInChildren checks tr itself and all of its descendants. The result is
-            // added to _cameraEffects with no membership check.
-            CameraEffectManager orig_cem = tr.GetComponentInChildren<CameraEffectManager>();
+            // GetComponent checks tr itself only; the recursion above covers its descendants. The
+            // result is added to _cameraEffects with no membership check.
+            CameraEffectManager orig_cem = tr.GetComponent<CameraEffectManager>();
             if (orig_cem)
             {
                 orig_cem.MRStart();
@@ -589,7 +589,10 @@ public partial class MRScene : MonoBehaviour
                     }
                 }
 
-                _obstacles.Add(c);
+                if (!_obstacles.Contains(c))
+                {
+                    _obstacles.Add(c);
+                }
             }
             break;
 
