@@ -185,10 +185,14 @@ public class MRSkillFireShot : MRSkillBase
 		int randomTrackID = currTrackID;
 		// The upper bound is exclusive: with 3 candidates the value is 1 to 8 and buckets of 3 map
 		// to indexes 0, 1 and 2; with 1 candidate it is always 1, so index 0. An empty candidate
-		// list reads _randomTrackArr[0] and throws.
+		// list keeps the player's current lane.
 		int randomIndex = UnityEngine.Random.Range(1, 3 * _randomTrackArr.Count);
 		//随机生成当前轨道
-		if (randomIndex <= 3)
+		if (_randomTrackArr.Count == 0)
+		{
+			randomTrackID = currTrackID;
+		}
+		else if (randomIndex <= 3)
 		{
 			_preTrackID = randomTrackID = _randomTrackArr[0];
 		}
