@@ -275,6 +275,10 @@ public class MRSkillHammer : MRSkillBase
                     {
                         tentacleGroup[i].trackSkill(_runner.gameObject, npcController.trackId);
                     }
+                    else
+                    {
+                        tentacleGroup[i].trackSkill(_runner.gameObject, RandomIndexArray[i]);
+                    }
                     
                 }
             }
