@@ -812,6 +812,7 @@ public class MRSkillTentacle : MonoBehaviour
             this._attackEffectGame.SetActive(true);
         }
 
+        if (this._attackEffectShadow != null)
         foreach (ParticleSystem particle in this._attackEffectShadow.GetComponentsInChildren<ParticleSystem>())
         {
             particle.Stop();
