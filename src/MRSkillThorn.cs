@@ -265,9 +265,8 @@ public class MRSkillThorn : MRSkillBase
     }
     
 	/// <summary>
-	/// Picks num entries for _confirmIndexArr and returns the rest. The range is always total -
-	/// num, so a pick can only come from the lowest remaining positions, not from the whole
-	/// shrinking list.
+	/// Picks num entries for _confirmIndexArr and returns the rest. Each pick is drawn from the
+	/// whole remaining list.
 	/// </summary>
 	private int[] randomIndex(int num,int total)
 	{
@@ -280,9 +279,8 @@ public class MRSkillThorn : MRSkillBase
 
         for (int i = 1; i <= num; i++)
         {
-            // With num = 13 and total = 25, ins falls in 0..11, which always stays inside the
-            // list, since the list never shrinks below 12.
-            int ins = Random.Range(0, total - num);
+            // ins falls anywhere in the remaining list, which shrinks by one after each pick.
+            int ins = Random.Range(0, xNum.Count);
 
             _confirmIndexArr[i-1] = xNum[ins];
             xNum.RemoveAt(ins);
