@@ -34,21 +34,21 @@ public class MRSpecialCamera : MonoBehaviour
 		if(MRScene.Instance != null && MRScene.Instance.GamePause)
 			return;
 		
-		// When _timeFlag reaches zero or below, the first branch still matches, so that frame
-		// keeps the 0.5 scale. Restoring normal speed relies on the state-change handler.
+		// When _timeFlag reaches zero or below, the first branch matches and restores normal
+		// speed.
 		if(_timeFlag > 0)
 		{
 			_timeFlag -= Time.deltaTime;
 			
-			if(_timeFlag <= _slowMotionTime)
+			if(_timeFlag <= 0)
+			{
+				Time.timeScale = 1f;
+			}
+			else if(_timeFlag <= _slowMotionTime)
 			{
 				// Time.timeScale also scales Time.deltaTime, so at 0.5 the countdown runs at half
 				// speed in real time.
 				Time.timeScale = 0.5f;
-			}
-			else if(_timeFlag <= 0)
-			{
-				Time.timeScale = 1f;
 			}	
 		}
 	}
