@@ -214,9 +214,9 @@ public class MRTrackSpline : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Rebuilds the route without a new Awake. This variant skips SplinePointerCompare and the
-	/// zero-direction guards. A repeated point therefore reaches LookRotation with a zero vector
-	/// here.
+	/// Rebuilds the route without a new Awake. Like Awake it runs SplinePointerCompare, but it
+	/// skips the zero-direction guards. A purely vertical segment therefore reaches LookRotation
+	/// with a zero vector here.
 	/// </summary>
 	public void Init()
 	{
@@ -256,6 +256,8 @@ public class MRTrackSpline : MonoBehaviour
 			{
 				_splinePoints.Add(vertexList[i]);
 			}
+			
+			SplinePointerCompare();
 			
 			int vertexCount = _splinePoints.Count;
 			
@@ -892,11 +894,11 @@ public class MRTrackSpline : MonoBehaviour
 				int index = 0;
 				// Finds the 100-unit slot containing distance. More than 50 units into the slot,
 				// the current piece is used; otherwise the previous one is. The next stage's piece
-				// at that position becomes the loop connection. With i equal to 0 and distance
-				// within 50 units past 100, _curUsedTracks[i - 1] is read.
+				// at that position becomes the loop connection. With i equal to 0 there is no
+				// previous piece, so the current one is used.
 				if(distance < (i + 2) * trackLength)
 				{
-					if(distance - (i + 1) * trackLength > 50)
+					if(i == 0 || distance - (i + 1) * trackLength > 50)
 					{
 						for(int j = 0; j < _stageLevelTrackPieceRes[_levelIndex].Count; ++j)
 						{
