@@ -77,8 +77,8 @@ public class MRTrackSpline2 : MonoBehaviour {
                 // The crease averages the incoming and outgoing direction vectors rather than
                 // their angles, so it never wraps at ±π. With prev (0,1) and next (1,0), avg is
                 // (0.5,0.5), which gives a 45° crease.
-                float avgX = (prevX + nextX) / 2f;
-                float avgZ = (prevZ + nextZ) / 2f;
+                float avgX = (new Vector2(prevX, prevZ).normalized.x + new Vector2(nextX, nextZ).normalized.x) / 2f;
+                float avgZ = (new Vector2(prevX, prevZ).normalized.y + new Vector2(nextX, nextZ).normalized.y) / 2f;
                 // The heading points toward the next point, while the crease bisects the corner.
                 angle = Mathf.Atan2(nextX, nextZ);
                 creaseAngle = Mathf.Atan2(avgX, avgZ);
