@@ -194,7 +194,7 @@ public class MRTrigger2 : MonoBehaviour {
         if (trackid != 5)
         {
             Vector3 temp = _transform.localPosition;
-            float height = Mathf.RoundToInt((temp.y - _transform.InverseTransformPoint(temppos).y));
+            float height = Mathf.RoundToInt((temp.y - (_transform.parent != null ? _transform.parent.InverseTransformPoint(temppos) : temppos).y));
             return height;
         }
         return 0;
