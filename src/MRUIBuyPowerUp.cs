@@ -281,14 +281,14 @@ public class MRUIBuyPowerUp : MRUIPopBase
             }
         }
 
-        // This reads key 0 directly, so it throws when no item passed the filters and
+        // This selects key 0, which leaves the page empty when no item passed the filters and
         // _totalEquipItems is empty.
         SetShowItems(0);
     }
 
     /// <summary>
     /// With -1 the page index moves forward and wraps from the last page to 0. Any other value is
-    /// used as the page key as given, so it must be an existing key.
+    /// used as the page key as given, and a missing key leaves the page empty.
     /// </summary>
     private void SetShowItems(int index=-1)
     {
@@ -308,7 +308,10 @@ public class MRUIBuyPowerUp : MRUIPopBase
         // _useEquipItems is cleared and refilled, never replaced, so anything holding this list
         // sees the new page.
         _useEquipItems.Clear();
-        _useEquipItems.AddRange(_totalEquipItems[_showIndex]);
+        if (_totalEquipItems.ContainsKey(_showIndex))
+        {
+            _useEquipItems.AddRange(_totalEquipItems[_showIndex]);
+        }
     }
 
     /// <summary>
@@ -323,7 +326,10 @@ public class MRUIBuyPowerUp : MRUIPopBase
             _showIndex = _totalEquipItems.Count - 1;
         }
         _useEquipItems.Clear();
-        _useEquipItems.AddRange(_totalEquipItems[_showIndex]);
+        if (_totalEquipItems.ContainsKey(_showIndex))
+        {
+            _useEquipItems.AddRange(_totalEquipItems[_showIndex]);
+        }
     }
 
     /// <summary>
@@ -1052,15 +1058,17 @@ public class MRUIBuyPowerUp : MRUIPopBase
         int id = Singleton<MRData>.Instance.UserProfile.OwnSelectedCharacterID + Global.MONSTER_INDEX_START;
         MRCharacterProfile characterProfile = Singleton<MRData>.Instance.UserProfile.CharacterProfile;
         MRMonsterProfile monsterProfile = characterProfile.GetMRMonsterProfile(id);
-        int _fatiguelimit = monsterProfile.currentfatigueLimit;
+        int _fatiguelimit = 0;
         int _currentFatige = 0;
         if (monsterProfile == null)
         {
             monsterProfile = new MRMonsterProfile(id);
+            _fatiguelimit = monsterProfile.currentfatigueLimit;
             _currentFatige = _fatiguelimit;
         }
         else
         {
+            _fatiguelimit = monsterProfile.currentfatigueLimit;
             _currentFatige = monsterProfile.currentfatigue;
         }
 
