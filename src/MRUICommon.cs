@@ -339,7 +339,7 @@ public class MRUICommon : MRUICommonBase
         // timer. Otherwise both bars are shown and the slots may respawn.
         if (isfresh)
         {
-            if (monsterProfile.InExercise && !monsterProfile.ReadyToRecoverRest())
+            if (monsterProfile != null && monsterProfile.InExercise && !monsterProfile.ReadyToRecoverRest())
             {
 
                 MRHelper.MRShowController(_upgradeTimeObj);
@@ -365,7 +365,7 @@ public class MRUICommon : MRUICommonBase
         {
             // Without isfresh, the bars show only when training is over and rest can be recovered.
             // The training timer is always hidden.
-            if (monsterProfile.InExercise && monsterProfile.ReadyToRecoverRest())
+            if (monsterProfile != null && monsterProfile.InExercise && monsterProfile.ReadyToRecoverRest())
             {
 
                 XpBar.SetActive(true);
@@ -414,7 +414,7 @@ public class MRUICommon : MRUICommonBase
 
         int id = Global.inSelectionMonster + Global.MONSTER_INDEX_START;
         MRMonsterProfile monsterProfile = characterProfile.GetMRMonsterProfile(id);
-        int _exp = monsterProfile.Experience;
+        int _exp = monsterProfile != null ? monsterProfile.Experience : 0;
         MonsterLevelInfo _id = MonsterLevelInfoMgr.Instance.GetMonsterLevelInfo(id, curLvel);
         if (islock)
         {
@@ -479,6 +479,8 @@ public class MRUICommon : MRUICommonBase
         }
         MRCharacterProfile characterProfile = Singleton<MRData>.Instance.UserProfile.CharacterProfile;
         MRMonsterProfile monsterProfile = characterProfile.GetMRMonsterProfile(id);
+        if (monsterProfile == null)
+            monsterProfile = new MRMonsterProfile(id);
 
         int currentFatige = monsterProfile.currentfatigue;
         // Below the limit, energy is still regenerating, so the countdown is shown.
@@ -639,6 +641,8 @@ public class MRUICommon : MRUICommonBase
         int id = Global.inSelectionMonster + Global.MONSTER_INDEX_START;
         MRCharacterProfile characterProfile = Singleton<MRData>.Instance.UserProfile.CharacterProfile;
         MRMonsterProfile monsterProfile = characterProfile.GetMRMonsterProfile(id);
+        if (monsterProfile == null)
+            monsterProfile = new MRMonsterProfile(id);
         if (_monsterSelection.RandomAnimations.ContainsKey(Global.inSelectionMonster))
         {
             if (monsterProfile.InExercise)
@@ -664,8 +668,11 @@ public class MRUICommon : MRUICommonBase
         MRCharacterProfile characterProfile = Singleton<MRData>.Instance.UserProfile.CharacterProfile;
         MRMonsterProfile monsterProfile = characterProfile.GetMRMonsterProfile(id);
                 //fatigue
-        monsterProfile.CheckFatigueLimit();
-        int _fatiguelimit = monsterProfile.currentfatigueLimit;
+        if (monsterProfile != null)
+        {
+            monsterProfile.CheckFatigueLimit();
+        }
+        int _fatiguelimit = monsterProfile != null ? monsterProfile.currentfatigueLimit : new MRMonsterProfile(id).currentfatigueLimit;
         int _currentFatige = 0;
         if (monsterProfile == null)
         {
