@@ -244,8 +244,8 @@ public class MRUIDailyEvent : MRUIPopBase {
 			i ++;
 		}
 
-		// English builds claim the reward on opening without a tap.
-		if (Global.language == LanguageENUM.ENGLISH) {
+		// English builds claim a fixed reward on opening without a tap.
+		if (Global.language == LanguageENUM.ENGLISH && !IsTodayRewardRandom()) {
 			GetTodayReward();
 		}
 		// Collected state is drawn before the claimable highlight, which overrides the current
@@ -416,6 +416,16 @@ public class MRUIDailyEvent : MRUIPopBase {
 			((MRUICommonMenu)_uiManager.UIs[Convert.ToInt32(MRUIType.UICommonMenu)]).RefreshUserInfo();
 		}
 		((MRUIStage)_uiManager.UIs[Convert.ToInt32(MRUIType.UIStage)]).updateDailyRewardsNotification(true);
+	}
+
+	private bool IsTodayRewardRandom()
+	{
+		DailyEventInfo info = Singleton<MRData>.Instance.UserProfile.GetTodayDailyEventInfo();
+		if (info == null)
+			return false;
+		if (Singleton<MRData>.Instance.UserProfile.CheckDailyEventDateNew())
+			return info.AwardTypeNew == 3;
+		return info.Awardtype == 3;
 	}
 
 	public void GetTodayRewardConfirm(GameObject obj, bool pressed)

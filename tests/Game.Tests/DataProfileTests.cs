@@ -215,6 +215,35 @@ public class DataProfileTests
 		Assert.True(P.CheckDailyEventDateNew());
 	}
 
+	[Fact] // An English calendar claims a fixed reward on opening; the mystery day waits for its tap and roll.
+	public void EnglishCalendarLeavesTheMysteryDayToItsTap()
+	{
+		Play.Boot();
+		P.loadDailyEventProfilesFromStorage();
+		SignIn(); SignIn(); SignIn();               // days 1 to 3
+		P.DailyEventProfile.rewardDate = DateTime.Now.AddDays(-1).Year.ToString() + DateTime.Now.AddDays(-1).DayOfYear;
+		UIManager ui = Play.Menu();
+		Play.Screen<MRUIStage>(ui, MRUIType.UIStage);
+		MRUIDailyEvent calendar = Play.Screen<MRUIDailyEvent>(ui, MRUIType.UIDailyEvent);
+		Play.Content(calendar.gameObject, "Scroll:UIScrollView", "Scroll/Grid:UIGrid", "GUI_X");
+		for (int day = 1; day <= 7; day++)
+			Play.Content(calendar.gameObject, "DAY" + day + "/GUI_Collect", "DAY" + day + "/Select:UISprite", "DAY" + day + "/GUI_Icon:UISprite",
+				"DAY" + day + "/Label_BonusAmount:UILabel", "DAY" + day + "/Label_Discription:UILabel");
+		LanguageENUM language = Global.language;
+		Global.language = LanguageENUM.ENGLISH;
+		try
+		{
+			calendar.MRStart();
+			calendar.MREnter();                     // day 4 is the mystery reward
+		}
+		finally
+		{
+			Global.language = language;
+		}
+		Assert.True(P.CheckNeedDailyEventReward());
+		Assert.Equal(3, P.DailyEventProfile.count);
+	}
+
 	[Fact]
 	public void MissionProgressCountsOnlyForOpenMissionsOfTheirTierAndIsSaved()
 	{
