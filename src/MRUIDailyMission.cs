@@ -247,6 +247,8 @@ public class MRUIDailyMission : MRUIPopBase
 			int tid = missionId[i];
 
 			var missionProfile 						= Singleton<MRData>.Instance.UserProfile.GetMissionProfile(tid);
+			if(missionProfile == null)
+				continue;
 			
 			missionProfile.starNum 					= _achievement[i]._starNum;
 			missionProfile.completeNum 				= _achievement[i]._completeNum;
@@ -287,14 +289,19 @@ public class MRUIDailyMission : MRUIPopBase
 		for(int i = 0; i < misstionNum; i++)
 		{
 			var missionProfile = Singleton<MRData>.Instance.UserProfile.GetMissionProfile(i);
-			var missionInfo = MissionInfoMgr.GetInstance().GetInfoById(missionProfile.id);
-
-			// starNums must not be great than 3.
-			var currentMissionInfo = missionInfo.GetInfoById(missionProfile.starNum < 3 ? missionProfile.starNum : 2);
 
 			if(missionProfile != null)
 			{
+				var missionInfo = MissionInfoMgr.GetInstance().GetInfoById(missionProfile.id);
+
+				// starNums must not be great than 3.
+				var currentMissionInfo = missionInfo.GetInfoById(missionProfile.starNum < 3 ? missionProfile.starNum : 2);
+
 				idToComplete.Add(i, (float)missionProfile.completeNum / (float)currentMissionInfo._finishamount);
+			}
+			else
+			{
+				idToComplete.Add(i, 0f);
 			}
 		}
 
