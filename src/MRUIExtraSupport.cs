@@ -527,7 +527,7 @@ public class MRUIExtraSupport : MRUIPopBase
 
     /// <summary>
     /// No choice plays with the player's own monster, and a mercenary needs a successful charge
-    /// first; a friend choice only logs and does not start the stage.
+    /// first; a friend choice is applied without a charge and starts the stage.
     /// </summary>
     private void CheckExtraSupport()
     {
@@ -543,6 +543,11 @@ public class MRUIExtraSupport : MRUIPopBase
         }
         else if (isFriend)
         {
+            Global.UseHelpMonster = true;
+            Singleton<MRData>.Instance.UserProfile.CurHelpMonsterProfile = _curFriendButton.Profile;
+            Singleton<MRData>.Instance.UserProfile.CharacterProfile.HelpMonsterProfile = _curFriendButton.Profile.monsterProfile;
+            ((MRUIStageSelection)_uiManager.getUIByType(MRUIType.UIStageSlection)).StartSelectLevel();
+
             Debug.Log("use friend monster to play: " + _curFriendButton.Profile.mrid);
         }
         else
