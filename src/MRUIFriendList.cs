@@ -358,7 +358,7 @@ public class MRUIFriendList : MRUIPopBase
 				ClearLeaderboard ();
 				if (_showLeaderboardInfo != null) {
 						UIGrid grid = scroll.GetComponentInChildren<UIGrid> ();
-						for (int i = 0; i < _showLeaderboardInfo.rank.Count; i++) {
+						for (int i = 0; _showLeaderboardInfo.rank != null && i < _showLeaderboardInfo.rank.Count; i++) {
 
 								string key = "Friend_LeaderBoard";
 								// The first three places use their own prefabs, for example

@@ -237,6 +237,31 @@ public class NetworkTests : IClassFixture<GameServer>
 		Assert.False(board.gameObject.activeSelf);
 	}
 
+	[Fact] // C6: a success reply without a rank list (a level nobody has scored) leaves both boards empty
+	       // and ends their wait.
+	public void LeaderboardReplyWithoutRanksEndsTheWait()
+	{
+		Play.Boot();
+		Global.selectedLevel = LevelInfo.GetLevelByKey("cs.1.2");
+		UIManager ui = Play.Menu();
+		MRUIFriendList board = Play.Screen<MRUIFriendList>(ui, MRUIType.UIFriendList);
+		GameObject waiting = Play.Content(board.gameObject, "Label_Title:UILabel", "Scroll View_Ranking:UIScrollView UIGrid", "User", "Connecting");
+		board.MRStart();
+		board.SetCurLevelInfo(Global.selectedLevel);
+		MRUIHighScoreList scores = Play.Screen<MRUIHighScoreList>(ui, MRUIType.UIHighScoreList);
+		GameObject waitingToo = Play.Content(scores.gameObject, ":MRUITweenController", "Scroll View_Ranking:UIScrollView", "User_LeaderBoard_GameUI/Label_Friend:UILabel",
+			"User_LeaderBoard_GameUI/Sprite_Profile:UITexture", "User_LeaderBoard_GameUI/Label_ScoreAmount:UILabel", "User_LeaderBoard_GameUI/Label_PlayerLevel:UILabel", "Connecting");
+		scores.MRStart();
+		waiting.SetActive(true);
+		waitingToo.SetActive(true);
+
+		FetchLeadboardHandler handler = new FetchLeadboardHandler();
+		handler.Execute(handler.ParseReceieve("{\"self\":-1}"), NetCode.RespondSuccess);
+
+		Assert.False(waiting.activeSelf);
+		Assert.False(waitingToo.activeSelf);
+	}
+
 	[Fact] // G1: the friends list is fetched, a gift sent (with its record), a friend removed.
 	public void FriendsListSendsGiftsAndRemovesFriends()
 	{
