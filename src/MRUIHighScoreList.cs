@@ -175,7 +175,7 @@ public class MRUIHighScoreList : MRUIPopBase
         if (_showLeaderboardInfo == null) return;
 
         UIGrid grid = scroll.GetComponentInChildren<UIGrid>();
-        for (int i = 0; i < _showLeaderboardInfo.rank.Count;++i )
+        for (int i = 0; _showLeaderboardInfo.rank != null && i < _showLeaderboardInfo.rank.Count;++i )
         {
             string objName = "Friend_LeaderBoard";
             // The first three ranks use their own prefabs with a suffix, for example
