@@ -694,7 +694,8 @@ public class MRUILogo : MRUINormalBase
             if (arg.code == CALVINEX.NetCode.RespondSuccess)
             {
                 Singleton<CALVINEX.GameManager>.Instance.IsLogin = true;
-                Singleton<MRData>.Instance.ChangeLocalUserProfile(arg.data.MrID);
+                if (arg.data != null)
+                    Singleton<MRData>.Instance.ChangeLocalUserProfile(arg.data.MrID);
                 RefreshLocalUser();
                 // Keeps the local profile when the server's progress is not newer, or when no data
                 // came back.
@@ -703,7 +704,7 @@ public class MRUILogo : MRUINormalBase
                 else
                     useLocalData = true;
 
-                MRMonsterItemShopCollect itemshopcollectnet = arg.data.GetMonsterItemShopCollect(1001);
+                MRMonsterItemShopCollect itemshopcollectnet = arg.data != null ? arg.data.GetMonsterItemShopCollect(1001) : default(MRMonsterItemShopCollect);
                 MRMonsterItemShopCollect itemshopcollectlocal = Singleton<MRData>.Instance.UserProfile.GetMonsterItemShopCollect(1001);
 
                 if (useLocalData)
