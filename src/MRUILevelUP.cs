@@ -287,6 +287,7 @@ public class MRUILevelUP : MRUITopBase {
 	private void OpenOver() {
 		_openAnimation.Stop();
 		MRHelper.MRHideController(_openObj);
+		MRHelper.MRShowController(_lootDrop);
 		MRHelper.MRShowController(_label_got.gameObject);
 		_gotLabelTween.PlayForward();
 		MRHelper.MRShowController(_label_info.gameObject);

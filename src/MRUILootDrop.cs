@@ -201,9 +201,11 @@ public class MRUILootDrop : MRUIPopBase
 		if (type == MRCurrencyType.Coins) {
 			// The label shows the amount followed by the text set for today's event.
 			_label_info.text = amount.ToString() + _info.AwardUpCoin;
+			_crystalLootDropObj.SetActive(false);
 			_coinLootDropObj.SetActive(true);
 		} else if (type == MRCurrencyType.Crystal) {
 			_label_info.text = amount.ToString() + _info.AwardUpCrystal;
+			_coinLootDropObj.SetActive(false);
 			_crystalLootDropObj.SetActive(true);
 		}
 	}
@@ -323,6 +325,7 @@ public class MRUILootDrop : MRUIPopBase
 	{
 		_openAnimation.Stop();
 		MRHelper.MRHideController(_openObj);
+		MRHelper.MRShowController(_lootDrop);
 		MRHelper.MRShowController(_label_got.gameObject);
 		
 		_gotLabelTween.PlayForward();
