@@ -219,7 +219,9 @@ public class MRUIMailBox : MRUIPopBase
 
         public IEnumerator SetDataTexture()
         {
-            WWW www = new WWW(Data.profile);
+            int mrid = Data.mrid;
+            string profile = Data.profile;
+            WWW www = new WWW(profile);
 
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
@@ -228,11 +230,15 @@ public class MRUIMailBox : MRUIPopBase
             }
             else
             {
-                Tex = www.texture;
+                Texture tex = www.texture;
                 // The downloaded portrait is cached with the value 300 and false. A later fill of
                 // the list reads it back through the same key.
-                MRCacheManager.Instance.AddTex(FriendTextureStr + Data.mrid.ToString(), Tex, 300f, false);
-                UIInfo.FriendProfile.mainTexture = Tex;
+                MRCacheManager.Instance.AddTex(FriendTextureStr + mrid.ToString(), tex, 300f, false);
+                if (Data.mrid == mrid && Data.profile == profile)
+                {
+                    Tex = tex;
+                    UIInfo.FriendProfile.mainTexture = Tex;
+                }
             }
             // The WWW is disposed on both the success and the error path. The Texture taken from
             // it has already been stored.
@@ -590,6 +596,11 @@ public class MRUIMailBox : MRUIPopBase
                             }
                         }
                         InitGiftFriendList(friendGiftDatas);
+                        SetFriendItems();
+                    }
+                    else
+                    {
+                        InitGiftFriendList(new List<GiftFriendData>());
                         SetFriendItems();
                     }
                 }

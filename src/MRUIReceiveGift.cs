@@ -138,21 +138,27 @@ public class MRUIReceiveGift : MRUIPopBase
         //To load the friend's profile texture..
         public IEnumerator SetDataTexture()
         {
-            WWW www = new WWW(Data.profile);
+            int mrid = Data.mrid;
+            string profile = Data.profile;
+            WWW www = new WWW(profile);
             yield return www;
 
             if (!string.IsNullOrEmpty(www.error)) {
                 Debug.Log(www.error);
             }
             else {
-                Tex = www.texture;
-                var key = FriendTextureStr + Data.mrid;
+                Texture tex = www.texture;
+                var key = FriendTextureStr + mrid;
                 if (!MRCacheManager.Instance.Exist(key)) {
-                    MRCacheManager.Instance.AddTex(key, Tex, 300.0f, false);
+                    MRCacheManager.Instance.AddTex(key, tex, 300.0f, false);
                 }
-                if (UIInfo.FriendProfile != null)
+                if (Data.mrid == mrid && Data.profile == profile)
                 {
-                    UIInfo.FriendProfile.mainTexture = Tex;
+                    Tex = tex;
+                    if (UIInfo.FriendProfile != null)
+                    {
+                        UIInfo.FriendProfile.mainTexture = Tex;
+                    }
                 }
             }
 

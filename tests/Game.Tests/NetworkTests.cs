@@ -325,6 +325,29 @@ public class NetworkTests : IClassFixture<GameServer>
 		Assert.Equal(150, mailbox.gameObject.GetComponentsInChildren<UILabel>(true).Count(l => l.text == "10"));
 	}
 
+	[Fact] // G2: a gift-tab reply without a user list (no gifts waiting) fills no row and ends the wait.
+	public void MailboxGiftReplyWithoutUsersEndsTheWait()
+	{
+		Play.Boot();
+		UIManager ui = Play.Menu();
+		MRUIMailBox mailbox = Play.Screen<MRUIMailBox>(ui, MRUIType.UIMailBox);
+		mailbox.gameObject.AddComponent<UIGrid>();
+		mailbox.FriendItem = Play.Content(mailbox.gameObject, "Friend");
+		Play.Content(mailbox.FriendItem, "Label_FriendName:UILabel", "Sprite_ProfileWindow", "Sprite_Profile:UITexture", "Sprite_Select", "Label_PlayerLevel:UILabel",
+			"Label_ActiveLast:UILabel", "FriendRequest/ButtonAccept:BoxCollider", "FriendRequest/ButtonDecline:BoxCollider", "GiftBag/ButtonAccept:BoxCollider",
+			"GiftBag/Sprite_FriendPoint:UILabel");
+		GameObject waiting = Play.Content(mailbox.gameObject, "Connecting");
+		mailbox.MRStart();
+		// As MREnter leaves it: the mailbox on top, loading, the gift tab's user/getbasic sent.
+		ui.UpdateActiveUI(mailbox, true);
+		waiting.SetActive(true);
+
+		GetBasicUserDatasHandler handler = new GetBasicUserDatasHandler();
+		handler.Execute(handler.ParseReceieve("{}"), NetCode.RespondSuccess);
+
+		Assert.False(waiting.activeSelf);
+	}
+
 	[Fact] // A4: a score whose upload failed goes up again in the same run once the server answers.
 	public void AFailedScoreUploadIsRetriedWithoutARestart()
 	{
