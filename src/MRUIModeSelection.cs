@@ -64,7 +64,9 @@ public class MRUIModeSelection : MRUINormalBase
         {
             // Every element found under the challenge button is optional; RefreshUI skips its work
             // when _challengeLabel is null.
-            _challengeLabel = MRHelper.FindInChildren(_challengeBtn, "Label_Challenge", false).GetComponent<UILabel>();
+            GameObject challengeLabelObj = MRHelper.FindInChildren(_challengeBtn, "Label_Challenge", false);
+            if (challengeLabelObj != null)
+                _challengeLabel = challengeLabelObj.GetComponent<UILabel>();
             _guiLock = MRHelper.FindInChildren(_challengeBtn, "gui_lock", true);
         }
 
@@ -125,12 +127,14 @@ public class MRUIModeSelection : MRUINormalBase
             if (Singleton<MRData>.Instance.UserProfile.IsLevelLocked(_levels[_levels.Count]))
             {
                 _challengeLabel.color = new Color(0.5f, 0.5f, 0.5f, 1f);
-                _guiLock.SetActive(true);
+                if (_guiLock != null)
+                    _guiLock.SetActive(true);
             }
             else
             {
                 _challengeLabel.color = Color.white;
-                _guiLock.SetActive(false);
+                if (_guiLock != null)
+                    _guiLock.SetActive(false);
             }
         }
     }
