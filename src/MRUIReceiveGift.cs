@@ -404,6 +404,7 @@ public class MRUIReceiveGift : MRUIPopBase
                 friendItemInfos[i].Data.nickname = giftFriendList[i].Data.nickname;
                 friendItemInfos[i].Data.profile = giftFriendList[i].Data.profile;
                 friendItemInfos[i].Data.mrid = giftFriendList[i].Data.mrid;
+                friendItemInfos[i].Date = giftFriendList[i].Date;
                 // A cached picture is used right away; otherwise it loads in the background and
                 // the row shows no picture until it arrives.
                 var key = FriendTextureStr + friendItemInfos[i].Data.mrid;
