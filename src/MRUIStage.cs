@@ -334,7 +334,8 @@ public class MRUIStage : MRUINormalBase
                 {
                     count += Singleton<MRData>.Instance.UserProfile.FriendsRequest.Count;
                 }
-                this._giftRewardNum.text = count.ToString();
+                if (this._giftRewardNum != null)
+                    this._giftRewardNum.text = count.ToString();
             }
             else
             {
