@@ -1987,8 +1987,10 @@ public class MRUIStageSelection : MRUINormalBase {
 			}
 			CheckButtonModeEffect();
 			CheckButtonModeMesh();
-			_curModeSelectButton.SetCurrentMode();
-			UpdateAcceptMonster(_curModeSelectButton.Level);
+			if(_curModeSelectButton != null){
+				_curModeSelectButton.SetCurrentMode();
+				UpdateAcceptMonster(_curModeSelectButton.Level);
+			}
 		}
 		MRAudioManager.Instance.playSound (SoundType.Sound_UI_Title, _uiManager.menuCamera);
     }
@@ -2280,8 +2282,10 @@ public class MRUIStageSelection : MRUINormalBase {
 				MRHelper.MRHideController(_monsterTag);
 			} else {
 				MRHelper.MRShowController(_monsterTag);
-				for(int i = 0; i < _acceptMonsters.MonsterID.Length; i++){
-					if(i < _monsterTagSprites.Length){
+				for(int i = 0; i < _monsterTagSprites.Length; i++){
+					if(i >= _acceptMonsters.MonsterID.Length){
+						MRHelper.MRHideController(_monsterTagSprites[i].gameObject);
+					} else {
 						_monsterTagSprites[i].spriteName = MonsterInfoMgr.GetInstance().getInfoById(_acceptMonsters.MonsterID[i]).EnglishName;
 						MRHelper.MRShowController(_monsterTagSprites[i].gameObject);
 						_monsterTagTweens[i].ResetToBeginning();

@@ -126,4 +126,21 @@ public class ModeTests
 		Assert.Equal(0, scene.Counter.StarsEarned);
 		Assert.False(scene.Counter.CheckBreakInRace());
 	}
+
+	// A locked tile's tap leaves the screen with no current level; a mode button pressed then changes nothing.
+	[Fact]
+	public void AModeButtonPressedAfterALockedTilesTapChangesNothing()
+	{
+		Play.Boot();
+		Profile.TutorialProfile.progress = MRTutorialProgress.Finished;
+		Profile.SetLevelComplete(LevelInfo.GetLevelByKey("cs.1.3"), true);
+		LevelInfo level = LevelInfo.GetLevelByKey("cs.2.2");
+		Global.selectedChapter = level.ParentChapter;
+		MRUIStageSelection screen = LevelScreen(2);
+		screen._acceptLevel = true;
+		GameObject tile = MRHelper.FindInChildren(screen.gameObject, "StageWindow_01");
+		UIEventListener.Get(tile).onClick(tile);
+		Play.Tap(tile.transform.Find("buttonChallenge").gameObject);
+		Assert.Equal(MRMode.Fight, level.Mode);
+	}
 }
