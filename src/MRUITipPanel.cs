@@ -61,14 +61,15 @@ public class MRUITipPanel : MRUITopBase
     {
         if (pressed)
         {
-            if(_okAction != null)
-            {
-                // The callback is cleared after it runs so a later press cannot fire it a second
-                // time.
-                _okAction();
-                _okAction = null;
-            }
+            Action okAction = _okAction;
+            _okAction = null;
             _uiManager.hideTopUI(MRUIType.UITip, 0.25f, _backToPopUI);
+            if(okAction != null)
+            {
+                // The callback is cleared before it runs so a later press cannot fire it a second
+                // time.
+                okAction();
+            }
         }
     }
 
