@@ -301,9 +301,11 @@ public class MRUITiresShop : MRUIPopBase
 
 	private void OnClosePanelBtnClick(GameObject go)
 	{
-		// Hides first, then runs and clears the cancel callbacks. A second close therefore does
-		// not fire them again.
+		// Hides first, drops the ok callbacks, then runs and clears the cancel callbacks. A second
+		// close therefore does not fire them again.
 		_uiManager.hidePopUI(MRUIType.UITiresShop, 0.3f, false);
+		okCallback = null;
+		okCallbackObj = null;
 		if (cancleCallback != null)
 		{
 			cancleCallback ();
@@ -367,11 +369,13 @@ public class MRUITiresShop : MRUIPopBase
 					{
 						okCallback ();
 						okCallback = null;
+						cancleCallback = null;
 					}
 					if (okCallbackObj != null) 
 					{
 						okCallbackObj(callbackButton);
 						okCallbackObj = null;
+						cancleCallbackObj = null;
 						callbackButton = null;
 					}
 				}

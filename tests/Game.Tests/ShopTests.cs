@@ -247,4 +247,41 @@ public class ShopTests
 		Assert.False(Singleton<GameManager>.Instance.IsDownLoadBaseResources);
 		Assert.Equal("CheckShowLogin", notice.CloseNotificationEvent.Method.Name);
 	}
+
+	// MRUITiresShop: a buy runs its opener's ok callback and a close its cancel callback, once; neither is kept
+	// for the shop's next opening by another screen.
+	[Fact]
+	public void TheTiresShopKeepsNoCallbackForItsNextOpening()
+	{
+		Play.Screen<MRUITipPanel>(ui, MRUIType.UITip);
+		MRUITiresShop shop = Play.Screen<MRUITiresShop>(ui, MRUIType.UITiresShop);
+		GameObject go = shop.gameObject;
+		shop.Shop1Tab = Play.Content(go, "Shop1Tab");
+		shop.Shop2Tab = Play.Content(go, "Shop2Tab");
+		shop.ChangeRacerBtn = Play.Content(go, "ChangeRacerBtn");
+		shop.ClosePanelBtn = Play.Content(go, "ClosePanelBtn");
+		shop.CloseBtn = Play.Content(go, "CloseBtn");
+		GameObject tile = Play.Content(go, "Button_fatigue/Label_amount:UILabel", "Button_fatigue/count:UILabel", "Button_fatigue/button_buy").transform.parent.gameObject;
+		shop.MRStart();
+		P.AwardCurrency(MRCurrencyType.Crystal, 100);
+		int oks = 0, cancels = 0;
+
+		// Opened with both callbacks and bought from; later opened without and closed.
+		P.ConsumeFatigue();
+		shop.SuccessAction(() => oks++, () => cancels++);
+		ui.openPopUI(MRUIType.UITiresShop);
+		UIEventListener.Get(tile).onClick(tile);
+		ui.openPopUI(MRUIType.UITiresShop);
+		UIEventListener.Get(shop.CloseBtn).onClick(shop.CloseBtn);
+		Assert.Equal(new[] { 1, 0 }, new[] { oks, cancels });
+
+		// Opened with both callbacks and closed; later opened without and bought from.
+		shop.SuccessAction(() => oks++, () => cancels++);
+		ui.openPopUI(MRUIType.UITiresShop);
+		UIEventListener.Get(shop.CloseBtn).onClick(shop.CloseBtn);
+		P.ConsumeFatigue();
+		ui.openPopUI(MRUIType.UITiresShop);
+		UIEventListener.Get(tile).onClick(tile);
+		Assert.Equal(new[] { 1, 1 }, new[] { oks, cancels });
+	}
 }
