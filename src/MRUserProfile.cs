@@ -2092,13 +2092,14 @@ public class MRUserProfile : NetDataBase
         }
     }
     /// <summary>
-    /// The relive balance is not written here, although it is included in the synced payload.
+    /// The relive balance is written here as well, and it is included in the synced payload.
     /// </summary>
     public void saveCurrencyToStorage()
     {
         MRHelper.PlayerPrefsSetInt(USER_NORMAL_CURRENCY_KEY, this.NormalCurrency);
         MRHelper.PlayerPrefsSetInt(USER_SPECIAL_CURRENCY_KEY, this.SpecialCurrency);
         MRHelper.PlayerPrefsSetInt(USER_FRIENDSHIP_CURRENCY_KEY, this.FriendshipCurrency);
+        MRHelper.PlayerPrefsSetInt(USER_RELIVE_CURRENCY_KEY, this.ReliveCurrency);
         NetRequestManager.Mark(GetNetCurrencyString());
     }
 

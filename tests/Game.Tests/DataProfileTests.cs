@@ -74,12 +74,14 @@ public class DataProfileTests
 	{
 		Play.Boot();
 		P.AwardCurrency(MRCurrencyType.Coin, 500);
+		P.AwardCurrency(MRCurrencyType.Relive, 2);
 		P.saveOfferGot(3);
 		P.ConsumeFatigue();
 		P.SetLevelComplete(LevelInfo.AllLevels.Values.First(), true);
 
 		Restart();
 		Assert.Equal(500, P.NormalCurrency);
+		Assert.Equal(2, P.ReliveCurrency);
 		Assert.Equal(new List<int> { 3 }, P.OfferGot);
 		Assert.Equal(P.CharacterProfile.CurMonster.currentfatigueLimit - 1, P.CharacterProfile.CurMonster.currentfatigue);
 		Assert.True(P.IsLevelComplete(LevelInfo.AllLevels.Values.First()));
