@@ -561,6 +561,8 @@ public class SkillManager : MonoBehaviour {
 		if( _useSkillCondition )
 			return;
 		
+        int prevSkillIndex = currentSkillIndex;
+        MRSkillBase prevSkill = _currentSkill;
         // Skips past the entries the current skill already ran as extra skills. The index is only
         // wrapped after the extra +1 below.
         int count = _currentSkill.extraSkillCount;
@@ -617,7 +619,8 @@ public class SkillManager : MonoBehaviour {
         else
         {
             // Stay on the current skill.
-            currentSkillIndex--;
+            currentSkillIndex = prevSkillIndex;
+            _currentSkill = prevSkill;
         }
     }
 

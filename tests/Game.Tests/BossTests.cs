@@ -241,6 +241,27 @@ public class BossTests
 	}
 
 	[Fact]
+	public void AnInhaleCutShortAgainWhileTheNextSkillRunsLeavesTheSequenceOnIt()
+	{
+		Play.Boot();
+		MRScene scene = StartBoss("cs.5.3", "MRRaceScene_Gruppy", "Boss03_Gruppy", "MRBossGruppy MRSkillVacuum MRSkillPigGroup_Rugg MRSkillFireWall",
+			MRSkillType.Vacuum, MRSkillType.FireWall, MRSkillType.Summon_Rugg);
+		MRBossGruppy gruppy = GameObject.Find("Boss03_Gruppy").GetComponent<MRBossGruppy>();
+		SkillManager skills = gruppy.GetComponent<SkillManager>();
+		RaceTests.Frames(10);
+		// A dash into Gruppy ends the inhale and the fire wall is cast; a second dash while the wall burns hands nothing on.
+		scene.GetMainRunnerController().ChangeState(MRRunnerState.RS_Dash3);
+		gruppy.Hurt(0.1f, true, 1);
+		Assert.Equal(MRSkillType.FireWall, skills.currentSkill.skillType);
+		gruppy.Hurt(0.1f, true, 1);
+		Assert.Equal(MRSkillType.FireWall, skills.currentSkill.skillType);
+		// When the wall is over, Rugg's boar is summoned and the sequence comes round to the inhale.
+		RunUntil(scene, () => skills.currentSkill.skillType == MRSkillType.Vacuum, 200);
+		Assert.Equal(MRSkillType.Vacuum, skills.currentSkill.skillType);
+		Assert.True(GameObject.Find("MRNPC_Summon_Rugg").transform.position.y > -100);
+	}
+
+	[Fact]
 	public void AChaptersLastLevelKeepsItsRunnerAtTheFinishAndTheOthersPutItBackOnItsLane()
 	{
 		foreach ((string level, bool last) in new[] { ("cs.1.3", true), ("cs.2.1", false) })
