@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Holds one talent level's values; fields whose attribute is absent in the XML keep their previous
@@ -33,17 +34,17 @@ public class TalentBaseInfo
 	{
 		if (reader["Addition"] != null)
 		{
-			Addition= float.Parse(reader["Addition"]);
+			Addition= float.Parse(reader["Addition"], CultureInfo.InvariantCulture);
 		}
 		
 		if (reader["Rate"] != null)
 		{
-			Rate = float.Parse(reader["Rate"]);
+			Rate = float.Parse(reader["Rate"], CultureInfo.InvariantCulture);
 		}
 		
 		if (reader["CDTime"] != null)
 		{
-			CDTime = float.Parse(reader["CDTime"]);
+			CDTime = float.Parse(reader["CDTime"], CultureInfo.InvariantCulture);
 		}
 		
 		if (reader["Count"] != null)
@@ -71,7 +72,7 @@ public class CoinAdditionInfo : TalentBaseInfo
 {
 	public void parseXML(XmlReader reader)
 	{
-		Addition= float.Parse(reader["Addition"]);
+		Addition= float.Parse(reader["Addition"], CultureInfo.InvariantCulture);
 	}
 }
 
@@ -79,7 +80,7 @@ public class AttackRangeAdditionInfo : TalentBaseInfo
 {
 	public void parseXML(XmlReader reader)
 	{
-		Addition= float.Parse(reader["Addition"]);
+		Addition= float.Parse(reader["Addition"], CultureInfo.InvariantCulture);
 	}
 }
 
@@ -88,7 +89,7 @@ public class LongPunchInfo : TalentBaseInfo
 {
 	public void parseXML(XmlReader reader)
 	{
-		Addition= float.Parse(reader["Addition"]);
+		Addition= float.Parse(reader["Addition"], CultureInfo.InvariantCulture);
 	}
 }
 
@@ -97,6 +98,6 @@ public class HitDefenceInfo : TalentBaseInfo
 {
 	public void parseXML(XmlReader reader)
 	{
-		Addition= float.Parse(reader["Addition"]);
+		Addition= float.Parse(reader["Addition"], CultureInfo.InvariantCulture);
 	}
 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Holds one trigger group read from a "triggers" element, with its child "trigger" elements in
@@ -152,7 +153,7 @@ public class TriggerGroupInfo
 
         if (reader["intervalTime"] != null)
         {
-            _intervalTime = float.Parse(reader["intervalTime"]);
+            _intervalTime = float.Parse(reader["intervalTime"], CultureInfo.InvariantCulture);
         }
 
         if (reader["groupType"] != null)
@@ -324,7 +325,7 @@ public class TriggerInfo
         
         if (reader["offset"] != null)
         {
-            _offset = float.Parse(reader["offset"]);
+            _offset = float.Parse(reader["offset"], CultureInfo.InvariantCulture);
         }
         
         if (reader["trackId"] != null)
@@ -338,12 +339,12 @@ public class TriggerInfo
         }
 
         if (reader["timeBetweenSpawns"] != null) {
-            _timeBetweenSpawns = float.Parse(reader["timeBetweenSpawns"]);
+            _timeBetweenSpawns = float.Parse(reader["timeBetweenSpawns"], CultureInfo.InvariantCulture);
         }
         
         if (reader["delayTime"] != null)
         {
-            _delayTime = float.Parse(reader["delayTime"]);
+            _delayTime = float.Parse(reader["delayTime"], CultureInfo.InvariantCulture);
         }
 
         if (reader["pickupSpeed"] != null)
@@ -358,7 +359,7 @@ public class TriggerInfo
 
         if (reader["rotation"] != null)
         {
-            _rotation = float.Parse(reader["rotation"]);
+            _rotation = float.Parse(reader["rotation"], CultureInfo.InvariantCulture);
         }
 
         if (reader["actionMode"] != null)
@@ -371,7 +372,7 @@ public class TriggerInfo
         }
         if (reader["closeDistance"] != null)
         {
-            _closeDistance = float.Parse(reader["closeDistance"]);
+            _closeDistance = float.Parse(reader["closeDistance"], CultureInfo.InvariantCulture);
         }
         if (reader["skillCount"] != null)
         {
@@ -379,7 +380,7 @@ public class TriggerInfo
         }
         if (reader["height"] != null)
         {
-            _height = float.Parse(reader["height"]);
+            _height = float.Parse(reader["height"], CultureInfo.InvariantCulture);
         }
         if (reader["appearType"] != null)
         {
@@ -621,7 +622,7 @@ public class GamePlayInfo
 
         if (reader["HardModeSpeed"] != null)
         {
-            _hardModeSpeed = float.Parse(reader["HardModeSpeed"]);
+            _hardModeSpeed = float.Parse(reader["HardModeSpeed"], CultureInfo.InvariantCulture);
         }
 
         XmlReader inner = reader.ReadSubtree();

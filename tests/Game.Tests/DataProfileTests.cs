@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CALVINEX;
@@ -65,6 +66,30 @@ public class DataProfileTests
 		Singleton<ConfigManager>.Instance.InitXml();
 		Assert.Empty(MissionInfoMgr.GetInstance().Info);
 		Assert.NotNull(DailyEventInfoMgr.GetInstance().getInfoById(0));
+	}
+
+	// A device whose culture writes decimals with a comma reads the tables' dot decimals as written.
+	[Fact]
+	public void GameplayDecimalsReadTheSameUnderACommaCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
+		try
+		{
+			Play.Boot();
+			Assert.Equal(1.2f, GamePlayInfoMgr.GetInstance().getInfoByName("G_Race").HardModeSpeed);
+			Assert.Equal(0.05f, TalentLevelInfoMgr.Instance.GetTalentLevelInfo(1, 1).Addition);
+			// A group as LinqToXml.CreateTriggerGroup writes it.
+			GamePlayInfoMgr.GetInstance().parseXML("<root><node gameplayName=\"G_Interval\"><triggers groupName=\"g\" length=\"30\" triggerType=\"1\" isChaserTrigger=\"0\" intervalTime=\"0.5\"/></node></root>");
+			Assert.Equal(0.5f, GamePlayInfoMgr.GetInstance().getInfoByName("G_Interval").groups[0].intervalTime);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	// ---- A3 local profile ----
