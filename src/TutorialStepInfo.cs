@@ -91,21 +91,24 @@ public class TutorialStepInfo
 	{
 		List<string> returnStrings = new List<string>();
 		
-		while (reader.Read())
+		bool more = reader.Read();
+		while (more)
 		{
 			if (reader.NodeType == XmlNodeType.Element)
 			{
 				string elementName = reader.Name;
 				if (elementName == "string")
 				{
-					// ReadElementContentAsString already moves past the element, and the next Read
-					// then skips one node, which is only whitespace in indented XML.
+					// ReadElementContentAsString already moves past the element onto the next node,
+					// so the loop does not Read again after it.
 					string s = reader.ReadElementContentAsString();
                     int id = int.Parse(s);
                     s = Singleton<MRLanguage>.Instance.GetText(id);
 					returnStrings.Add(s);
+					continue;
 				}
 			}
+			more = reader.Read();
 		}
 		
 		return returnStrings.ToArray();
