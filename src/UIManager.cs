@@ -148,6 +148,7 @@ public class UIManager : MonoBehaviour {
     private MRUIType _currentUIType;
     private MRUIType _uiType;
     private float _delayTime;
+    private Dictionary<MRUIType, Coroutine> _pendingHides = new Dictionary<MRUIType, Coroutine>();
     public MRUIBase[] UIs
     {
         get{ return _uis; }
@@ -357,14 +358,14 @@ public class UIManager : MonoBehaviour {
 
 #region PopupUI
     /// <summary>
-    /// Only the string-started leavePopUI coroutine can be stopped here, which keeps a pending
-    /// delayed hide from hiding a popup that has just been reopened.
+    /// Only this popup's pending delayed hide is stopped here, which keeps it from hiding the
+    /// popup that has just been reopened; other popups' delayed hides go on.
     /// </summary>
     public void openPopUI(MRUIType uiType, float delayTime = 0, bool isHideCurrentUI=true)
     {
         if (isHideCurrentUI)
         {
-            StopCoroutine("leavePopUI");
+            StopPendingHide(uiType);
         }
 
         // Only exactly zero is shown at once; any other value goes through the coroutine, which
@@ -471,7 +472,8 @@ public class UIManager : MonoBehaviour {
             // before leavePopUI reads them will retarget it.
             _uiType = uiType;
             _delayTime = delayTime;
-            StartCoroutine("leavePopUI");
+            StopPendingHide(uiType);
+            _pendingHides[uiType] = StartCoroutine("leavePopUI");
         }
     }
 
@@ -509,7 +511,8 @@ public class UIManager : MonoBehaviour {
                 {
                     _uiType = uiType;
                     _delayTime = delayTime;
-                    StartCoroutine("leavePopUI");
+                    StopPendingHide(uiType);
+                    _pendingHides[uiType] = StartCoroutine("leavePopUI");
                 }
             }
         }
@@ -545,7 +548,8 @@ public class UIManager : MonoBehaviour {
                 {
                     _uiType = uiType;
                     _delayTime = delayTime;
-                    StartCoroutine("leaveTopUI");
+                    StopPendingHide(uiType);
+                    _pendingHides[uiType] = StartCoroutine("leaveTopUI");
                 }
             }
         }
@@ -559,6 +563,19 @@ public class UIManager : MonoBehaviour {
     {
         hideAllTopUI(delayTime, exceptUI);
         hideAllPopUI(delayTime, exceptUI);
+    }
+
+    private void StopPendingHide(MRUIType uiType)
+    {
+        Coroutine pending;
+        if (_pendingHides.TryGetValue(uiType, out pending))
+        {
+            _pendingHides.Remove(uiType);
+            if (pending != null)
+            {
+                StopCoroutine(pending);
+            }
+        }
     }
 
     IEnumerator leavePopUI()
@@ -610,7 +627,7 @@ public class UIManager : MonoBehaviour {
         MRUITopBase TopUI = _uis[System.Convert.ToInt32(uiType)] as MRUITopBase;
         if (isHideCurrentUI)
         {
-            StopCoroutine("leaveTopUI");
+            StopPendingHide(uiType);
         }
         
         if (delayTime == 0)
@@ -675,7 +692,8 @@ public class UIManager : MonoBehaviour {
         {
             _uiType = uiType;
             _delayTime = delayTime;
-            StartCoroutine("leaveTopUI");
+            StopPendingHide(uiType);
+            _pendingHides[uiType] = StartCoroutine("leaveTopUI");
         }
     }
     

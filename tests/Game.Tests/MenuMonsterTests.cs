@@ -547,4 +547,32 @@ public class MenuMonsterTests
 		Assert.Equal(500, profile.NormalCurrency);
 		Assert.Equal(5, profile.SpecialCurrency);
 	}
+
+	// UIManager.hidePopUI / openPopUI: a popup hidden with a delay goes when its delay ends, also when another
+	// popup opens in the meantime.
+	[Fact]
+	public void APopupHiddenWithADelayGoesAlsoWhenAnotherOpensMeanwhile()
+	{
+		MRCrystalShop crystals = Play.Screen<MRCrystalShop>(ui, MRUIType.UICrystalShop);
+		MRCoinShop coins = Play.Screen<MRCoinShop>(ui, MRUIType.UICoinShop);
+		ui.openPopUI(MRUIType.UICrystalShop);
+		ui.hidePopUI(MRUIType.UICrystalShop, 0.5f);
+		ui.openPopUI(MRUIType.UICoinShop);
+		Seconds(1);
+		Assert.False(crystals.gameObject.activeSelf);
+		Assert.True(coins.gameObject.activeSelf);
+	}
+
+	// A popup closed twice with a delay and opened again before the delay ends stays open.
+	[Fact]
+	public void APopupReopenedBeforeItsDelayedHidesEndStaysOpen()
+	{
+		MRCrystalShop crystals = Play.Screen<MRCrystalShop>(ui, MRUIType.UICrystalShop);
+		ui.openPopUI(MRUIType.UICrystalShop);
+		ui.hidePopUI(MRUIType.UICrystalShop, 0.5f);
+		ui.hidePopUI(MRUIType.UICrystalShop, 0.5f);
+		ui.openPopUI(MRUIType.UICrystalShop);
+		Seconds(1);
+		Assert.True(crystals.gameObject.activeSelf);
+	}
 }
