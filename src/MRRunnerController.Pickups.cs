@@ -219,18 +219,18 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 
 	private void PickUpRandomSkill()
 	{
-		GameObject gameObject = Singleton<MRAssetManager>.Instance.Load("PFX_RandomSkill") as GameObject;
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(gameObject);
+		GameObject effectPrefab = Singleton<MRAssetManager>.Instance.Load("PFX_RandomSkill") as GameObject;
+		GameObject effect = UnityEngine.Object.Instantiate(effectPrefab);
 		for (int i = 0; i < likerunner.transform.childCount; i++)
 		{
 			// Earlier effects are cleared so only one plays on likerunner.
 			UnityEngine.Object.Destroy(likerunner.transform.GetChild(i).gameObject);
 		}
-		gameObject2.transform.SetParent(likerunner.transform);
-		gameObject2.transform.localPosition = Vector3.zero;
-		gameObject2.transform.localRotation = Quaternion.identity;
-		gameObject2.transform.localScale = Vector3.one;
-		ParticleSystem[] componentsInChildren = gameObject2.gameObject.GetComponentsInChildren<ParticleSystem>();
+		effect.transform.SetParent(likerunner.transform);
+		effect.transform.localPosition = Vector3.zero;
+		effect.transform.localRotation = Quaternion.identity;
+		effect.transform.localScale = Vector3.one;
+		ParticleSystem[] componentsInChildren = effect.GetComponentsInChildren<ParticleSystem>();
 		foreach (ParticleSystem particleSystem in componentsInChildren)
 		{
 			// Stopping before Play restarts the particles from the beginning.
@@ -276,9 +276,9 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 			_randomSkillIndex = _randomSkillIndexList[UnityEngine.Random.Range(0, _randomSkillIndexList.Count)];
 			infoByType = AbilityInfoMgr.Instance.Infos[_randomSkillIndex];
 		}
-		GameObject gameObject3 = MRHelper.FindInChildren(gameObject2.gameObject, "FX_RandomPickup", false);
-		gameObject3.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetFloat("_RandomOffset", infoByType.RandomOffset);
-		StartCoroutine(ReleaseSkill(gameObject2, infoByType.AbilityType));
+		GameObject randomPickupFX = MRHelper.FindInChildren(effect, "FX_RandomPickup", false);
+		randomPickupFX.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetFloat("_RandomOffset", infoByType.RandomOffset);
+		StartCoroutine(ReleaseSkill(effect, infoByType.AbilityType));
 	}
 
 	private IEnumerator ReleaseSkill(GameObject _obj, MRSkillType type)
@@ -491,26 +491,26 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 	private void UpdateStateOnHead()
 	{
 		List<GameObject> list = new List<GameObject>();
-		float num = -1f;
-		float num2 = 1f;
+		float offset = -1f;
+		float spacing = 1f;
 		foreach (MRHeadStateInfo stateOnHeadInfo in _stateOnHeadInfos)
 		{
 			if (stateOnHeadInfo.Obj.activeSelf)
 			{
 				list.Add(stateOnHeadInfo.Obj);
-				num += num2;
+				offset += spacing;
 			}
 		}
-		// For n visible icons num ends as (n - 1) * 0.5, which centres the row. With 3 icons the
+		// For n visible icons offset ends as (n - 1) * 0.5, which centres the row. With 3 icons the
 		// local x values are 1, 0 and -1.
-		num *= 0.5f;
+		offset *= 0.5f;
 		for (int j = 0; j < list.Count; j++)
 		{
 			// World y is pinned to head height first. Local x and z are then zeroed so the spacing
 			// offset starts from the parent's centre.
 			list[j].transform.position = new Vector3(list[j].transform.position.x, _head.transform.position.y + _heightOnHead, list[j].transform.position.z);
 			list[j].transform.localPosition = new Vector3(0f, list[j].transform.localPosition.y, 0f);
-			list[j].transform.localPosition = new Vector3(list[j].transform.localPosition.x - (float)j * num2 + num, list[j].transform.localPosition.y, list[j].transform.localPosition.z);
+			list[j].transform.localPosition = new Vector3(list[j].transform.localPosition.x - (float)j * spacing + offset, list[j].transform.localPosition.y, list[j].transform.localPosition.z);
 		}
 	}
 

@@ -393,60 +393,60 @@ public partial class MRRunnerController : MonoBehaviour, IComparable, ISkillUser
 			return;
 		}
 		RotateSkyModeCamera();
-		Vector3 vector = _scene.SkyModeCamera.WorldToScreenPoint(base.transform.position);
+		Vector3 runnerScreenPosition = _scene.SkyModeCamera.WorldToScreenPoint(base.transform.position);
 		// The touch point and the drag start are both projected to the runner's own depth, so
 		// their world distance is measured in the runner's plane.
-		Vector3 position = new Vector3(screenPosition.x / (float)Screen.width, screenPosition.y / (float)Screen.height, vector.z);
-		Vector3 vector2 = _scene.SkyModeCamera.ViewportToWorldPoint(position);
-		position = new Vector3(_skyScreenStartPosition.x / (float)Screen.width, _skyScreenStartPosition.y / (float)Screen.height, vector.z);
-		Vector3 vector3 = _scene.SkyModeCamera.ViewportToWorldPoint(position);
-		Vector3 vector4 = Vector3.zero;
-		Vector3 vector5 = Vector3.zero;
-		vector2 = vector3 + (vector2 - vector3) * 1f;
-		float num = Vector3.Distance(vector2, vector3);
-		Vector3 vector6 = Vector3.Normalize(vector2 - vector3);
+		Vector3 position = new Vector3(screenPosition.x / Screen.width, screenPosition.y / Screen.height, runnerScreenPosition.z);
+		Vector3 touchPoint = _scene.SkyModeCamera.ViewportToWorldPoint(position);
+		position = new Vector3(_skyScreenStartPosition.x / Screen.width, _skyScreenStartPosition.y / Screen.height, runnerScreenPosition.z);
+		Vector3 startPoint = _scene.SkyModeCamera.ViewportToWorldPoint(position);
+		Vector3 newPosition = Vector3.zero;
+		Vector3 oldPosition = Vector3.zero;
+		touchPoint = startPoint + (touchPoint - startPoint) * 1f;
+		float dragLength = Vector3.Distance(touchPoint, startPoint);
+		Vector3 direction = Vector3.Normalize(touchPoint - startPoint);
 		// Drags of 3 or more world units accelerate by 1 per second, capped at a tenth of the drag
 		// length. For example, a drag of 5 caps the speed at 0.5.
-		if (num >= 3f && CheckSkyModePositionLimit(vector6))
+		if (dragLength >= 3f && CheckSkyModePositionLimit(direction))
 		{
 			// Z is dropped so steering stays in the camera plane and never changes depth.
-			vector6 = new Vector3(vector6.x, vector6.y, 0f);
+			direction = new Vector3(direction.x, direction.y, 0f);
 			_currentMoveSkySpeed += Time.deltaTime * 1f;
-			_currentMoveSkySpeed = ((!(_currentMoveSkySpeed > 0.1f * num)) ? _currentMoveSkySpeed : (0.1f * num));
-			vector5 = base.transform.position;
-			base.transform.position += vector6 * _currentMoveSkySpeed;
-			vector4 = base.transform.position;
+			_currentMoveSkySpeed = ((!(_currentMoveSkySpeed > 0.1f * dragLength)) ? _currentMoveSkySpeed : (0.1f * dragLength));
+			oldPosition = base.transform.position;
+			base.transform.position += direction * _currentMoveSkySpeed;
+			newPosition = base.transform.position;
 			foreach (MRNPCControllerBase followNPCController in _followNPCControllers)
 			{
-				followNPCController.ChangeFollowInDirection(vector6);
+				followNPCController.ChangeFollowInDirection(direction);
 			}
-			vector4 = vector5 + (vector4 - vector5) * 1f;
-			vector2 = _scene.SkyModeCamera.WorldToViewportPoint(vector4);
-			vector2 = new Vector3(vector2.x * (float)Screen.width, vector2.y * (float)Screen.height, 0f);
-			vector3 = _scene.SkyModeCamera.WorldToViewportPoint(vector5);
-			vector3 = new Vector3(vector3.x * (float)Screen.width, vector3.y * (float)Screen.height, 0f);
+			newPosition = oldPosition + (newPosition - oldPosition) * 1f;
+			touchPoint = _scene.SkyModeCamera.WorldToViewportPoint(newPosition);
+			touchPoint = new Vector3(touchPoint.x * Screen.width, touchPoint.y * Screen.height, 0f);
+			startPoint = _scene.SkyModeCamera.WorldToViewportPoint(oldPosition);
+			startPoint = new Vector3(startPoint.x * Screen.width, startPoint.y * Screen.height, 0f);
 			// The drag start moves by the runner's own screen movement, so holding the finger
 			// still lets the runner settle under it.
-			_skyScreenStartPosition += vector2 - vector3;
+			_skyScreenStartPosition += touchPoint - startPoint;
 		}
-		else if (num >= 0.6f && CheckSkyModePositionLimit(vector6))
+		else if (dragLength >= 0.6f && CheckSkyModePositionLimit(direction))
 		{
-			vector6 = new Vector3(vector6.x, vector6.y);
+			direction = new Vector3(direction.x, direction.y);
 			_currentMoveSkySpeed -= Time.deltaTime * 1f;
 			_currentMoveSkySpeed = ((!(_currentMoveSkySpeed < 0.1f)) ? _currentMoveSkySpeed : 0.1f);
-			vector5 = base.transform.position;
-			base.transform.position += vector6 * _currentMoveSkySpeed;
-			vector4 = Trans.position;
-			foreach (MRNPCControllerBase followNPCController2 in _followNPCControllers)
+			oldPosition = base.transform.position;
+			base.transform.position += direction * _currentMoveSkySpeed;
+			newPosition = Trans.position;
+			foreach (MRNPCControllerBase followNPCController in _followNPCControllers)
 			{
-				followNPCController2.ChangeFollowInDirection(vector6);
+				followNPCController.ChangeFollowInDirection(direction);
 			}
-			vector4 = vector5 + (vector4 - vector5) * 1f;
-			vector2 = _scene.SkyModeCamera.WorldToViewportPoint(vector4);
-			vector2 = new Vector3(vector2.x * (float)Screen.width, vector2.y * (float)Screen.height, 0f);
-			vector3 = _scene.SkyModeCamera.WorldToViewportPoint(vector5);
-			vector3 = new Vector3(vector3.x * (float)Screen.width, vector3.y * (float)Screen.height, 0f);
-			_skyScreenStartPosition += vector2 - vector3;
+			newPosition = oldPosition + (newPosition - oldPosition) * 1f;
+			touchPoint = _scene.SkyModeCamera.WorldToViewportPoint(newPosition);
+			touchPoint = new Vector3(touchPoint.x * Screen.width, touchPoint.y * Screen.height, 0f);
+			startPoint = _scene.SkyModeCamera.WorldToViewportPoint(oldPosition);
+			startPoint = new Vector3(startPoint.x * Screen.width, startPoint.y * Screen.height, 0f);
+			_skyScreenStartPosition += touchPoint - startPoint;
 		}
 		else
 		{
