@@ -217,28 +217,28 @@ public class MRMonsterSelection : MonoBehaviour
 		Debug.Log("------find monsterPos----start" + Time.realtimeSinceStartup);
 		_monsterStandBox = MRSceneObj.Instance.Find("MonsterPosition") as GameObject;
 		_monsterStand = null;
-		GameObject gameObject2 = MRSceneObj.Instance.Find("MonsterSelectionMouth") as GameObject;
-		_mouthAnimator = gameObject2.GetComponent<Animator>();
-		GameObject gameObject3 = MRSceneObj.Instance.Find("MonsterSelection") as GameObject;
-		GameObject gameObject4 = MRHelper.FindInChildren(gameObject3, "Board", false);
-		_boardAnimator = gameObject4.GetComponent<Animator>();
-		GameObject gameObject5 = MRHelper.FindInChildren(gameObject4, "ButtonEffect", true);
-		if (gameObject5 != null)
+		GameObject mouth = MRSceneObj.Instance.Find("MonsterSelectionMouth") as GameObject;
+		_mouthAnimator = mouth.GetComponent<Animator>();
+		GameObject selection = MRSceneObj.Instance.Find("MonsterSelection") as GameObject;
+		GameObject board = MRHelper.FindInChildren(selection, "Board", false);
+		_boardAnimator = board.GetComponent<Animator>();
+		GameObject buttonEffect = MRHelper.FindInChildren(board, "ButtonEffect", true);
+		if (buttonEffect != null)
 		{
-			gameObject5.SetActive(false);
+			buttonEffect.SetActive(false);
 		}
-		GameObject gameObject6 = MRHelper.FindInChildren(gameObject4, "Board_GUI", false);
-		_coinIcon = MRHelper.FindInChildren(gameObject6, "gui_Coin", false);
-		_crystalIcon = MRHelper.FindInChildren(gameObject6, "gui_Crystal", false);
-		_costLabel = MRHelper.FindInChildren(gameObject6, "Label_Cost", false);
-		_selectLabel = MRHelper.FindInChildren(gameObject6, "Label_Select", false);
+		GameObject boardGUI = MRHelper.FindInChildren(board, "Board_GUI", false);
+		_coinIcon = MRHelper.FindInChildren(boardGUI, "gui_Coin", false);
+		_crystalIcon = MRHelper.FindInChildren(boardGUI, "gui_Crystal", false);
+		_costLabel = MRHelper.FindInChildren(boardGUI, "Label_Cost", false);
+		_selectLabel = MRHelper.FindInChildren(boardGUI, "Label_Select", false);
 		MRHelper.MRHideController(_coinIcon);
 		MRHelper.MRHideController(_crystalIcon);
 		MRHelper.MRHideController(_costLabel);
 		MRHelper.MRHideController(_selectLabel);
 		updateMonsterStatesData();
 		Debug.Log("----------end" + Time.realtimeSinceStartup);
-		_mouthEventMgr = gameObject2.GetComponent<AnimationEventManager>();
+		_mouthEventMgr = mouth.GetComponent<AnimationEventManager>();
 		// The mouth's animation data slots 0, 1 and 2 must be the close, chew and open clips, in
 		// that order.
 		_mouthEventMgr.AnimationDatas[0].onHandleEventTime = new HandleEventTime(onMouthCloseFinish);
@@ -260,8 +260,8 @@ public class MRMonsterSelection : MonoBehaviour
 		}
 		_monsterNameScale = _monsterName.gameObject.GetComponent<TweenScale>();
 		_monsterLevelScale = _monsterLevel.gameObject.GetComponent<TweenScale>();
-		GameObject gameObject7 = MRSceneObj.Instance.Find("GO_FadeInOut") as GameObject;
-		MRFadeInOut mrfadeInOut = gameObject7.GetComponent<MRFadeInOut>();
+		GameObject fadeInOut = MRSceneObj.Instance.Find("GO_FadeInOut") as GameObject;
+		MRFadeInOut mrfadeInOut = fadeInOut.GetComponent<MRFadeInOut>();
 		mrfadeInOut.FadeOut();
 		if (UIManager.Instance != null)
 		{
@@ -590,30 +590,30 @@ public class MRMonsterSelection : MonoBehaviour
 		// 0, 1) on the next frame, so the spin starts from y = 0.
 		_monsterStand.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
 		_monsterStand.transform.localScale = new Vector3(1f, 1f, 1f);
-		GameObject gameObject = MRHelper.FindInChildren(_monsterStand, path + "_DESAT", true);
-		GameObject gameObject2 = MRHelper.FindInChildren(_monsterStand, path, true);
+		GameObject desaturatedModel = MRHelper.FindInChildren(_monsterStand, path + "_DESAT", true);
+		GameObject model = MRHelper.FindInChildren(_monsterStand, path, true);
 		// All three locked states show the "_DESAT" child model and hide the normal one; the
 		// unlocked states do the opposite. Either child may be absent, and that case is skipped.
 		if ((_monsterStates[index] == MonsterState.Lock) || (_monsterStates[index] == MonsterState.LockCanNotTry) || (_monsterStates[index] == MonsterState.LockCanTry))
 		{
-			if (gameObject != null)
+			if (desaturatedModel != null)
 			{
-				gameObject.SetActive(true);
+				desaturatedModel.SetActive(true);
 			}
-			if (gameObject2 != null)
+			if (model != null)
 			{
-				gameObject2.SetActive(false);
+				model.SetActive(false);
 			}
 		}
 		else
 		{
-			if (gameObject != null)
+			if (desaturatedModel != null)
 			{
-				gameObject.SetActive(false);
+				desaturatedModel.SetActive(false);
 			}
-			if (gameObject2 != null)
+			if (model != null)
 			{
-				gameObject2.SetActive(true);
+				model.SetActive(true);
 			}
 		}
 		updateMonsterStatesData();
