@@ -151,9 +151,9 @@ public class MRMonsterProfile
 		}
 		DateTime rendtime = CALVINEX.MRGameUtility.GetFromUTCTime(recoverendtime);
 		double time = (rendtime - UnbiasedTime.Instance.Now()).TotalSeconds;
-		int num1 = this.currentfatigue + 1;
+		int fatigue = this.currentfatigue + 1;
 		MonsterInfo mninfo1 = GetMonsterInfo;
-		for (; num1 < this.currentfatigueLimit; num1++)
+		for (; fatigue < this.currentfatigueLimit; fatigue++)
 		{
 			time += mninfo1.Recovertime[0];
 		}

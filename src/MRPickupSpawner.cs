@@ -25,26 +25,25 @@ public class MRPickupSpawner : MRTriggerReactor
 
     private void OnDrawGizmosSelected()
     {
-        float num = this.pickupSpeed;
-        float num2 = 8.3f;
+        float trackSpeed = 8.3f;
         // Preview spacing assumes the track advances at 8.3 per second, so each pickup sits back
         // by its speed gain over that over one interval; e.g. speed 20, interval 0.25 gives -(11.7
         // * 0.25) = -2.925 on z.
-        float num3 = -((num - num2) * this.timeBetweenSpawns);
-        Vector3 vector = base.transform.position;
+        float spacing = -((this.pickupSpeed - trackSpeed) * this.timeBetweenSpawns);
+        Vector3 position = base.transform.position;
         for (int i = 0; i < this.numSpawns; i++)
         {
-            Vector3 vector2 = new Vector3(vector.x, vector.y, vector.z + num3);
+            Vector3 nextPosition = new Vector3(position.x, position.y, position.z + spacing);
             // Connecting lines are drawn only between consecutive pickups, so the last icon has no
             // trailing line.
             if (i + 1 < this.numSpawns)
             {
                 Gizmos.color = new Color(1f, 1f, 1f, 0.5f);
-                Gizmos.DrawLine(vector, vector2);
+                Gizmos.DrawLine(position, nextPosition);
             }
             Gizmos.color = new Color(1f, 1f, 1f, 1f);
-            Gizmos.DrawIcon(vector, this.pickupType.ToString());
-            vector = vector2;
+            Gizmos.DrawIcon(position, this.pickupType.ToString());
+            position = nextPosition;
         }
     }
 
