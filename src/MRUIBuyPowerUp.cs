@@ -325,11 +325,7 @@ public class MRUIBuyPowerUp : MRUIPopBase
         {
             _showIndex = _totalEquipItems.Count - 1;
         }
-        _useEquipItems.Clear();
-        if (_totalEquipItems.ContainsKey(_showIndex))
-        {
-            _useEquipItems.AddRange(_totalEquipItems[_showIndex]);
-        }
+        SetShowItems(_showIndex);
     }
 
     /// <summary>
