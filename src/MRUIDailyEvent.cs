@@ -245,7 +245,7 @@ public class MRUIDailyEvent : MRUIPopBase {
 		}
 
 		// English builds claim a fixed reward on opening without a tap.
-		if (Global.language == LanguageENUM.ENGLISH && !IsTodayRewardRandom()) {
+		if (Global.language == LanguageENUM.ENGLISH && !IsRandomReward(Singleton<MRData>.Instance.UserProfile.GetTodayDailyEventInfo())) {
 			GetTodayReward();
 		}
 		// Collected state is drawn before the claimable highlight, which overrides the current
@@ -337,26 +337,8 @@ public class MRUIDailyEvent : MRUIPopBase {
 	{
 		if(pressCheck(obj,pressed))
 		{
-			bool isRandom = false;
 			DailyEventInfo info = Singleton<MRData>.Instance.UserProfile.GetTodayDailyEventInfo();
-			if(info != null)
-			{
-				if(Singleton<MRData>.Instance.UserProfile.CheckDailyEventDateNew())
-				{
-					if(info.AwardTypeNew == 3)
-					{
-						isRandom = true;
-					}
-				}
-				else
-				{
-					if(info.Awardtype == 3)
-					{
-						isRandom = true;
-					}
-				}
-			}
-			if (isRandom) 
+			if (IsRandomReward(info)) 
 			{
 				_uiManager.hidePopUI(MRUIType.UIDailyEvent,0f, false);
 				_uiManager.openPopUI(MRUIType.UILootDrop, 0, true);
@@ -418,9 +400,8 @@ public class MRUIDailyEvent : MRUIPopBase {
 		((MRUIStage)_uiManager.UIs[Convert.ToInt32(MRUIType.UIStage)]).updateDailyRewardsNotification(true);
 	}
 
-	private bool IsTodayRewardRandom()
+	private bool IsRandomReward(DailyEventInfo info)
 	{
-		DailyEventInfo info = Singleton<MRData>.Instance.UserProfile.GetTodayDailyEventInfo();
 		if (info == null)
 			return false;
 		if (Singleton<MRData>.Instance.UserProfile.CheckDailyEventDateNew())
