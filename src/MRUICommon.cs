@@ -668,19 +668,18 @@ public class MRUICommon : MRUICommonBase
         MRCharacterProfile characterProfile = Singleton<MRData>.Instance.UserProfile.CharacterProfile;
         MRMonsterProfile monsterProfile = characterProfile.GetMRMonsterProfile(id);
                 //fatigue
-        if (monsterProfile != null)
-        {
-            monsterProfile.CheckFatigueLimit();
-        }
-        int _fatiguelimit = monsterProfile != null ? monsterProfile.currentfatigueLimit : new MRMonsterProfile(id).currentfatigueLimit;
+        int _fatiguelimit = 0;
         int _currentFatige = 0;
         if (monsterProfile == null)
         {
             monsterProfile = new MRMonsterProfile(id);
+            _fatiguelimit = monsterProfile.currentfatigueLimit;
             _currentFatige = _fatiguelimit;
         }
         else
         {
+            monsterProfile.CheckFatigueLimit();
+            _fatiguelimit = monsterProfile.currentfatigueLimit;
             _currentFatige = monsterProfile.currentfatigue;
         }
 
