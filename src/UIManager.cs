@@ -472,8 +472,7 @@ public class UIManager : MonoBehaviour {
             // before leavePopUI reads them will retarget it.
             _uiType = uiType;
             _delayTime = delayTime;
-            StopPendingHide(uiType);
-            _pendingHides[uiType] = StartCoroutine("leavePopUI");
+            StartPendingHide(uiType, "leavePopUI");
         }
     }
 
@@ -511,8 +510,7 @@ public class UIManager : MonoBehaviour {
                 {
                     _uiType = uiType;
                     _delayTime = delayTime;
-                    StopPendingHide(uiType);
-                    _pendingHides[uiType] = StartCoroutine("leavePopUI");
+                    StartPendingHide(uiType, "leavePopUI");
                 }
             }
         }
@@ -548,8 +546,7 @@ public class UIManager : MonoBehaviour {
                 {
                     _uiType = uiType;
                     _delayTime = delayTime;
-                    StopPendingHide(uiType);
-                    _pendingHides[uiType] = StartCoroutine("leaveTopUI");
+                    StartPendingHide(uiType, "leaveTopUI");
                 }
             }
         }
@@ -576,6 +573,13 @@ public class UIManager : MonoBehaviour {
                 StopCoroutine(pending);
             }
         }
+    }
+
+    // A new delayed hide of a popup replaces its pending one, so the latest hide decides when it goes.
+    private void StartPendingHide(MRUIType uiType, string routine)
+    {
+        StopPendingHide(uiType);
+        _pendingHides[uiType] = StartCoroutine(routine);
     }
 
     IEnumerator leavePopUI()
@@ -692,8 +696,7 @@ public class UIManager : MonoBehaviour {
         {
             _uiType = uiType;
             _delayTime = delayTime;
-            StopPendingHide(uiType);
-            _pendingHides[uiType] = StartCoroutine("leaveTopUI");
+            StartPendingHide(uiType, "leaveTopUI");
         }
     }
     
