@@ -77,8 +77,10 @@ public class MRTrackSpline2 : MonoBehaviour {
                 // The crease averages the incoming and outgoing direction vectors rather than
                 // their angles, so it never wraps at ±π. With prev (0,1) and next (1,0), avg is
                 // (0.5,0.5), which gives a 45° crease.
-                float avgX = (new Vector2(prevX, prevZ).normalized.x + new Vector2(nextX, nextZ).normalized.x) / 2f;
-                float avgZ = (new Vector2(prevX, prevZ).normalized.y + new Vector2(nextX, nextZ).normalized.y) / 2f;
+                Vector2 prevDir = new Vector2(prevX, prevZ).normalized;
+                Vector2 nextDir = new Vector2(nextX, nextZ).normalized;
+                float avgX = (prevDir.x + nextDir.x) / 2f;
+                float avgZ = (prevDir.y + nextDir.y) / 2f;
                 // The heading points toward the next point, while the crease bisects the corner.
                 angle = Mathf.Atan2(nextX, nextZ);
                 creaseAngle = Mathf.Atan2(avgX, avgZ);
