@@ -203,8 +203,8 @@ public class DailyEventInfo
         {
             _awardUpCoinCN = reader["awardupcoin_CN"];
         }
-        // Coin and crystal loot names fall back to fixed asset names when omitted;
-        // awardcrystalname and the _CN texts have no fallback.
+        // Coin and crystal loot names fall back to fixed asset names when omitted; the up texts
+        // and the _CN texts have no fallback.
         if (reader["awardcoinname"] != null)
         {
             _awardCoinName = reader["awardcoinname"];
@@ -217,12 +217,6 @@ public class DailyEventInfo
         {
             _awardUpCrystal = reader["awardupcrystal"];
         }
-        else
-        {
-            // This fallback fills the up-crystal text, not awardcrystalname, so AwardCrystalName
-            // stays null when its attribute is missing.
-            _awardUpCrystal = "LootDrop_Crystal";
-        }
         if (reader["awardupcrystal_CN"] != null)
         {
             _awardUpCrystalCN = reader["awardupcrystal_CN"];
@@ -230,6 +224,10 @@ public class DailyEventInfo
         if (reader["awardcrystalname"] != null)
         {
             _awardCrystalName = reader["awardcrystalname"];
+        }
+        else
+        {
+            _awardCrystalName = "LootDrop_Crystal";
         }
     }
 }

@@ -242,6 +242,25 @@ public class DataProfileTests
 		Assert.True(P.CheckDailyEventDateNew());
 	}
 
+	[Fact] // A day whose row names no loot art drops the plain coin and crystal effects; its texts stay unset.
+	public void SignInDayWithoutLootNamesDropsThePlainLootEffects()
+	{
+		Play.Boot();
+		DailyEventInfoMgr.GetInstance().parseXML("<root><node count=\"9\" awardtype=\"1\" awardvalue=\"1\" awardtypenew=\"1\" awardvaluenew=\"1\"/></root>");
+		DailyEventInfo day = DailyEventInfoMgr.GetInstance().getInfoById(9);
+		Assert.Equal(new[] { "LootDrop_Coin", "LootDrop_Crystal" }, new[] { day.AwardCoinName, day.AwardCrystalName });
+		LanguageENUM language = Global.language;
+		Global.language = LanguageENUM.ENGLISH;
+		try
+		{
+			Assert.Null(day.AwardUpCrystal);
+		}
+		finally
+		{
+			Global.language = language;
+		}
+	}
+
 	[Fact] // An English calendar claims a fixed reward on opening; the mystery day waits for its tap and roll.
 	public void EnglishCalendarLeavesTheMysteryDayToItsTap()
 	{
