@@ -213,6 +213,8 @@ public class MRUICommonMenu : MRUICommonBase
         }
         else
         {
+            this.ChangeParent(false);
+
             if (Global.startType == MRUIType.UIStage || Global.startType == MRUIType.UIEndlessSelection)
             {
                 this.gameObject.transform.localPosition = new Vector3(MRUILogo._width * _uiOrder, 0, 0);
@@ -222,8 +224,6 @@ public class MRUICommonMenu : MRUICommonBase
             {
                 this.gameObject.transform.localPosition = new Vector3(MRUILogo._width * (_uiOrder + 1), 0, 0);
             }
-
-            this.ChangeParent(false);
         }
 
         // Runs once at start so the labels hold numbers; ShowAddCoinAndGold parses them on every

@@ -56,6 +56,26 @@ public class MenuMonsterTests
 		};
 	}
 
+	// B4: the common menu (MRUICommonMenu.MRStart) moves under the menu's Anchor, then takes its place there beside
+	// the screen the game started from: two logo widths along for a start from the stage selection.
+	[Fact]
+	public void TheCommonMenuTakesItsPlaceUnderTheAnchorForTheScreenTheGameStartedFrom()
+	{
+		GameObject anchor = Play.Content(ui.gameObject, "Anchor");
+		anchor.transform.position = new Vector3(0, 300, 0);
+		MRUICommonMenu menu = Play.Screen<MRUICommonMenu>(ui, MRUIType.UICommonMenu);
+		Play.Content(menu.gameObject, "Label_AddCoin:UILabel TweenPosition TweenColor", "Label_AddCrystal:UILabel TweenPosition TweenColor",
+			"Label_CharacterLevel:UILabel", "gui_XpBar:MeshRenderer", "Sprite_PlayerProfile:UITexture", "gui_BuyCoin", "gui_BuyCrystal", "Label_StarTotal:UILabel");
+		foreach (string label in new[] { "Label_Coin", "Label_Gold" })
+			Play.Content(menu.gameObject, label + ":UILabel").GetComponent<UILabel>().text = "0";
+		MRUIType startType = Global.startType;
+		Global.startType = MRUIType.UIStageSlection;
+		try { menu.MRStart(); }
+		finally { Global.startType = startType; }
+		Assert.Same(anchor.transform, menu.transform.parent);
+		Assert.Equal(new Vector3(MRUILogo._width * 2, 0, 0), menu.transform.localPosition);
+	}
+
 	// C1: MRUIStage.MREnter / MRChapterSelectButton.InitContents.
 	[Fact]
 	public void ChapterMapOpensTheNextChapterOnceTheLevelItRequiresIsComplete()
