@@ -101,6 +101,8 @@ public class MRUIFriendList : MRUIPopBase
 		private LevelInfo _curLevelInfo = null;
 		public bool _isNeedBackToPopUI = false;
 		private LeadBoardType _curLeaderboardType;
+		// Cache key of the leaderboard request in flight, or null when none is.
+		private string _pendingKey;
 
 		public override void MRStart ()
 		{
@@ -519,7 +521,7 @@ public class MRUIFriendList : MRUIPopBase
                 else
                 {
                     _connecting.SetActive(true);
-                    Singleton<NetRequestManager>.Instance.FetchLeadboard(_reqInfo);
+                    FetchLeaderboard();
                 }
 
             }
@@ -527,10 +529,20 @@ public class MRUIFriendList : MRUIPopBase
             {
                 // The reply arrives through HandlerLeaderboardInfo, which hides _connecting again.
                 _connecting.SetActive(true);
-                Singleton<NetRequestManager>.Instance.FetchLeadboard(_reqInfo);
+                FetchLeaderboard();
             }
             
         }
+		}
+
+		// The reply does not say which request it answers, so one request is in flight at a time;
+		// a tab chosen meanwhile sends its own when that reply arrives (HandlerLeaderboardInfo).
+		private void FetchLeaderboard ()
+		{
+				if (_pendingKey == null) {
+						_pendingKey = LeadBoardCacheKey (_reqInfo);
+						Singleton<NetRequestManager>.Instance.FetchLeadboard (_reqInfo);
+				}
 		}
 
 		private void RegisterEvent ()
@@ -547,22 +559,30 @@ public class MRUIFriendList : MRUIPopBase
 
 		private void HandlerLeaderboardInfo (object obj, FetchLeadboardInfoArg arg)
 		{
+				// A reply to no request of this popup is taken as the shown tab's.
+				string key = _pendingKey ?? LeadBoardCacheKey (_reqInfo);
+				_pendingKey = null;
 				// Replies arriving while the popup is hidden are ignored and not cached.
 				if (gameObject.activeSelf) {
+						// A reply to a tab left while it was pending is only cached, under its own key.
+						bool current = key == LeadBoardCacheKey (_reqInfo);
 						if (arg.code == NetCode.RespondSuccess) {
-								_showLeaderboardInfo = arg.info;
 								if (arg.info.rank != null) {
-										// Cached under the key of the latest _reqInfo, so a reply
-										// to an earlier request that arrives late is stored under
-										// the newer key.
-										Singleton<CALVINEX.MRCacheManager>.Instance.AddString (LeadBoardCacheKey (_reqInfo), JsonUtility.ToJson (_showLeaderboardInfo), 300f, false);
+										Singleton<CALVINEX.MRCacheManager>.Instance.AddString (key, JsonUtility.ToJson (arg.info), 300f, false);
 								}
-								UpdateLeaderboardCN ();
+								if (current) {
+										_showLeaderboardInfo = arg.info;
+										UpdateLeaderboardCN ();
+								}
 
 						} else {
 								UnityEngine.Debug.Log ("Get Leaderboard Info error !");
 						}
-						_connecting.SetActive (false);
+						if (current || Singleton<MRCacheManager>.Instance.Exist (LeadBoardCacheKey (_reqInfo))) {
+								_connecting.SetActive (false);
+						} else {
+								FetchLeaderboard ();
+						}
 				}
 		}
 

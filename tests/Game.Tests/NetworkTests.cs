@@ -262,6 +262,35 @@ public class NetworkTests : IClassFixture<GameServer>
 		Assert.False(waitingToo.activeSelf);
 	}
 
+	[Fact] // C6: the reply to the global board, left for the friends board while it was pending, is kept for
+	       // the global board only; the friends board waits for its own.
+	public void ALeaderboardReplyForATabLeftMeanwhileIsCachedForItsOwnTab()
+	{
+		Play.Boot();
+		Profile.MrID = 7;
+		Profile.FriendList = new List<int>();
+		LevelInfo level = LevelInfo.GetLevelByKey("cs.1.2");
+		MRUIFriendList board = Play.Screen<MRUIFriendList>(Play.Menu(), MRUIType.UIFriendList);
+		GameObject friends = Play.Content(board.gameObject, "Label_Title:UILabel", "Scroll View_Ranking:UIScrollView UIGrid", "User", "button_Friends");
+		GameObject waiting = Play.Content(board.gameObject, "Connecting");
+		board.MRStart();
+		board.SetCurLevelInfo(level);
+		board.LevelInfo = level;
+		board.MREnter();
+		UIEventListener.Get(friends).onPress(friends, true);
+		UIEventListener.Get(friends).onPress(friends, false);
+		string key = "7_{0}_" + (int)level.Mode + "_cs.1.2";
+
+		FetchLeadboardHandler handler = new FetchLeadboardHandler();
+		handler.Execute(handler.ParseReceieve("{\"rank\":[],\"self\":-1}"), NetCode.RespondSuccess);
+		Assert.True(waiting.activeSelf);
+		Assert.True(MRCacheManager.Instance.Exist(string.Format(key, "alltime")));
+		Assert.False(MRCacheManager.Instance.Exist(string.Format(key, "friends")));
+		handler.Execute(handler.ParseReceieve("{\"rank\":[],\"self\":-1}"), NetCode.RespondSuccess);
+		Assert.False(waiting.activeSelf);
+		Assert.True(MRCacheManager.Instance.Exist(string.Format(key, "friends")));
+	}
+
 	[Fact] // G1: the friends list is fetched, a gift sent (with its record), a friend removed.
 	public void FriendsListSendsGiftsAndRemovesFriends()
 	{
