@@ -3403,8 +3403,7 @@ public class MRUserProfile : NetDataBase
         string str = JsonUtility.ToJson(experienceProfile);
         SimpleJson.JsonObject obj = SimpleJson.SimpleJson.DeserializeObject(str) as SimpleJson.JsonObject;
         SimpleJson.JsonObject dataObj = new SimpleJson.JsonObject();
-        // Uses the levelProfiles member name as the key for the experience payload.
-        Expression<Func<List<MRLevelProfile>>> exp = () => this.levelProfiles;
+        Expression<Func<MRExperienceProfile>> exp = () => this.experienceProfile;
         string fieldName = MRGameUtility.GetMemberName(exp);
         dataObj.Add(fieldName, obj);
         return dataObj;

@@ -155,6 +155,12 @@ public class NetworkTests : IClassFixture<GameServer>
 		UpdateProfileArg sync = Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Profile.AwardCurrency(MRCurrencyType.Coin, 250));
 		Assert.Equal(sync.data.time, Profile.Date);
 		Assert.Equal(250, Fetch().NormalCurrency);
+		// Experience goes up under its own key, beside the level progress.
+		Profile.ExperienceProfile.experience = 70;
+		Reply<UpdateProfileArg>(h => Events.UpdateProfileHandler += h, () => Profile.saveExperienceProfilesToStorage(Profile.ExperienceProfile));
+		MRUserProfile net = Fetch();
+		Assert.Equal(70, net.ExperienceProfile.experience);
+		Assert.Equal(JsonUtility.ToJson(Profile.LevelProfiles[0]), JsonUtility.ToJson(net.LevelProfiles[0]));
 
 		List<NetEventArgs> sent = new List<NetEventArgs>();
 		Events.UpdateScoreInfoHandler += (s, a) => sent.Add(a);
