@@ -84,16 +84,10 @@ public class MRFireWallController : MRSkillController
 		    {
 		        goPrefab = Singleton<MRAssetManager>.Instance.Load("GO_VFX_FireWall") as GameObject;
 		    }
+            // A named effect that fails to load falls back to the default fire wall.
             if (goPrefab == null)
             {
-                if (!string.IsNullOrEmpty(objectRes))
-		        {
-		            goPrefab = Singleton<MRAssetManager>.Instance.Load(objectRes) as GameObject;
-		        }
-		        else
-		        {
-		            goPrefab = Singleton<MRAssetManager>.Instance.Load("GO_VFX_FireWall") as GameObject;
-		        }
+		        goPrefab = Singleton<MRAssetManager>.Instance.Load("GO_VFX_FireWall") as GameObject;
             }
             var go = GameObject.Instantiate(goPrefab) as GameObject;
             go.transform.parent = this.transform;

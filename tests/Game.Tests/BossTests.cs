@@ -129,6 +129,21 @@ public class BossTests
 		Assert.Equal(MRSkillType.FireWall, skills.currentSkill.skillType);
 	}
 
+	[Fact] // A wall whose own effect does not load (here one taken out of the catalogue) shows the default fire wall.
+	public void AWallWhoseEffectDoesNotLoadShowsTheDefaultFireWall()
+	{
+		Play.Boot();
+		StartBoss("cs.3.3", "MRRaceScene_Lacy", "Boss01_Lacy", "MRBossBase MRSkillFireBall MRSkillFireWall", MRSkillType.FireBall, MRSkillType.FireWall);
+		Singleton<CALVINEX.MRAssetManager>.Instance.GameAssetInfo.Remove("GO_VFX_SandWall");
+		// As createBossScorpy builds its sand wall and MRScene starts it.
+		GameObject wall = new GameObject("firewall");
+		wall.AddComponent<MRRunner>();
+		MRFireWallController controller = wall.AddComponent<MRFireWallController>();
+		controller.objectRes = "GO_VFX_SandWall";
+		controller.MRStart();
+		Assert.NotNull(wall.transform.Find("GO_VFX_FireWall(Clone)"));
+	}
+
 	[Fact]
 	public void AHandsPushOffTheEdgeLaneOnlyHurtsTheRunnerAndTheHandsThatTheRocketsEndKillsDoNotHit()
 	{
