@@ -718,8 +718,7 @@ public class MRTrackSpline : MonoBehaviour
 			else 
 			{
 				// The last looping slot always uses piece 0 of the stage. Once the count reaches
-				// _loopTrackCount, no piece is added and 0 is returned. _curTrackCount is not
-				// advanced in this method.
+				// _loopTrackCount, no piece is added and 0 is returned.
 				if(_curTrackCount == _loopTrackCount - 1) // 最后一个循环赛道放置固定赛道片段0
 				{
 					index = 0;
@@ -737,6 +736,7 @@ public class MRTrackSpline : MonoBehaviour
 			}
 		}
 		MRTrackPiece trackPiece = _stageLevelTrackPieceRes[_levelIndex][index];
+		_curTrackCount++;
 
 		_curUsedTracks.Add(trackPiece);
 		
