@@ -34,6 +34,8 @@ public class MRAssetBundles : MonoBehaviour {
 
                     T result = request.asset as T;
                     bundle.Unload(false);
+                    // Handed on as the last value the coroutine yields.
+                    yield return result;
                 }
                 
             }
