@@ -312,6 +312,7 @@ public class MRUIReceiveGift : MRUIPopBase
                     GiftFriendData newdata = new GiftFriendData();
                     newdata.Data = new FriendsData();
                     newdata.Data.mrid = arg.data.userBasicDatas[i].mrid;
+                    newdata.Data.userid = arg.data.userBasicDatas[i].userid;
                     newdata.Data.nickname = arg.data.userBasicDatas[i].nickname;
                     newdata.Data.profile = arg.data.userBasicDatas[i].profile;
                     newGiftFirendList.Add(newdata);
@@ -404,6 +405,7 @@ public class MRUIReceiveGift : MRUIPopBase
                 friendItemInfos[i].Data.nickname = giftFriendList[i].Data.nickname;
                 friendItemInfos[i].Data.profile = giftFriendList[i].Data.profile;
                 friendItemInfos[i].Data.mrid = giftFriendList[i].Data.mrid;
+                friendItemInfos[i].Data.userid = giftFriendList[i].Data.userid;
                 friendItemInfos[i].Date = giftFriendList[i].Date;
                 // A cached picture is used right away; otherwise it loads in the background and
                 // the row shows no picture until it arrives.
