@@ -559,13 +559,14 @@ public class MRUIFriendList : MRUIPopBase
 
 		private void HandlerLeaderboardInfo (object obj, FetchLeadboardInfoArg arg)
 		{
+				string shownKey = LeadBoardCacheKey (_reqInfo);
 				// A reply to no request of this popup is taken as the shown tab's.
-				string key = _pendingKey ?? LeadBoardCacheKey (_reqInfo);
+				string key = _pendingKey ?? shownKey;
 				_pendingKey = null;
 				// Replies arriving while the popup is hidden are ignored and not cached.
 				if (gameObject.activeSelf) {
 						// A reply to a tab left while it was pending is only cached, under its own key.
-						bool current = key == LeadBoardCacheKey (_reqInfo);
+						bool current = key == shownKey;
 						if (arg.code == NetCode.RespondSuccess) {
 								if (arg.info.rank != null) {
 										Singleton<CALVINEX.MRCacheManager>.Instance.AddString (key, JsonUtility.ToJson (arg.info), 300f, false);
@@ -578,7 +579,7 @@ public class MRUIFriendList : MRUIPopBase
 						} else {
 								UnityEngine.Debug.Log ("Get Leaderboard Info error !");
 						}
-						if (current || Singleton<MRCacheManager>.Instance.Exist (LeadBoardCacheKey (_reqInfo))) {
+						if (current || Singleton<MRCacheManager>.Instance.Exist (shownKey)) {
 								_connecting.SetActive (false);
 						} else {
 								FetchLeaderboard ();
